@@ -1,0 +1,932 @@
+/// <summary>
+/// MainWindow.xaml 的互動邏輯
+/// </summary>
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+using Microsoft.Win32;
+using GMap.NET.WindowsPresentation;
+using GMap.NET;
+using System.Threading;
+using System.Media;
+using System.Windows.Interop;
+using LIB_HTTP;
+using SQL_LIB;
+using System.Windows.Threading;
+using Newtonsoft.Json;
+namespace LandeVik
+{
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// Opens a group chat. It rebuilds the member grid, clears this room's unread count from
+        /// the badge, reloads the stored history into grid_tmp and switches the layout to the chat
+        /// view.
+        /// </summary>
+        public void chatroom_to(string room_svr, string room_id)
+        {
+            grid1.IsEnabled = true;
+            chat_way = "chatroom";
+            talk_page = "message";
+            BitmapImage b_chatroom_pic = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/g_photo_40X40.png"));
+            this.image7.Source = b_chatroom_pic;
+            image7.ToolTip = this.FindResource("main-groupchat") as string;
+            http_lib.chatroom_who_data chatroom = solvirio_net.get_chatroom_who(room_svr, room_id);
+            // An empty room_type is treated as a network failure. By then grid1, chat_way and
+            // image7 have already been changed.
+            if (chatroom.room_type == "") { MessageBox.Show("sorry! Internet Error!"); return; }
+            // chat_way was set to "chatroom" a few lines up, so this block always runs.
+            if (chat_way == "chatroom" || this.image9.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/cont.png")
+            {
+                group_user.Visibility = System.Windows.Visibility.Visible;
+                grid_group_tmp.Children.Clear();
+                if (grid_group_tmp.RowDefinitions.Count() > 0) grid_group_tmp.RowDefinitions.RemoveRange(0, grid_group_tmp.RowDefinitions.Count());
+                int bc_group = 0;
+                RowDefinition gridRow_group_tmp = new RowDefinition();
+                gridRow_group_tmp.Height = new System.Windows.GridLength(30);
+                grid_group_tmp.RowDefinitions.Add(gridRow_group_tmp);
+                // user order 
+                List<string> list_user_order = new List<string>();
+                // Members with no entry in table keep their room order at the end.
+                foreach (string s in chatroom.room_user_id)
+                {
+                    bool isoffline = false;
+                    if (table.ContainsKey(s))
+                    {
+                        // check state
+                        if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080") isoffline = false;
+                        else isoffline = true;
+                        // Members whose label is not gray are inserted at the front, so their
+                        // order reverses. Gray and unknown ids keep room order at the back.
+                        // Example: A gray, B and C not gray gives C, B, A.
+                        if (isoffline) list_user_order.Insert(0, s);
+                        else list_user_order.Add(s);
+                    }
+                    else
+                    {
+                        list_user_order.Add(s);
+                    }
+                }
+                foreach (string s in list_user_order)
+                {
+                    user_list user_grid_list = new user_list();
+                    user_grid_list.list = new Label();
+                    // The logged-in user gets no cell in the member grid.
+                    if (login_id != s)
+                    {
+                        string heart = "";
+                        bool isoffline = false;
+                        if (table.ContainsKey(s))
+                        {
+                            heart = (((tree_list.Items[table[s]] as Grid).Children[2]) as Image).Source.ToString();
+                            // check state
+                            if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080")
+                            {
+                                isoffline = false;
+                            }
+                            else isoffline = true;
+                            if (heart.Length == 62) heart = heart.Substring(56, 2);
+                            else heart = heart.Substring(51, 2);
+                        }
+                        else
+                        {
+                            // A member not in the contact list shows heart "00" and offline text.
+                            heart = "00";
+                            isoffline = false;
+                        }
+                        bc_group++;
+                        Rectangle Rectan_group = new Rectangle();
+                        Rectan_group.Height = 28;
+                        Rectan_group.Width = 225;
+                        Rectan_group.Fill = (Brush)new System.Windows.Media.BrushConverter().ConvertFrom("#FFEAE9E9");
+                        Rectan_group.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        Rectan_group.Margin = new Thickness(3, 0, 0, 0);
+                        Rectan_group.RadiusX = 2;
+                        Rectan_group.RadiusY = 2;
+                        // bc_group is already incremented here, so an even count means the
+                        // right-hand column. That cell drops the 3-pixel left margin.
+                        if ((bc_group + 1) % 2 == 1)
+                        {
+                            Rectan_group.Margin = new Thickness(0, 0, 0, 0);
+                        }
+                        Image gridImage_group_tmp = new Image();
+                        BitmapImage bitmap_heart_pic_group = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_" + heart + ".png")); ;
+                        gridImage_group_tmp.Source = bitmap_heart_pic_group;
+                        gridImage_group_tmp.Width = 24;
+                        gridImage_group_tmp.Height = 24;
+                        gridImage_group_tmp.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        gridImage_group_tmp.Margin = new Thickness(10, 0, 0, 0);
+                        // in active id
+                        if (table.ContainsKey(s))
+                        {
+                            user_grid_list.ix = s;
+                            // The suffix depends on the isoffline flag computed above: main-online
+                            // when it is true.
+                            if (isoffline)
+                                user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-online");
+                            else
+                                user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-offline");
+                            user_grid_list.list.MouseDoubleClick += (a, c) =>
+                            {
+                                // The click path is chosen by searching the label text for the
+                                // main-online resource string.
+                                if ((user_grid_list.list.Content.ToString()).IndexOf(this.FindResource("main-online") as string) > -1)
+                                {
+                                    background_worker("update_msg", d =>
+                                    {
+                                        getmsg(user_grid_list.ix);
+                                    },
+                                    e =>
+                                    {
+                                        // The message box is cleared only when switching to a
+                                        // different id than za.
+                                        if (za != user_grid_list.ix) clean_message_box();
+                                        voip_id = user_grid_list.ix;
+                                        initial_view(user_grid_list.ix);
+                                        chat_id = "";
+                                        chat_server = "";
+                                        chat_way = "single_chat";
+                                        pic_id = user_grid_list.ix;
+                                    }
+                                    );
+                                }
+                                else
+                                {
+                                    background_worker("update_msg", d =>
+                                    {
+                                        getmsg(user_grid_list.ix);
+                                    },e =>
+                                    {
+                                        // If the label text contains the android or ios marker,
+                                        // the user is told about the limit. Otherwise an
+                                        // add_friend dialog opens for this id.
+                                        if ((user_grid_list.list.Content.ToString()).IndexOf("( " + this.FindResource("main-android") as string + " )") > -1 || (user_grid_list.list.Content.ToString()).IndexOf("( " + this.FindResource("main-ios") as string + " )") > -1)
+                                        {
+                                            MessageBox.Show(this.FindResource("main-sorryin") as string + user_grid_list.ix + this.FindResource("main-limit") as string);
+                                            clean_message_box();
+                                        }
+                                        else
+                                        {
+                                            za = user_grid_list.ix;
+                                            new add_friend() { Title = this.FindResource("add_friend-yousentcontact") as string + user_grid_list.ix + this.FindResource("add_friend-beenplease") as string }.ShowDialog();
+                                        }
+                                    });
+                                }
+                            };
+                            user_grid_list.list.MouseEnter += (a, c) =>
+                            {
+                                Mouse.OverrideCursor = Cursors.Hand;
+                            };
+                            user_grid_list.list.MouseLeave += (a, c) =>
+                            {
+                                Mouse.OverrideCursor = null;
+                            };
+                            user_grid_list.list.ToolTip = this.FindResource("main-chatwith") as string;
+                        }
+                        else
+                        {
+                            user_grid_list.ix = s;
+                            user_grid_list.list.Content = s + this.FindResource("main-noinfo");
+                            user_grid_list.list.MouseEnter += (a, c) =>
+                            {
+                                Mouse.OverrideCursor = Cursors.Hand;
+                            };
+                            user_grid_list.list.MouseLeave += (a, c) =>
+                            {
+                                Mouse.OverrideCursor = null;
+                            };
+                            // Members not in table respond to a single left click. The handler
+                            // acts only when the label text contains the main-offline resource
+                            // string.
+                            user_grid_list.list.MouseLeftButtonUp += (a, c) =>
+                            {
+                                if ((user_grid_list.list.Content.ToString()).IndexOf(this.FindResource("main-offline") as string) > -1)
+                                {
+                                    background_worker("update_msg", d =>
+                                    {
+                                        getmsg(user_grid_list.ix);
+                                    },
+                                    e =>
+                                    {
+                                        if (za != user_grid_list.ix) clean_message_box();
+                                        voip_id = user_grid_list.ix;
+                                        initial_view(user_grid_list.ix);
+                                        chat_id = "";
+                                        chat_server = "";
+                                        chat_way = "single_chat";
+                                        pic_id = user_grid_list.ix;
+                                        solvirio_net.get_user_info(user_grid_list.ix);
+                                    }
+                                    );
+                                }
+                            };
+                        }
+                        user_grid_list.list.FontSize = 16;
+                        user_grid_list.list.VerticalAlignment = VerticalAlignment.Top;
+                        user_grid_list.list.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        user_grid_list.list.Margin = new Thickness(35, 0, 0, 0);
+                        // The row index is taken before any row is added for this member, so both
+                        // cells of a pair share the same row.
+                        Grid.SetRow(Rectan_group, grid_group_tmp.RowDefinitions.Count() - 1);
+                        // The column is (bc_group + 1) % 2. The first member (bc_group 1) goes in
+                        // column 0, the second in column 1, the third back in column 0.
+                        Grid.SetColumn(Rectan_group, (bc_group + 1) % 2);
+                        Grid.SetRow(gridImage_group_tmp, grid_group_tmp.RowDefinitions.Count() - 1);
+                        Grid.SetColumn(gridImage_group_tmp, (bc_group + 1) % 2);
+                        Grid.SetRow(user_grid_list.list, grid_group_tmp.RowDefinitions.Count() - 1);
+                        Grid.SetColumn(user_grid_list.list, (bc_group + 1) % 2);
+                        // A new row is appended only after the right-hand cell is filled. With an
+                        // even number of other members, the last row stays empty.
+                        if (bc_group % 2 == 0)
+                        {
+                            RowDefinition gridRow_group_tmp_2 = new RowDefinition();
+                            gridRow_group_tmp_2.Height = new System.Windows.GridLength(30);
+                            grid_group_tmp.RowDefinitions.Add(gridRow_group_tmp_2);
+                        }
+                        grid_group_tmp.Children.Add(Rectan_group);
+                        grid_group_tmp.Children.Add(gridImage_group_tmp);
+                        grid_group_tmp.Children.Add(user_grid_list.list);
+                    }
+                }
+                group_user.Content = grid_group_tmp;
+                ss.Visibility = System.Windows.Visibility.Hidden;
+                image2.Visibility = System.Windows.Visibility.Hidden;
+                image11.Visibility = System.Windows.Visibility.Hidden;
+                label23.Visibility = System.Windows.Visibility.Hidden;
+                label16.Visibility = System.Windows.Visibility.Hidden;
+                label17.Visibility = System.Windows.Visibility.Hidden;
+                ib2.Visibility = System.Windows.Visibility.Hidden;
+                separator5.Visibility = System.Windows.Visibility.Hidden;
+                rectangle6.Visibility = System.Windows.Visibility.Hidden;
+            }
+
+            // label22 holds the total unread count and the room's count is subtracted from it.
+            // Example: a total of 7 with 3 in this room gives 4. Convert.ToInt32 throws on
+            // non-numeric text.
+            String msg_counter = sql_obj.get_msg_counter(login_id, room_id);
+            Int32 tree_counter = Convert.ToInt32(label22.Content);
+            tree_counter = tree_counter - Convert.ToInt32(msg_counter);
+            label22.Content = tree_counter.ToString();
+            if (label22.Content.ToString() == "0")
+            {
+                label22.Visibility = System.Windows.Visibility.Hidden;
+                image5.Visibility = System.Windows.Visibility.Hidden;
+            }
+            else
+            {
+                label22.Visibility = System.Windows.Visibility.Visible;
+                image5.Visibility = System.Windows.Visibility.Visible;
+            }
+            // The stored room counter is reset before set_zero_group, which is only called when
+            // there was something to clear.
+            sql_obj.set_msg_counter(login_id, room_id, "0");
+            if (Convert.ToInt32(msg_counter) != 0)
+                set_zero_group(room_svr, room_id);
+
+            tabControl2.Visibility = System.Windows.Visibility.Hidden;
+            grid1.Visibility = System.Windows.Visibility.Visible;
+
+            this.grid_tmp.Children.Clear();
+            if (grid_tmp.RowDefinitions.Count() > 0) grid_tmp.RowDefinitions.RemoveRange(0, grid_tmp.RowDefinitions.Count());
+            // chat_id must be set before the history query below, which reads it.
+            chat_id = room_id;
+            chat_server = room_svr;
+            label15.Content = chatroom.room_name;
+            List<SQL_LIB.sql_class.sqlite_data> list_data_chatroom = new List<SQL_LIB.sql_class.sqlite_data>();
+
+
+            list_data_chatroom = sql_obj.get_data_sqlite_group(login_id, chat_id);
+            foreach (var i in list_data_chatroom)
+            {
+                RowDefinition gridRow_group_tmp = new RowDefinition();
+                gridRow_group_tmp.Height = GridLength.Auto;
+                grid_tmp.RowDefinitions.Add(gridRow_group_tmp);
+                // ts is read as seconds since 1970. The DateTime has Unspecified kind, so
+                // ToLocalTime treats it as UTC. Example: "0" shows as 08:00 at UTC+8.
+                DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0);
+                dtDateTime = dtDateTime.AddSeconds(double.Parse(i.ts));
+                dtDateTime = dtDateTime.ToLocalTime();
+                string time_counter = string.Format("{0:00}", dtDateTime.Hour) + " : " + string.Format("{0:00}", dtDateTime.Minute);
+                // The hour stays in 24-hour form, so 13:05 becomes the main-pm string followed by
+                // "13 : 05".
+                if (Convert.ToInt16(dtDateTime.Hour) > 11)
+                {
+                    time_counter = (this.FindResource("main-pm") as string) + time_counter;
+                }
+                else
+                {
+                    time_counter = (this.FindResource("main-am") as string) + time_counter;
+                }
+                Label msg_time_group_tmp = new Label();
+                msg_time_group_tmp.Content = time_counter;
+                BrushConverter bc_group_tmp_time = new BrushConverter();
+                msg_time_group_tmp.Foreground = (Brush)bc_group_tmp_time.ConvertFrom("#FFA0A0A0");
+                Label msg_id_group_tmp = new Label();
+                msg_id_group_tmp.Content = i.id;
+                msg_id_group_tmp.FontSize = 14;
+                String d;
+                if (table.ContainsKey(i.id))
+                {
+                    String tmp = ((tree_list.Items[table[i.id]] as Grid).Children[7] as Label).Content.ToString();
+                    // Contact names longer than 9 characters are cut to 5 plus "...", for example
+                    // "abcdefghij" becomes "abcde...". The user's own nickname is cut once it
+                    // exceeds 8 characters.
+                    if (tmp.Length > 9) d = tmp.Substring(0, 5) + "...";
+                    else d = tmp;
+                }
+                else
+                {
+
+                    if (i.id == login_id)
+                    {
+                        if (id_info["nickname"].Length > 8) d = id_info["nickname"].Substring(0, 5) + "...";
+                        else d = id_info["nickname"];
+                    }
+                    else
+                    {
+                        if (i.id.Length > 9) d = i.id.Substring(0, 5) + "...";
+                        else d = i.id;
+                    }
+
+                }
+                msg_id_group_tmp.Content = d;
+                // Own messages use a gray name and other members' messages a blue one.
+                if (i.id == login_id) msg_id_group_tmp.Foreground = (Brush)bc_group_tmp_time.ConvertFrom("#FF959595");
+                else msg_id_group_tmp.Foreground = (Brush)bc_group_tmp_time.ConvertFrom("#FF73B7FD");
+                // This check is separate from the chain below, so join, quit and changeroomname
+                // rows get this bar in addition to their label. Their name and time labels are
+                // hidden.
+                if (i.type == "join" || i.type == "quit" || i.type == "changeroomname")
+                {
+                    msg_id_group_tmp.Visibility = Visibility.Hidden;
+                    msg_time_group_tmp.Visibility = Visibility.Hidden;
+
+                    Rectangle gridimage_bg_group_tmp = new Rectangle();
+                    gridimage_bg_group_tmp.Height = 20;
+                    gridimage_bg_group_tmp.Width = 457;
+                    gridimage_bg_group_tmp.Fill = (Brush)bc_group_tmp_time.ConvertFrom("#FF73B7FD");
+                    gridimage_bg_group_tmp.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                    gridimage_bg_group_tmp.Stroke = (Brush)bc_group_tmp_time.ConvertFrom("#FF000000");
+                    Grid.SetRow(gridimage_bg_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(gridimage_bg_group_tmp, 0);
+                    Grid.SetColumnSpan(gridimage_bg_group_tmp, 3);
+                    grid_tmp.Children.Add(gridimage_bg_group_tmp);
+
+                }
+                // Types not matched here (for example an unknown type) get only the name and time
+                // labels in their row.
+                if (i.type == "chat")
+                {
+                    Paragraph p_group_tmp = new Paragraph();
+                    p_group_tmp = ParseChat(i.message);
+                    RichTextBox rc2_group_tmp = new RichTextBox();
+                    rc2_group_tmp.Document.Blocks.Clear();
+                    rc2_group_tmp.Document.Blocks.Add(p_group_tmp);
+                    rc2_group_tmp.BorderThickness = new Thickness(0, 0, 0, 0);
+                    rc2_group_tmp.IsReadOnly = true;
+                    rc2_group_tmp.VerticalAlignment = VerticalAlignment.Top;
+                    rc2_group_tmp.Margin = new Thickness(0, 5, 0, 0);
+                    Grid.SetRow(rc2_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    if (i.id == login_id)
+                        Grid.SetColumn(rc2_group_tmp, 1);
+                    else Grid.SetColumn(rc2_group_tmp, 1);
+                    grid_tmp.Children.Add(rc2_group_tmp);
+                }
+                else if (i.type == "join")
+                {
+                    Label join_group_tmp = new Label();
+                    join_group_tmp.Content = "     " + i.id + this.FindResource("main-joingroup");
+
+                    Grid.SetRow(join_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(join_group_tmp, 1);
+                    grid_tmp.Children.Add(join_group_tmp);
+                }
+                else if (i.type == "changeroomname")
+                {
+                    Label join_group_tmp = new Label();
+                    join_group_tmp.Content = "     " + i.id + this.FindResource("main-groupnameto") + "\"" + i.message + "\"";
+
+                    Grid.SetRow(join_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(join_group_tmp, 1);
+                    grid_tmp.Children.Add(join_group_tmp);
+                }
+                else if (i.type == "findloc")
+                {
+                    RichTextBox rc2_group_tmp = new RichTextBox();
+                    rc2_group_tmp.Document.Blocks.Clear();
+                    rc2_group_tmp.Document.Blocks.Add(ParseChat(this.FindResource("main-to") as string + label15.Content + this.FindResource("main-askloc-group")));
+                    rc2_group_tmp.BorderThickness = new Thickness(0, 0, 0, 0);
+                    rc2_group_tmp.IsReadOnly = true;
+                    rc2_group_tmp.VerticalAlignment = VerticalAlignment.Top;
+                    rc2_group_tmp.Margin = new Thickness(0, 5, 0, 0);
+                    Grid.SetRow(rc2_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(rc2_group_tmp, 1);
+                    grid_tmp.Children.Add(rc2_group_tmp);
+                }
+                else if (i.type == "quit")
+                {
+                    Label quit_group_tmp = new Label();
+                    quit_group_tmp.Content = "     " + i.id + this.FindResource("main-quitgroup");
+
+                    Grid.SetRow(quit_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(quit_group_tmp, 1);
+                    grid_tmp.Children.Add(quit_group_tmp);
+                }
+                else if (i.type == "sendloc")
+                {
+                    Image img2_group_tmp = new Image();
+                    BitmapImage bitmap2_group_tmp = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/chat_location.png"));
+                    img2_group_tmp.Source = bitmap2_group_tmp;
+                    img2_group_tmp.Width = 32;
+                    img2_group_tmp.Height = 33;
+                    // json_msg must be an object whose "msg" value parses as an object holding
+                    // "lat" and "lon". If a key is missing, the token is null and ToString throws.
+                    string a = i.json_msg;
+                    JObject o = JObject.Parse(a);
+                    JToken y;
+                    o.TryGetValue("msg", out y);
+                    JObject oo = JObject.Parse(y.ToString());
+                    JToken yy;
+                    oo.TryGetValue("lat", out yy);
+                    String lat = yy.ToString();
+                    oo.TryGetValue("lon", out yy);
+                    String lon = yy.ToString();
+                    // lat and lon are kept as strings and converted with the current culture only
+                    // when the icon is clicked.
+                    img2_group_tmp.MouseLeftButtonUp += (b, c) =>
+                    {
+                        last_choose = "Redirector";
+                        MapServer.Markers.Clear();
+                        MapServer.Markers.Add("123", GMarkerGoogleType.red, new PointLatLng(Convert.ToDouble(lat), Convert.ToDouble(lon)));
+                        MapServer.CurrentPosition = new PointLatLng(Convert.ToDouble(lat), Convert.ToDouble(lon));
+                        MapServer.Zoom = 16;
+                    };
+                    img2_group_tmp.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                    Grid grid_item_group_tmp = new Grid();
+                    grid_item_group_tmp.Children.Add(img2_group_tmp);
+                    grid_item_group_tmp.Margin = new Thickness(0, 0, 0, 0);
+
+                    Label ck_loc_group_tmp = new Label();
+                    ck_loc_group_tmp.Margin = new Thickness(32, 8, 0, 0);
+                    ck_loc_group_tmp.FontWeight = FontWeights.ExtraBold;
+                    ck_loc_group_tmp.FontSize = 14;
+                    ck_loc_group_tmp.Foreground = (Brush)bc_group_tmp_time.ConvertFrom("#FF2D5D70");
+                    ck_loc_group_tmp.Content = this.FindResource("main-shareloc") as string;
+                    grid_item_group_tmp.Children.Add(ck_loc_group_tmp);
+                    Grid.SetRow(grid_item_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(grid_item_group_tmp, 1);
+                    grid_tmp.Children.Add(grid_item_group_tmp);
+                }
+                else if (i.type == "photo")
+                {
+                    string photo_group_tmp = "";
+                    // An empty json_msg means the base64 photo is in message. Otherwise it comes
+                    // from msg.photo.
+                    if (i.json_msg == "")
+                    {
+                        photo_group_tmp = i.message;
+                    }
+                    else
+                    {
+                        JObject oj = JObject.Parse(i.json_msg);
+                        JToken yj;
+                        oj.TryGetValue("msg", out yj);
+                        oj = JObject.Parse(yj.ToString());
+                        oj.TryGetValue("photo", out yj);
+                        photo_group_tmp = yj.ToString();
+                    }
+
+                    Image v_group_tmp = new Image();
+                    IntPtr bitmapHandle = solvirio_net.BitmapFromBase64(photo_group_tmp).GetHbitmap();
+                    BitmapSource pic_group_tmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmapHandle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(photo_group_tmp).Width, solvirio_net.BitmapFromBase64(photo_group_tmp).Height));
+                    // Wide pictures are scaled to 300 pixels wide, keeping the aspect ratio, and
+                    // the height is truncated. Example: 450×301 becomes 300×200.
+                    if (pic_group_tmp.Width > 300)
+                    {
+                        v_group_tmp.Width = 300;
+                        v_group_tmp.Height = (int)(300 / (double)pic_group_tmp.Width * pic_group_tmp.Height);
+                    }
+                    else
+                    {
+                        v_group_tmp.Width = pic_group_tmp.Width;
+                        v_group_tmp.Height = pic_group_tmp.Height;
+                    }
+
+                    v_group_tmp.Margin = new Thickness(0, 0, 0, 0);
+                    v_group_tmp.Source = pic_group_tmp;
+                    v_group_tmp.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                    Border pic_border_group_tmp = new Border();
+                    pic_border_group_tmp.BorderThickness = new Thickness(2, 2, 2, 2);
+                    pic_border_group_tmp.BorderBrush = System.Windows.Media.Brushes.Black;
+                    pic_border_group_tmp.Margin = new Thickness(0, 2, 0, 2);
+                    pic_border_group_tmp.Child = v_group_tmp;
+                    pic_border_group_tmp.VerticalAlignment = VerticalAlignment.Top;
+                    pic_border_group_tmp.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                    Grid.SetRow(pic_border_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(pic_border_group_tmp, 1);
+                    grid_tmp.Children.Add(pic_border_group_tmp);
+                }
+                {
+                    Grid.SetRow(msg_id_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(msg_id_group_tmp, 0);
+                    Grid.SetRow(msg_time_group_tmp, grid_tmp.RowDefinitions.Count() - 1);
+                    Grid.SetColumn(msg_time_group_tmp, 2);
+                }
+                grid_tmp.Children.Add(msg_id_group_tmp);
+                grid_tmp.Children.Add(msg_time_group_tmp);
+            }
+            // When the tab is not selected, it is selected and the whole method runs again. On
+            // that second pass the room counter is already "0", so the badge is not reduced twice
+            // and set_zero_group is skipped.
+            if (!tabItem7.IsSelected)
+            {
+                tabItem7.IsSelected = true;
+                chatroom_to(chat_server, chat_id);
+            }
+            // The chat area sizes depend on whether image9 currently shows cont.png.
+            if (this.image9.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/cont.png")
+            {
+                tabControl3.Height = 222;
+                tabControl3.Margin = new Thickness(0, 138, 0, 0);
+                r1.Height = 225;
+                SCV.Height = 185;
+            }
+            else
+            {
+                tabControl3.Height = 323;
+                tabControl3.Margin = new Thickness(0, 37, 0, 0);
+                r1.Height = 326;
+                SCV.Height = 286;
+            }
+            richTextBox2.Height = 95;
+            richTextBox2.Margin = new Thickness(0, 191, 0, 0);
+            image18.Visibility = System.Windows.Visibility.Hidden;
+            image19.Visibility = System.Windows.Visibility.Hidden;
+            image20.Visibility = System.Windows.Visibility.Hidden;
+            textBox7.Visibility = System.Windows.Visibility.Hidden;
+            rectangle10.Visibility = System.Windows.Visibility.Hidden;
+            image21.Visibility = System.Windows.Visibility.Hidden;
+            image16.Visibility = System.Windows.Visibility.Visible;
+            image15.Visibility = System.Windows.Visibility.Visible;
+            image14.Visibility = System.Windows.Visibility.Visible;
+            image13.Visibility = System.Windows.Visibility.Visible;
+            rectangle9.Visibility = System.Windows.Visibility.Visible;
+            SCV.Content = grid_tmp;
+            SCV.ScrollToEnd();
+        }
+
+        /// <summary>
+        /// Stores the room before showing the exit dialog. The room is removed from the tree only
+        /// if exit_group_check is true after the dialog closes.
+        /// </summary>
+        public void exit_group(string room_svr, string room_id)
+        {
+            exit_group_id = room_id;
+            exit_group_svr = room_svr;
+            exitgroup newLogin = new exitgroup() { Title = this.FindResource("main-groupexit") as string };
+            newLogin.ShowDialog();
+            if (exit_group_check) exit_group_tree_list(room_svr, room_id);
+            // The flag is reset so that one confirmation does not carry over to the next call.
+            exit_group_check = false;
+        }
+
+        /// <summary>
+        /// Rebuilds the contact tree from the server contact list, then the id-to-index table, the
+        /// unread badge and the map.
+        /// </summary>
+        public void clean_tree_list()
+        {
+            tree_list.Items.Clear();
+            table.Clear();
+            user_pic.Clear();
+            user_heart_inf.Clear();
+            table_pic.Clear();
+            Dictionary<string, string> block_check_Data = new Dictionary<string, string>();
+            foreach (var hj in solvirio_net.get_list_contact().block_user)
+            {
+                var j = hj;
+                // Add throws ArgumentException if the same blocked id appears twice.
+                block_check_Data.Add(j.ToString(), "ban");
+            }
+            List<string> active_user = new List<string>();
+            foreach (var hb in solvirio_net.get_list_contact().active_user)
+            {
+                var b = hb;
+                active_user.Add(b.ToString());
+                // A counter row is initialised for every active contact, including blocked ones.
+                sql_obj.init_counter_db(login_id, b.ToString());
+            }
+            int index = 0, cc = 0, bbe = 0;
+            for (int i = 0; i < active_user.Count; i++)
+            {
+                // Each contact is built in its own Background-priority callback, and PushFrame
+                // blocks until that callback sets Continue to false. This lets the dispatcher
+                // handle pending higher-priority work between contacts. It also means the closure
+                // reads i while the loop is still paused on that value.
+                DispatcherFrame frame = new DispatcherFrame();
+                Dispatcher.CurrentDispatcher.BeginInvoke(
+                    DispatcherPriority.Background,
+                    new SendOrPostCallback(delegate(object f)
+                    {
+                        (f as DispatcherFrame).Continue = false;
+                        // Blocked contacts get no row, no user_pic entry and no data_building
+                        // entry unless isoob is set, so tree_list indices do not line up with
+                        // active_user indices.
+                        if (block_check_Data.ContainsKey(active_user[i]) && !isoob)
+                        {
+                            return;
+                        }
+                        Grid g = new Grid();
+                        RowDefinition gridRow1 = new RowDefinition();
+                        gridRow1.Height = new System.Windows.GridLength(35);
+                        RowDefinition gridRow2 = new RowDefinition();
+                        gridRow2.Height = new System.Windows.GridLength(20);
+                        g.RowDefinitions.Add(gridRow1);
+                        g.RowDefinitions.Add(gridRow2);
+
+                        ColumnDefinition ll = new ColumnDefinition();
+                        ColumnDefinition l = new ColumnDefinition();
+                        l.Width = new GridLength(117);
+                        ColumnDefinition r = new ColumnDefinition();
+                        r.Width = new GridLength(110);
+                        ColumnDefinition rr = new ColumnDefinition();
+                        g.ColumnDefinitions.Add(ll);
+                        g.ColumnDefinitions.Add(l);
+                        g.ColumnDefinitions.Add(r);
+                        g.ColumnDefinitions.Add(rr);
+
+                        Label nn = new Label();
+                        nn.Content = "◎" + active_user[i];
+                        nn.VerticalAlignment = VerticalAlignment.Top;
+                        nn.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        nn.Margin = new Thickness(35, 0, 0, 0);
+
+                        Label id = new Label();
+                        id.Content = "同步中...";
+                        id.VerticalAlignment = VerticalAlignment.Center;
+                        id.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        id.Margin = new Thickness(35, 0, 0, 0);
+                        Label xx = new Label();
+                        xx.Content = "同步中...";
+                        xx.VerticalAlignment = VerticalAlignment.Center;
+                        xx.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        xx.Margin = new Thickness(45, 0, 0, 0);
+                        Label moods = new Label();
+                        moods.Content = "同步中...";
+                        moods.VerticalAlignment = VerticalAlignment.Center;
+                        moods.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+                        moods.Margin = new Thickness(0, 0, 10, 0);
+
+                        Label t = new Label();
+                        t.Content = "初始化中...";
+                        t.VerticalAlignment = VerticalAlignment.Top;
+                        t.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        t.Margin = new Thickness(35, 0, 0, 0);
+                        // user_pic gets one entry per row actually built.
+                        user_pic.Add(false);
+                        Image img = new Image();
+                        Image heat = new Image();
+                        BitmapImage bitmap_pic = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/02.jpg"));
+                        BitmapImage bitmap_heart_pic = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_l02_00.png"));
+                        img.Source = bitmap_pic;
+                        img.Width = 30;
+                        img.Height = 32;
+                        img.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        img.Margin = new Thickness(0, 0, 0, 0);
+                        heat.Source = bitmap_heart_pic;
+                        heat.Width = 40;
+                        heat.Height = 40;
+                        heat.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        heat.Margin = new Thickness(0, 0, 0, 0);
+                        StackPanel p = new StackPanel();
+                        p.Margin = new Thickness(0, 0, 0, 0);
+                        p.Children.Add(heat);
+                        Rectangle Rectan = new Rectangle();
+                        Rectan.Height = 35;
+                        Rectan.Width = 237;
+                        Rectan.Fill = System.Windows.Media.Brushes.Transparent;
+                        Rectan.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        Rectan.Margin = new Thickness(0, 0, 0, 0);
+                        Image Com = new Image();
+                        BitmapImage computer = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/插敘/computer_16.png"));
+                        Com.Source = computer;
+                        Com.Width = 20;
+                        Com.Height = 15;
+                        Com.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+                        Image Pho = new Image();
+                        BitmapImage phone = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/插敘/phone_16.png"));
+                        Pho.Source = phone;
+                        Pho.Width = 12;
+                        Pho.Height = 17;
+                        Pho.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+                        Image Iph = new Image();
+                        BitmapImage iphone = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/插敘/iphone_16.png"));
+                        Iph.Source = iphone;
+                        Iph.Width = 11;
+                        Iph.Height = 17;
+                        Iph.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+                        Label status = new Label();
+                        status.Content = "";
+                        status.VerticalAlignment = VerticalAlignment.Center;
+                        status.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                        status.Margin = new Thickness(-5, 0, 0, 0);
+
+                        StackPanel sp = new StackPanel();
+                        sp.Children.Add(Com);
+                        sp.Children.Add(Pho);
+                        sp.Children.Add(Iph);
+                        sp.HorizontalAlignment = HorizontalAlignment.Left;
+                        sp.Margin = new Thickness(-5, 0, 0, 2);
+                        Grid.SetRow(p, 0);
+                        Grid.SetRowSpan(p, 2);
+                        Grid.SetColumn(p, 0);
+                        Grid.SetRow(Rectan, 0);
+                        Grid.SetRowSpan(Rectan, 2);
+                        Grid.SetColumnSpan(Rectan, 4);
+                        Grid.SetRow(sp, 0);
+                        Grid.SetRowSpan(sp, 2);
+                        Grid.SetColumn(sp, 3);
+                        Grid.SetRow(status, 0);
+                        Grid.SetRowSpan(status, 2);
+                        Grid.SetColumn(status, 3);
+                        Grid.SetRow(t, 0);
+                        Grid.SetRowSpan(t, 2);
+                        Grid.SetColumn(t, 1);
+                        Grid.SetRow(moods, 0);
+                        Grid.SetRowSpan(moods, 2);
+                        Grid.SetColumn(moods, 1);
+                        Grid.SetRow(id, 1);
+                        Grid.SetColumn(id, 0);
+                        Grid.SetRow(xx, 0);
+                        Grid.SetColumn(xx, 2);
+                        Grid.SetRow(nn, 1);
+                        Grid.SetColumn(nn, 2);
+                        // The second SetColumn call wins, so nn ends up in column 0.
+                        Grid.SetColumn(nn, 0);
+                        // The order of these Add calls fixes the child indices other code reads: 0
+                        // p, 1 t, 2 moods, 3 sp, 4 id, 5 nn, 6 Rectan, 7 status, 8 xx. Reordering
+                        // them changes what Children[n] returns elsewhere.
+                        g.Children.Add(p);
+                        g.Children.Add(t);
+                        g.Children.Add(moods);
+                        g.Children.Add(sp);
+                        g.Children.Add(id);
+                        g.Children.Add(nn);
+                        g.Children.Add(Rectan);
+                        g.Children.Add(status);
+                        g.Children.Add(xx);
+                        tree_list.Items.Add(g);
+                        index++;
+
+                        // The nickname, status and location fields below are read from id_info
+                        // after this call.
+                        solvirio_net.get_user_info(active_user[i]);
+                        if (id_info["pic_version"] != "")
+                        {
+                            string list_dt = id_info["pic_version"];
+                            DateTime nowTime = DateTime.Now;
+                            background_worker("head_dwload", d =>
+                            {
+                                // The version check is keyed by the current date as yyyyMMdd, and
+                                // the picture is fetched only when the check returns "0". cc is
+                                // read when this delegate runs, not when it is queued.
+                                if (sql_obj.check_user_version(login_id, active_user[cc], nowTime.ToString("yyyyMMdd")) == "0")
+                                {
+                                    string photo = solvirio_net.get_user_pic(active_user[cc], list_dt);
+                                    sql_obj.insert_user_version(login_id, active_user[cc], nowTime.ToString("yyyyMMdd"), photo);
+                                }
+                            }, e =>
+                            {
+                                bbe++;
+                            });
+                        }
+                        nn.Content = "◎" + active_user[i];
+                        // A contact without a nickname shows "REG:" followed by the id.
+                        if (id_info["nickname"] == "") id.Content = "REG:" + active_user[i];
+                        else id.Content = id_info["nickname"];
+                        // Missing values default to showstatus "1" and online "0", so an unknown
+                        // contact counts as offline.
+                        if (id_info["showstatus"] == "" || id_info["showstatus"] == null) id_info["showstatus"] = "1";
+                        if (id_info["online"] == "" || id_info["online"] == null) id_info["online"] = "0";
+                        string showstatus = id_info["showstatus"], isOnline = id_info["online"];
+                        // Offline contacts and contacts with showstatus "2" get no data_building
+                        // entry and do not advance cc.
+                        if (isOnline == "0" || showstatus == "2")
+                        {
+                            status.Content = "";
+                        }
+                        else
+                        {
+                            string id1c = id_info["id_version"];
+                            string pm26c = id_info["pm2_5"];
+                            if (id_info["showstatus"] == "4")
+                            {
+                                id1c = "04";
+                                pm26c = "-1";
+                            }
+                            // data_building[cc] is this new entry only when data_building was
+                            // empty when the method started, because cc counts from 0.
+                            data_building.Add(new med_index() { i = 0, x = active_user[cc], j = id1c, k = pm26c, l = "" });
+                            string r1 = id_info["latitude"], r2 = id_info["longitude"];
+                            // Unless both coordinates are "0", k becomes "-1" and l ends as "NOT
+                            // JSON", because the earlier assignment is overwritten.
+                            if (!(r1 == "0" && r2 == "0"))
+                            {
+                                data_building[cc].l = "JSON";
+                                data_building[cc].k = "-1";
+                                data_building[cc].l = "NOT JSON";
+                            }
+                            // showstatus "4" forces this heart icon regardless of the server
+                            // value.
+                            if (id_info["showstatus"] == "4") id_info["id_version"] = "l04_20";
+                            cc++;
+                            var image = new Uri("pack://application:,,,/LandeVik;component/heart/ficon_" + id_info["id_version"] + ".png", UriKind.RelativeOrAbsolute);
+                            BitmapImage bitmap_heart_pic_group = new BitmapImage(new Uri(image.ToString()));
+                            heat.Source = bitmap_heart_pic_group;
+                            heat.Width = 40;
+                            heat.Height = 40;
+                            string m1 = "", m2 = "";
+                            // i1 runs from 11 to 30, so the zero padding never applies. The keys
+                            // run id11a through id30e, giving 100 values with ',' between the
+                            // values of a group and ';' after each group. m2 is built the same
+                            // way.
+                            for (int i1 = 11; i1 < 11 + 20; i1++)
+                            {
+                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "a"] + ",";
+                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "b"] + ",";
+                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "c"] + ",";
+                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "d"] + ",";
+                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "e"] + ";";
+                            }
+                            for (int i1 = 11; i1 < 11 + 20; i1++)
+                            {
+                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "a"] + ",";
+                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "b"] + ",";
+                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "c"] + ",";
+                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "d"] + ",";
+                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "e"] + ";";
+                            }
+                            data_building[cc - 1].n = m1;
+                            data_building[cc - 1].m = m2;
+                            // This appends to whatever l holds, giving "NOT JSON OK" when
+                            // coordinates were set.
+                            data_building[cc - 1].l += " OK";
+                        }
+                    }), frame);
+                Dispatcher.PushFrame(frame);
+            }
+            table.Clear();
+            try
+            {
+                // table maps the text of child 6 to the tree_list index. A duplicate key or a
+                // non-Label child throws, and the empty catch keeps whatever was added before the
+                // failure.
+                for (int i = 0; i < tree_list.Items.Count; i++)
+                {
+                    table.Add((((tree_list.Items[i] as Grid).Children[6]) as Label).Content.ToString(), i);
+                }
+            }
+            catch
+            {
+            }
+            try
+            {
+                tree_list.IsExpanded = true;
+                Dictionary<string, int>.Enumerator hash1Enum = table.GetEnumerator();
+                int all_msg = 0;
+                while (hash1Enum.MoveNext()) all_msg += Convert.ToInt32(sql_obj.get_msg_counter(login_id, hash1Enum.Current.Key));
+                label22.Content = all_msg.ToString();
+                if (label22.Content.ToString() == "0")
+                {
+                    label22.Visibility = System.Windows.Visibility.Hidden;
+                    image5.Visibility = System.Windows.Visibility.Hidden;
+                }
+                else
+                {
+                    label22.Visibility = System.Windows.Visibility.Visible;
+                    image5.Visibility = System.Windows.Visibility.Visible;
+                }
+            }
+            catch
+            {
+            }
+            // A map failure only shows a message. The contact list built above stays in place.
+            try
+            {
+                init_map();
+            }
+            catch
+            {
+                MessageBox.Show("failing for initing map!");
+            }
+        }
+    }
+}
