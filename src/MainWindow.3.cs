@@ -10,7 +10,6 @@ using System.Windows.Media.Animation;
 using GMap.NET;
 using GMap.NET.WindowsPresentation;
 using GMap.NET.MapProviders;
-using GeMeComm;
 using System.Windows.Interop;
 using System.Windows.Controls.Primitives;
 

@@ -20,7 +20,6 @@ using System.Data.SQLite;
 using Newtonsoft.Json;
 using SQL_LIB;
 
-using JSON;
 
 namespace LandeVik
 {

@@ -24,7 +24,6 @@ namespace LandeVik
     using Newtonsoft.Json.Linq;
 
     using GMap.NET;
-    using GMap.NET.Projections;
     using GMap.NET.WindowsPresentation;
     using SQL_LIB;
     using GifImageLib;

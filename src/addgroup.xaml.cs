@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Newtonsoft.Json.Linq;
 using LIB_HTTP;
-using LIB_SQLITE;
-using GIFImage;
 using GMap.NET.MapProviders;
 using GMap.NET;
 using GMap.NET.WindowsPresentation;

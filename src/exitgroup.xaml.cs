@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Threading;
-using LIB_HTTP.http_lib;
+using static LIB_HTTP.http_lib;
 
 namespace LandeVik
 {
