@@ -12,6 +12,13 @@ namespace LandeVik
         private void AppStartup(object sender, StartupEventArgs args)
         {
             this.DispatcherUnhandledException += this.app_DispatcherUnhandledException;
+            // An optional first argument names the service, e.g. http://127.0.0.1:8080 for the
+            // stand-in server; without it the built-in addresses stay.
+            if (args.Args.Length > 0)
+            {
+                LIB_HTTP.http_lib.url_way = new Uri(args.Args[0]).Scheme + "://";
+                LIB_HTTP.http_lib.SOLVIRIO_URL = LIB_HTTP.http_lib.SOLVIRIO_CHAT_URL = args.Args[0].TrimEnd('/');
+            }
             //±Ò°Ê®É§ì¨úµwºA»y¨¥ÀÉ
             LoadLanguage();
         }

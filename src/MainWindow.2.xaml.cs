@@ -462,57 +462,71 @@ namespace LandeVik
                 }));
 
                 System.Diagnostics.Debug.Print("new mframe");
-                // Blocks again until another handler ends this frame; the profile fields below are
-                // filled only after that.
+                // Blocks again until another handler ends this frame.
                 mframe = new DispatcherFrame();
                 Dispatcher.PushFrame(mframe);
                 System.Diagnostics.Debug.Print("end mframe");
                 System.Diagnostics.Debug.Print("end waitHandle1");
                 System.Diagnostics.Debug.Print("push");
-                label21.Content = id_info["status_msg"];
-                textBox1.Text = id_info["fullname"];
-                textBox2.Text = id_info["status_msg"];
-                textBox3.Text = id_info["city"];
-                textBox4.Text = id_info["phone_no"];
-                textBox5.Text = id_info["birthday_year"];
-                textBox9.Text = id_info["birthday_month"];
-                textBox10.Text = id_info["birthday_day"];
-
-                string y = solvirio_net.get_my_picture();
-                if (y != "")
-                {
-                    // The picture is decoded from base64 three times, once for the handle and once
-                    // for each dimension.
-                    IntPtr bitMapIntPtr = solvirio_net.BitmapFromBase64(y).GetHbitmap();
-                    System.Windows.Media.Imaging.BitmapSource BitmapSource =
-                        System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                        bitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
-                        System.Windows.Media.Imaging.BitmapSizeOptions
-                        .FromWidthAndHeight(solvirio_net.BitmapFromBase64(y).Width, solvirio_net.BitmapFromBase64(y).Height));
-
-                    image3.Source = image1.Source = me_pic.Source = BitmapSource;
-                }
-                else
-                {
-                    var newbitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png"));
-                    image3.Source = image1.Source = me_pic.Source = newbitmap;
-                }
-                label20.Content = id_info["nickname"];
-                this.Title = "LandeVik - SolviRio - "+login_id;
-                string hert_png = id_info["status"];
-                // Same two-digit rule as the friend list: "5" becomes "05", and any negative value
-                // becomes "00".
-                if (hert_png.Length < 2)
-                {
-                    hert_png = "0" + hert_png;
-                }
-                if (System.Convert.ToInt32(hert_png) < 0)
-                {
-                    hert_png = "00";
-                }
-                var hert_bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_"+hert_png+".png"));
-                image4.Source = hert_bitmap;
             }
+        }
+
+        /// <summary>
+        /// Fills the profile: status message, profile boxes, own picture, nickname and title.
+        /// </summary>
+        public void reload_info()
+        {
+            label21.Content = id_info["status_msg"];
+            textBox1.Text = id_info["fullname"];
+            textBox2.Text = id_info["status_msg"];
+            textBox3.Text = id_info["city"];
+            textBox4.Text = id_info["phone_no"];
+            textBox5.Text = id_info["birthday_year"];
+            textBox9.Text = id_info["birthday_month"];
+            textBox10.Text = id_info["birthday_day"];
+            textBox11.Text = id_info["nickname"];
+
+            string y = solvirio_net.get_my_picture();
+            if (y != "")
+            {
+                // The picture is decoded from base64 three times, once for the handle and once
+                // for each dimension.
+                IntPtr bitMapIntPtr = solvirio_net.BitmapFromBase64(y).GetHbitmap();
+                System.Windows.Media.Imaging.BitmapSource BitmapSource =
+                    System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                    bitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
+                    System.Windows.Media.Imaging.BitmapSizeOptions
+                    .FromWidthAndHeight(solvirio_net.BitmapFromBase64(y).Width, solvirio_net.BitmapFromBase64(y).Height));
+
+                image3.Source = image1.Source = me_pic.Source = BitmapSource;
+            }
+            else
+            {
+                var newbitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png"));
+                image3.Source = image1.Source = me_pic.Source = newbitmap;
+            }
+            label20.Content = id_info["nickname"];
+            this.Title = "LandeVik - SolviRio - "+login_id;
+        }
+
+        /// <summary>
+        /// Shows the own heart from the status given at login.
+        /// </summary>
+        public void heart_load()
+        {
+            string hert_png = id_info["status"];
+            // Same two-digit rule as the friend list: "5" becomes "05", and any negative value
+            // becomes "00".
+            if (hert_png.Length < 2)
+            {
+                hert_png = "0" + hert_png;
+            }
+            if (System.Convert.ToInt32(hert_png) < 0)
+            {
+                hert_png = "00";
+            }
+            var hert_bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_"+hert_png+".png"));
+            image4.Source = hert_bitmap;
         }
 
         private void click_about(object sender, RoutedEventArgs e)

@@ -435,6 +435,7 @@ namespace LandeVik
             {
                 add_user_tree_list(add_user);
             }
+            add_user_check = false;
         }
         #endregion
 

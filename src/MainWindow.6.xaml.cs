@@ -498,7 +498,7 @@ namespace LandeVik
                                     if (debug)
                                         MessageBox.Show(solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
                                     else
-                                        solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
+                                        reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
                                 }
 
 
@@ -702,6 +702,16 @@ namespace LandeVik
         private void button3_Click_3(object sender, RoutedEventArgs e)
         {
             beep(1);
+        }
+
+        /// <summary>
+        /// Plays the notice sound, as button3_Click_2 does.
+        /// </summary>
+        private void beep(int sound)
+        {
+            System.Media.SoundPlayer player = new System.Media.SoundPlayer();
+            player.SoundLocation = "sound/s4.wav";
+            player.Play();
         }
 
 

@@ -434,12 +434,12 @@ namespace LandeVik
                                 {
                                     try
                                     {
-                                        JsonValue child2 = JsonParser.Parse(page);
+                                        JObject child2 = JObject.Parse(page);
                                         if (child2 != null)
                                         {
                                             if (child2.ContainsKey("push"))
                                             {
-                                                JsonObject cc = child2["push"] as JsonObject;
+                                                JObject cc = child2["push"] as JObject;
                                                 cc.Add("geo_id", "push");
                                                 var action = new Action(() =>
                                                 {
@@ -449,7 +449,7 @@ namespace LandeVik
                                             }
                                             else
                                             {
-                                                JsonObject cc = child2 as JsonObject;
+                                                JObject cc = child2 as JObject;
                                                 cc.Add("geo_id", "push");
                                                 var action = new Action(() =>
                                                 {
@@ -474,6 +474,65 @@ namespace LandeVik
                         push_act("");
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Handles one push of the hook: "msg" fetches the personal messages, "room" the new
+        /// entries of that room's server. Each message is stored; the open chat is redrawn and
+        /// any other one counted unread with its row refreshed. An invite joins the room and adds
+        /// its row. "" (a connection problem, possibly off the UI thread) does nothing.
+        /// </summary>
+        public void push_act(string push)
+        {
+            if (push == "") return;
+            JObject jo = JObject.Parse(push);
+            List<string> unread = new List<string>();
+            bool redraw = false;
+            if (jo["type"].ToString() == "msg")
+            {
+                foreach (http_lib.msg_data m in solvirio_net.msg_get(solvirio_net.ref_mid_get))
+                {
+                    if (m.type == "invite")
+                    {
+                        JObject invite = JObject.Parse(m.json_msg);
+                        string room_id = invite["room_id"].ToString();
+                        string room_svr = JObject.Parse(invite["msg"].ToString())["roomHost"].ToString();
+                        solvirio_net.get_chatroom_join(room_svr, room_id);
+                        if (!group_table.ContainsKey(room_id)) add_group_tree_list(room_svr, room_id);
+                        continue;
+                    }
+                    sql_obj.add_new_msg(login_id, m.from, m.from, m.text, m.json_msg, m.mid, m.type, m.ts);
+                    if (m.type == "sendloc") sql_obj.set_map_loc(login_id, m.from, m.lat, m.lon);
+                    if (chat_way == "chat" && chat_id == m.from && grid1.Visibility == Visibility.Visible) redraw = true;
+                    else unread.Add(m.from);
+                }
+                if (redraw) talk_to(chat_id);
+            }
+            else if (jo["type"].ToString() == "room")
+            {
+                string room_svr = jo["room_svr"].ToString();
+                foreach (http_lib.msg_data_chatroom m in solvirio_net.get_chatroom_fetch(room_svr, solvirio_net.ref_mid_fetch))
+                {
+                    // Own chat lines and photos were stored when they were sent.
+                    if (m.from == login_id && (m.type == "chat" || m.type == "photo")) continue;
+                    sql_obj.add_new_msg_group(login_id, m.room_id, m.room_id, m.from, m.text, m.json_msg, m.mid, m.type, m.ts);
+                    if (chat_way == "chatroom" && chat_id == m.room_id && grid1.Visibility == Visibility.Visible) redraw = true;
+                    else unread.Add(m.room_id);
+                }
+                if (redraw) chatroom_to(room_svr, chat_id);
+            }
+            foreach (string id in unread)
+            {
+                sql_obj.init_counter_db(login_id, id);
+                sql_obj.set_msg_counter(login_id, id, (Convert.ToInt32(sql_obj.get_msg_counter(login_id, id)) + 1).ToString());
+                label22.Content = (Convert.ToInt32(label22.Content) + 1).ToString();
+                label22.Visibility = image5.Visibility = Visibility.Visible;
+            }
+            foreach (string id in new HashSet<string>(unread))
+            {
+                if (jo["type"].ToString() == "msg") set_zero(id);
+                else set_zero_group(jo["room_svr"].ToString(), id);
             }
         }
     }

@@ -444,8 +444,7 @@ namespace LandeVik {
             label23.Text = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[1] as System.Windows.Controls.Label).Content.ToString();
             string emo = "";
             emo = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[2] as System.Windows.Controls.Image).Source.ToString();
-            if (emo.Length == 62) emo = emo.Substring(56,2);
-            else emo = emo.Substring(51,2);
+            emo = emo.Substring(emo.IndexOf("ficon_") + 6, 2);
             System.Windows.Media.Imaging.BitmapImage emoo = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("pack://application:,,,/LandeVik;component/heart/ficon_" + emo + ".png"));
             image11.Source = emoo;
             string lin = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[5] as System.Windows.Controls.Label).Content.ToString();

@@ -93,8 +93,7 @@ namespace LandeVik
                                 isoffline = false;
                             }
                             else isoffline = true;
-                            if (heart.Length == 62) heart = heart.Substring(56, 2);
-                            else heart = heart.Substring(51, 2);
+                            heart = heart.Substring(heart.IndexOf("ficon_") + 6, 2);
                         }
                         else
                         {
@@ -599,6 +598,19 @@ namespace LandeVik
         }
 
         /// <summary>
+        /// Rebuilds the group tree from the server's room list, in that order.
+        /// </summary>
+        public void clean_tree_group()
+        {
+            group_list.Items.Clear();
+            group_table.Clear();
+            foreach (http_lib.list_room room in solvirio_net.get_list_chatroom())
+            {
+                add_group_tree_list(room.room_svr, room.room_id);
+            }
+        }
+
+        /// <summary>
         /// Rebuilds the contact tree from the server contact list, then the id-to-index table, the
         /// unread badge and the map.
         /// </summary>
@@ -624,7 +636,6 @@ namespace LandeVik
                 // A counter row is initialised for every active contact, including blocked ones.
                 sql_obj.init_counter_db(login_id, b.ToString());
             }
-            int index = 0, cc = 0, bbe = 0;
             for (int i = 0; i < active_user.Count; i++)
             {
                 // Each contact is built in its own Background-priority callback, and PushFrame
@@ -637,249 +648,10 @@ namespace LandeVik
                     new SendOrPostCallback(delegate(object f)
                     {
                         (f as DispatcherFrame).Continue = false;
-                        // Blocked contacts get no row, no user_pic entry and no data_building
-                        // entry unless isoob is set, so tree_list indices do not line up with
-                        // active_user indices.
-                        if (block_check_Data.ContainsKey(active_user[i]) && !isoob)
-                        {
-                            return;
-                        }
-                        Grid g = new Grid();
-                        RowDefinition gridRow1 = new RowDefinition();
-                        gridRow1.Height = new System.Windows.GridLength(35);
-                        RowDefinition gridRow2 = new RowDefinition();
-                        gridRow2.Height = new System.Windows.GridLength(20);
-                        g.RowDefinitions.Add(gridRow1);
-                        g.RowDefinitions.Add(gridRow2);
-
-                        ColumnDefinition ll = new ColumnDefinition();
-                        ColumnDefinition l = new ColumnDefinition();
-                        l.Width = new GridLength(117);
-                        ColumnDefinition r = new ColumnDefinition();
-                        r.Width = new GridLength(110);
-                        ColumnDefinition rr = new ColumnDefinition();
-                        g.ColumnDefinitions.Add(ll);
-                        g.ColumnDefinitions.Add(l);
-                        g.ColumnDefinitions.Add(r);
-                        g.ColumnDefinitions.Add(rr);
-
-                        Label nn = new Label();
-                        nn.Content = "◎" + active_user[i];
-                        nn.VerticalAlignment = VerticalAlignment.Top;
-                        nn.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        nn.Margin = new Thickness(35, 0, 0, 0);
-
-                        Label id = new Label();
-                        id.Content = "同步中...";
-                        id.VerticalAlignment = VerticalAlignment.Center;
-                        id.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        id.Margin = new Thickness(35, 0, 0, 0);
-                        Label xx = new Label();
-                        xx.Content = "同步中...";
-                        xx.VerticalAlignment = VerticalAlignment.Center;
-                        xx.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        xx.Margin = new Thickness(45, 0, 0, 0);
-                        Label moods = new Label();
-                        moods.Content = "同步中...";
-                        moods.VerticalAlignment = VerticalAlignment.Center;
-                        moods.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-                        moods.Margin = new Thickness(0, 0, 10, 0);
-
-                        Label t = new Label();
-                        t.Content = "初始化中...";
-                        t.VerticalAlignment = VerticalAlignment.Top;
-                        t.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        t.Margin = new Thickness(35, 0, 0, 0);
-                        // user_pic gets one entry per row actually built.
-                        user_pic.Add(false);
-                        Image img = new Image();
-                        Image heat = new Image();
-                        BitmapImage bitmap_pic = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/02.jpg"));
-                        BitmapImage bitmap_heart_pic = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_l02_00.png"));
-                        img.Source = bitmap_pic;
-                        img.Width = 30;
-                        img.Height = 32;
-                        img.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        img.Margin = new Thickness(0, 0, 0, 0);
-                        heat.Source = bitmap_heart_pic;
-                        heat.Width = 40;
-                        heat.Height = 40;
-                        heat.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        heat.Margin = new Thickness(0, 0, 0, 0);
-                        StackPanel p = new StackPanel();
-                        p.Margin = new Thickness(0, 0, 0, 0);
-                        p.Children.Add(heat);
-                        Rectangle Rectan = new Rectangle();
-                        Rectan.Height = 35;
-                        Rectan.Width = 237;
-                        Rectan.Fill = System.Windows.Media.Brushes.Transparent;
-                        Rectan.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        Rectan.Margin = new Thickness(0, 0, 0, 0);
-                        Image Com = new Image();
-                        BitmapImage computer = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/插敘/computer_16.png"));
-                        Com.Source = computer;
-                        Com.Width = 20;
-                        Com.Height = 15;
-                        Com.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-                        Image Pho = new Image();
-                        BitmapImage phone = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/插敘/phone_16.png"));
-                        Pho.Source = phone;
-                        Pho.Width = 12;
-                        Pho.Height = 17;
-                        Pho.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-                        Image Iph = new Image();
-                        BitmapImage iphone = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/插敘/iphone_16.png"));
-                        Iph.Source = iphone;
-                        Iph.Width = 11;
-                        Iph.Height = 17;
-                        Iph.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-                        Label status = new Label();
-                        status.Content = "";
-                        status.VerticalAlignment = VerticalAlignment.Center;
-                        status.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                        status.Margin = new Thickness(-5, 0, 0, 0);
-
-                        StackPanel sp = new StackPanel();
-                        sp.Children.Add(Com);
-                        sp.Children.Add(Pho);
-                        sp.Children.Add(Iph);
-                        sp.HorizontalAlignment = HorizontalAlignment.Left;
-                        sp.Margin = new Thickness(-5, 0, 0, 2);
-                        Grid.SetRow(p, 0);
-                        Grid.SetRowSpan(p, 2);
-                        Grid.SetColumn(p, 0);
-                        Grid.SetRow(Rectan, 0);
-                        Grid.SetRowSpan(Rectan, 2);
-                        Grid.SetColumnSpan(Rectan, 4);
-                        Grid.SetRow(sp, 0);
-                        Grid.SetRowSpan(sp, 2);
-                        Grid.SetColumn(sp, 3);
-                        Grid.SetRow(status, 0);
-                        Grid.SetRowSpan(status, 2);
-                        Grid.SetColumn(status, 3);
-                        Grid.SetRow(t, 0);
-                        Grid.SetRowSpan(t, 2);
-                        Grid.SetColumn(t, 1);
-                        Grid.SetRow(moods, 0);
-                        Grid.SetRowSpan(moods, 2);
-                        Grid.SetColumn(moods, 1);
-                        Grid.SetRow(id, 1);
-                        Grid.SetColumn(id, 0);
-                        Grid.SetRow(xx, 0);
-                        Grid.SetColumn(xx, 2);
-                        Grid.SetRow(nn, 1);
-                        Grid.SetColumn(nn, 2);
-                        // The second SetColumn call wins, so nn ends up in column 0.
-                        Grid.SetColumn(nn, 0);
-                        // The order of these Add calls fixes the child indices other code reads: 0
-                        // p, 1 t, 2 moods, 3 sp, 4 id, 5 nn, 6 Rectan, 7 status, 8 xx. Reordering
-                        // them changes what Children[n] returns elsewhere.
-                        g.Children.Add(p);
-                        g.Children.Add(t);
-                        g.Children.Add(moods);
-                        g.Children.Add(sp);
-                        g.Children.Add(id);
-                        g.Children.Add(nn);
-                        g.Children.Add(Rectan);
-                        g.Children.Add(status);
-                        g.Children.Add(xx);
-                        tree_list.Items.Add(g);
-                        index++;
-
-                        // The nickname, status and location fields below are read from id_info
-                        // after this call.
-                        solvirio_net.get_user_info(active_user[i]);
-                        if (id_info["pic_version"] != "")
-                        {
-                            string list_dt = id_info["pic_version"];
-                            DateTime nowTime = DateTime.Now;
-                            background_worker("head_dwload", d =>
-                            {
-                                // The version check is keyed by the current date as yyyyMMdd, and
-                                // the picture is fetched only when the check returns "0". cc is
-                                // read when this delegate runs, not when it is queued.
-                                if (sql_obj.check_user_version(login_id, active_user[cc], nowTime.ToString("yyyyMMdd")) == "0")
-                                {
-                                    string photo = solvirio_net.get_user_pic(active_user[cc], list_dt);
-                                    sql_obj.insert_user_version(login_id, active_user[cc], nowTime.ToString("yyyyMMdd"), photo);
-                                }
-                            }, e =>
-                            {
-                                bbe++;
-                            });
-                        }
-                        nn.Content = "◎" + active_user[i];
-                        // A contact without a nickname shows "REG:" followed by the id.
-                        if (id_info["nickname"] == "") id.Content = "REG:" + active_user[i];
-                        else id.Content = id_info["nickname"];
-                        // Missing values default to showstatus "1" and online "0", so an unknown
-                        // contact counts as offline.
-                        if (id_info["showstatus"] == "" || id_info["showstatus"] == null) id_info["showstatus"] = "1";
-                        if (id_info["online"] == "" || id_info["online"] == null) id_info["online"] = "0";
-                        string showstatus = id_info["showstatus"], isOnline = id_info["online"];
-                        // Offline contacts and contacts with showstatus "2" get no data_building
-                        // entry and do not advance cc.
-                        if (isOnline == "0" || showstatus == "2")
-                        {
-                            status.Content = "";
-                        }
-                        else
-                        {
-                            string id1c = id_info["id_version"];
-                            string pm26c = id_info["pm2_5"];
-                            if (id_info["showstatus"] == "4")
-                            {
-                                id1c = "04";
-                                pm26c = "-1";
-                            }
-                            // data_building[cc] is this new entry only when data_building was
-                            // empty when the method started, because cc counts from 0.
-                            data_building.Add(new med_index() { i = 0, x = active_user[cc], j = id1c, k = pm26c, l = "" });
-                            string r1 = id_info["latitude"], r2 = id_info["longitude"];
-                            // Unless both coordinates are "0", k becomes "-1" and l ends as "NOT
-                            // JSON", because the earlier assignment is overwritten.
-                            if (!(r1 == "0" && r2 == "0"))
-                            {
-                                data_building[cc].l = "JSON";
-                                data_building[cc].k = "-1";
-                                data_building[cc].l = "NOT JSON";
-                            }
-                            // showstatus "4" forces this heart icon regardless of the server
-                            // value.
-                            if (id_info["showstatus"] == "4") id_info["id_version"] = "l04_20";
-                            cc++;
-                            var image = new Uri("pack://application:,,,/LandeVik;component/heart/ficon_" + id_info["id_version"] + ".png", UriKind.RelativeOrAbsolute);
-                            BitmapImage bitmap_heart_pic_group = new BitmapImage(new Uri(image.ToString()));
-                            heat.Source = bitmap_heart_pic_group;
-                            heat.Width = 40;
-                            heat.Height = 40;
-                            string m1 = "", m2 = "";
-                            // i1 runs from 11 to 30, so the zero padding never applies. The keys
-                            // run id11a through id30e, giving 100 values with ',' between the
-                            // values of a group and ';' after each group. m2 is built the same
-                            // way.
-                            for (int i1 = 11; i1 < 11 + 20; i1++)
-                            {
-                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "a"] + ",";
-                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "b"] + ",";
-                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "c"] + ",";
-                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "d"] + ",";
-                                m1 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "e"] + ";";
-                            }
-                            for (int i1 = 11; i1 < 11 + 20; i1++)
-                            {
-                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "a"] + ",";
-                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "b"] + ",";
-                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "c"] + ",";
-                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "d"] + ",";
-                                m2 += id_info["id" + (i1 < 10 ? "0" : "") + i1 + "e"] + ";";
-                            }
-                            data_building[cc - 1].n = m1;
-                            data_building[cc - 1].m = m2;
-                            // This appends to whatever l holds, giving "NOT JSON OK" when
-                            // coordinates were set.
-                            data_building[cc - 1].l += " OK";
-                        }
+                        // Every contact gets its row; a blocked one is then rebuilt in closed form
+                        // at the same index, so tree_list indices line up with active_user.
+                        add_user_tree_list(active_user[i]);
+                        if (block_check_Data.ContainsKey(active_user[i])) close_user_tree_list(active_user[i]);
                     }), frame);
                 Dispatcher.PushFrame(frame);
             }

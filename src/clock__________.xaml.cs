@@ -29,14 +29,18 @@ namespace LandeVik
                 comboBox2.SelectedIndex = date_start.Month - 1;
                 comboBox1.SelectedIndex = date_start.Year-2011;
 
-                // Hours 13 to 23 select PM with index hour-12; for example, 15 becomes PM 03.
-                if (date_start.Hour > 12)
+                // Hours 12 to 23 select PM with index hour-12; for example, 15 becomes PM 03.
+                // Hours 0 to 11 select AM with index hour.
+                if (date_start.Hour > 11)
                 {
                   comboBox4.SelectedIndex = 1;
                   comboBox5.SelectedIndex = date_start.Hour - 12;
                 }
                 else
+                {
                   comboBox4.SelectedIndex = 0;
+                  comboBox5.SelectedIndex = date_start.Hour;
+                }
 
                 // The minute items run 00 to 59, so the index equals the minute.
                 comboBox6.SelectedIndex = date_start.Minute;
@@ -49,13 +53,16 @@ namespace LandeVik
                 comboBox2.SelectedIndex = date_start.Month - 1;
                 comboBox1.SelectedIndex = date_start.Year - 2011;
 
-                if (date_start.Hour > 12)
+                if (date_start.Hour > 11)
                 {
                     comboBox4.SelectedIndex = 1;
                     comboBox5.SelectedIndex = date_start.Hour - 12;
                 }
                 else
+                {
                     comboBox4.SelectedIndex = 0;
+                    comboBox5.SelectedIndex = date_start.Hour;
+                }
 
                 comboBox6.SelectedIndex = date_start.Minute;
             }

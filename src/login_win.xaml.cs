@@ -139,7 +139,7 @@ namespace LandeVik
 
             if (MainWindow.id_info["err"] == "0")
             {
-                MainWindow.login_id = textBox1.Text;
+                MainWindow.login_id = textBox1.Text.ToLower();
 
                 if (checkBox1.IsChecked == true)
                 {
