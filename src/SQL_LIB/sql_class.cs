@@ -935,7 +935,7 @@ namespace SQL_LIB
 		        cn.Close();
 		        return_data.zoom = 15;
 		        return_data.lat = "22.613531";
-		        return_data.lon = "120.304118";
+		        return_data.lon = "120.30411";
 		        cn.Close();
 		        return return_data;
 	        }

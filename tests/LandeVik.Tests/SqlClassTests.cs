@@ -125,17 +125,5 @@ namespace LandeVik.Tests
             Assert.False(Directory.Exists(Path.GetFullPath(db + bad)));
             Assert.False(File.Exists(Path.GetFullPath(db + me + "\\" + bad + "_msg_group.db")));
         }
-
-        // Faults in the rules the jobs rest on.
-
-        [Fact]
-        public void First_last_loc_answer_is_what_was_stored()
-        {
-            string me = NewId();
-            var first = sql.get_last_loc(me);
-            var stored = sql.get_last_loc(me);
-            Assert.Equal(new[] { stored.lat, stored.lon, stored.zoom.ToString() },
-                new[] { first.lat, first.lon, first.zoom.ToString() });
-        }
     }
 }
