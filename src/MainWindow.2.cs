@@ -637,17 +637,15 @@ namespace LandeVik
                                 mi.Header = FindResource("main-adduser") as string;
                                 mi.Click += (o, evArgs) =>
                                 {
-                                    // is_add returning 1 means the user is already stored.
-                                    // Otherwise the user is saved locally first and then a friend
-                                    // request is sent.
-                                    if (sql_obj.is_add(tmp_s) == 1)
+                                    // A contact already in table is only reported. Otherwise
+                                    // the user is offered as a contact.
+                                    if (table.ContainsKey(tmp_s))
                                     {
                                         MessageBox.Show(this.FindResource("main-added") as String);
                                     }
                                     else
                                     {
-                                        sql_obj.add_user(tmp_s, fullname);
-                                        solvirio_net.send_request_for_friend(tmp_s);
+                                        myevent(tmp_s);
                                     }
 
                                 };
@@ -681,6 +679,17 @@ namespace LandeVik
         private void image23_click()
         {
            
+        }
+
+        /// <summary>
+        /// A click on a search result picture, whose Name holds the user id: a contact's chat
+        /// opens, anyone else is offered as a contact.
+        /// </summary>
+        private void image_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            string id = ((Image)sender).Name;
+            if (table.ContainsKey(id)) talk_to(id);
+            else myevent(id);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace LandeVik
                 storyboard_dict["Storyboard_chat_msg_at_right"] = this.FindResource("Storyboard_chat_msg_at_right") as System.Windows.Media.Animation.Storyboard;
                 storyboard_dict["Storyboard_show_group_price"] = this.FindResource("Storyboard_show_group_price") as System.Windows.Media.Animation.Storyboard;
 
-                show_group_page(storyboard_dict, grid, id);
+                chatroom_to(room_svr, id);
             });
 
             // group_table maps a room id to its row index in group_list; the index is the table's
@@ -51,31 +51,17 @@ namespace LandeVik
             delete_gp.Header = this.FindResource("main-exitgroup") as string;
             delete_gp.Click += ((object a, System.Windows.RoutedEventArgs b) =>
             {
-                // Only an OK button is offered, so the leave request goes out whatever the user
-                // does with the box.
+                // Only an OK button is offered; the exitgroup dialog that follows asks for the
+                // choice.
                 MessageBoxResult err_box = MessageBox.Show(this.FindResource("main-exitgroup-quest") as string, "", MessageBoxButton.OK);
-                string ret = solvirio_net.del_group(room_svr, id);
-                // An empty reply means no answer came back; the row and the group_table entry are
-                // left in place.
-                if (ret == "") return;
-                JObject jsonObj = JObject.Parse(ret);
-                string key, err;
-                JToken value;
-                jsonObj.TryGetValue("err", out value);
-                err = value.ToString();
-                // group_table[id] is read when the click happens, so the row is removed at
-                // whatever index the table holds at that moment.
-                group_list.Items.RemoveAt(group_table[id]);
-                group_table.Remove(id);
+                exit_group(room_svr, id);
             });
 
             System.Windows.Controls.MenuItem rename_gp = new System.Windows.Controls.MenuItem();
             rename_gp.Header = this.FindResource("main-renamegroup") as string;
             rename_gp.Click += ((object a, System.Windows.RoutedEventArgs b) =>
             {
-                rename_group win = new rename_group();
-                win.context = id;
-                win.Show();
+                rename_group(room_svr, id);
             });
             mouse_right_fm.Items.Add(rename_gp);
             mouse_right_fm.Items.Add(delete_gp);
@@ -179,7 +165,7 @@ namespace LandeVik
                 {
                     case MessageBoxResult.Yes:
                         // YES
-                        init_my_info();
+                        close_user_function(id);
                         break;
                     case MessageBoxResult.No:
                         // NO
@@ -198,7 +184,7 @@ namespace LandeVik
                 {
                     case MessageBoxResult.Yes:
                         // YES
-                        user_del(id);
+                        del_user_function(id);
                         break;
                     case MessageBoxResult.No:
                         // NO
@@ -710,7 +696,7 @@ namespace LandeVik
                 storyboard_dict["Storyboard_chat_msg_at_right"] = this.FindResource("Storyboard_chat_msg_at_right") as System.Windows.Media.Animation.Storyboard;
                 storyboard_dict["Storyboard_show_group_price"] = this.FindResource("Storyboard_show_group_price") as System.Windows.Media.Animation.Storyboard;
 
-                show_group_page(storyboard_dict, grid, id);
+                chatroom_to(room_svr, id);
             });
 
             System.Windows.Controls.ContextMenu mouse_right_fm = new System.Windows.Controls.ContextMenu();
@@ -719,23 +705,14 @@ namespace LandeVik
             delete_gp.Click += ((object a, System.Windows.RoutedEventArgs b) =>
             {
                 MessageBoxResult err_box = MessageBox.Show(this.FindResource("main-exitgroup-quest") as string, "", MessageBoxButton.OK);
-                string ret = solvirio_net.del_group(room_svr, id);
-                if (ret == "") return;
-                JObject jsonObj = JObject.Parse(ret);
-                string key, err;
-                JToken value;
-                jsonObj.TryGetValue("err", out value);
-                err = value.ToString();
-                group_list.Items.RemoveAt(group_table[id]);
+                exit_group(room_svr, id);
             });
 
             System.Windows.Controls.MenuItem rename_gp = new System.Windows.Controls.MenuItem();
             rename_gp.Header = this.FindResource("main-renamegroup") as string;
             rename_gp.Click += ((object a, System.Windows.RoutedEventArgs b) =>
             {
-                rename_group win = new rename_group();
-                win.context = id;
-                win.Show();
+                rename_group(room_svr, id);
             });
             mouse_right_fm.Items.Add(rename_gp);
             mouse_right_fm.Items.Add(delete_gp);
@@ -793,6 +770,20 @@ namespace LandeVik
 
             // Insert at the index just freed keeps every other row at its stored position.
             group_list.Items.Insert(group_table[id], list_grid);
+        }
+
+        /// <summary>
+        /// Stores the room before showing the rename dialog; the row is rebuilt with the new name
+        /// if rename_group_check is true after the dialog closes.
+        /// </summary>
+        public void rename_group(string room_svr, string room_id)
+        {
+            rename_group_id = room_id;
+            rename_group_svr = room_svr;
+            renamegroup win = new renamegroup() { Title = this.FindResource("main-renamegroup") as string };
+            win.ShowDialog();
+            if (rename_group_check) set_zero_group(room_svr, room_id);
+            rename_group_check = false;
         }
     }
 }

@@ -53,6 +53,11 @@ namespace LandeVik
             public string heart;
             public string id;
         }
+        public class user_list
+        {
+            public Label list;
+            public string ix;
+        }
         public static bool relogin = false;
         public static string add_user = "";
         public static string del_user = "";

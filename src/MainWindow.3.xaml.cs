@@ -44,7 +44,7 @@ namespace LandeVik
                         else
                         {
                             //----訪問server--取得搜尋結果
-                            Newtonsoft.Json.Linq.JArray tmp_j = solvirio_NET.solvirio_net.get_search(textBox6.Text);
+                            Newtonsoft.Json.Linq.JArray tmp_j = solvirio_net.get_search(textBox6.Text);
 
                             //----依照搜尋結果長度，建立treeview
                             for (int i = 0; i < tmp_j.Count; i++)
@@ -86,16 +86,7 @@ namespace LandeVik
                                 // own row's member.
                                 p.Click += (s, ee) => {
 
-                                    // These shared fields are set before the dialog opens.
-                                    // add_user_check is cleared first, so the test below is true
-                                    // only if it was set while this dialog was open.
-                                    add_user_page = "dpage"; add_user = user_id; add_user_chat = false; add_user_check = false;
-                                    MessageBox mb = new MessageBox() { Title = user_id, Message = this.FindResource("main-addfrienfrom") as string, button = "y/n" as string };
-                                    mb.ShowDialog();
-                                    if (add_user_check)
-                                    {
-                                        add_user_tree_list(add_user);
-                                    }
+                                    myevent(user_id);
 
                                 };
 
@@ -119,20 +110,20 @@ namespace LandeVik
                                 user.Children.Add(city_s);
 
                                 //----取得大頭貼
-                                string picture_s = solvirio_NET.solvirio_net.get_search_picture(user_id);
+                                string picture_s = solvirio_net.get_search_picture(user_id);
                                 // An empty string from get_search_picture means no picture, and
                                 // the packaged default image is used.
                                 if (picture_s != "")
                                 {
                                     System.Windows.Controls.Image image = new System.Windows.Controls.Image();
 
-                                    System.IntPtr ip = solvirio_NET.solvirio_net.
+                                    System.IntPtr ip = solvirio_net.
                                     BitmapFromBase64(picture_s).GetHbitmap();
 
                                     // Int32Rect.Empty takes the whole bitmap, and the size options
                                     // keep its decoded width and height; the 40 × 40 Image then
                                     // scales it.
-                                    System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_NET.solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_NET.solvirio_net.BitmapFromBase64(picture_s).Height));
+                                    System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_net.BitmapFromBase64(picture_s).Height));
                                     image.Width = 40;
                                     image.Height = 40;
                                     image.VerticalAlignment = System.Windows.VerticalAlignment.Center;
@@ -253,7 +244,7 @@ namespace LandeVik
                             try
                             {
                                 //----訪問server--取得搜尋結果
-                                Newtonsoft.Json.Linq.JArray tmp_j = solvirio_NET.solvirio_net.get_search(textBox6.Text);
+                                Newtonsoft.Json.Linq.JArray tmp_j = solvirio_net.get_search(textBox6.Text);
 
                                 //----依照搜尋結果長度，建立treeview
                                 for (int i = 0; i < tmp_j.Count; i++)
@@ -288,14 +279,11 @@ namespace LandeVik
                                     p.Header = this.FindResource("main-adduser") as string;
                                     p.Click += (s, ee) => {
 
-                                        add_user_page = "dpage"; add_user = user_id; add_user_chat = false; add_user_check = false;
-                                        MessageBox mb = new MessageBox() { Title = user_id, Message = this.FindResource("main-addfrienfrom") as string, button = "y/n" as string };
-                                        mb.ShowDialog();
-                                        if (add_user_check)
+                                        myevent(user_id);
+                                        if (table.ContainsKey(user_id))
                                         {
-                                           add_user_tree_list(add_user);
-                                           // A confirmed add from these results also clears
-                                           // label12; the Enter-key results do not.
+                                           // Once the member is a contact, these results also
+                                           // clear label12; the Enter-key results do not.
                                            label12.Content = "";
                                         }
                                     };
@@ -318,15 +306,15 @@ namespace LandeVik
                                     user.Children.Add(city_s);
 
                                     //----取得大頭貼
-                                    string picture_s = solvirio_NET.solvirio_net.get_search_picture(user_id);
+                                    string picture_s = solvirio_net.get_search_picture(user_id);
                                     if (picture_s != "")
                                     {
                                         System.Windows.Controls.Image image = new System.Windows.Controls.Image();
 
-                                        System.IntPtr ip = solvirio_NET.solvirio_net.
+                                        System.IntPtr ip = solvirio_net.
                                         BitmapFromBase64(picture_s).GetHbitmap();
 
-                                        System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_NET.solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_NET.solvirio_net.BitmapFromBase64(picture_s).Height));
+                                        System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_net.BitmapFromBase64(picture_s).Height));
                                         image.Width = 40;
                                         image.Height = 40;
                                         image.VerticalAlignment = System.Windows.VerticalAlignment.Center;
@@ -423,7 +411,7 @@ namespace LandeVik
         /// </summary>
         private void Window_Closed(object sender, System.EventArgs e)//登出
         {
-            solvirio_NET.solvirio_net.get_renew_logout();
+            solvirio_net.get_renew_logout();
             this.login_win.Close();
         }
         private void MenuItem_Click_4(object sender, System.Windows.RoutedEventArgs e)/*加好友*/
@@ -513,21 +501,21 @@ namespace LandeVik
                         int x2Axis = 20;
                         int y2Axis = 61;
                         System.Collections.Generic.List<LIB_HTTP.http_lib.recommandation> all = new System.Collections.Generic.List<LIB_HTTP.http_lib.recommandation>();
-                        all = solvirio_NET.solvirio_net.get_recommandation();
+                        all = solvirio_net.get_recommandation();
                         for (int i = 0; i < all.Count; i++)
                         {
                             System.Windows.Controls.Grid child = new System.Windows.Controls.Grid();
 
-                            string picture_s = solvirio_NET.solvirio_net.get_search_picture(all[i].user_id);
+                            string picture_s = solvirio_net.get_search_picture(all[i].user_id);
                             // x_tmp is declared inside the loop body, so each click handler
                             // captures its own member id.
                             string x_tmp = all[i].user_id;
                             if (picture_s != "")
                             {
                                 System.Windows.Controls.Image test = new System.Windows.Controls.Image();
-                                System.IntPtr ip = solvirio_NET.solvirio_net.
+                                System.IntPtr ip = solvirio_net.
                                 BitmapFromBase64(picture_s).GetHbitmap();
-                                System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_NET.solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_NET.solvirio_net.BitmapFromBase64(picture_s).Height));
+                                System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_net.BitmapFromBase64(picture_s).Height));
                                 test.Source = bs;
                                 test.Width = 64;
                                 test.Height = 64;
@@ -538,42 +526,9 @@ namespace LandeVik
                                 {
 
 
-                                    // Clicking the member whose chat is already open as
-                                    // "friend_individ" returns to tabControl2 instead of opening
-                                    // the member page again.
-                                    if (talk_page == "friend_individ" && chat_id == x_tmp)
-                                    {
-                                        chatpanel.Visibility = System.Windows.Visibility.Hidden;
-                                        scrollViewer1_1.Visibility = System.Windows.Visibility.Hidden;
-                                        tabControl2.Visibility = System.Windows.Visibility.Visible;
-                                        grid1.Visibility = System.Windows.Visibility.Hidden;
-                                    }
-                                    else
-                                    {
-                                        tabControl2.Visibility = System.Windows.Visibility.Hidden;
-                                        grid1.Visibility = System.Windows.Visibility.Hidden;
-
-                                        textBox1.Text = (this.FindResource("main-addfriend-tag") as string) + x_tmp;
-                                        scrollViewer1_1.Visibility = System.Windows.Visibility.Visible;
-                                        // talk_back_page is overwritten only when leaving a page
-                                        // other than "dpage". Opening several member pages in a
-                                        // row therefore keeps the page to return to.
-                                        if (talk_page != "dpage")
-                                            talk_back_page = talk_page;
-                                        talk_page = "dpage"; chat_id = x_tmp;
-                                        // label9 is chosen from talk_back_page before "message" is
-                                        // rewritten to "friend_individ". The talk_to call at the
-                                        // end sees the rewritten value, so arriving from "message"
-                                        // also opens the chat with this member.
-                                        if (talk_back_page == "groupspage")
-                                            label9.Visibility = System.Windows.Visibility.Visible;
-                                        else
-                                            label9.Visibility = System.Windows.Visibility.Hidden;
-                                        if (talk_back_page == "message")
-                                            talk_back_page = "friend_individ";
-                                        record_panel.Visibility = System.Windows.Visibility.Hidden;
-                                        if (talk_back_page == "friend_individ") talk_to(chat_id);
-                                    }
+                                    // A contact's chat opens; anyone else is offered as a contact.
+                                    if (table.ContainsKey(x_tmp)) talk_to(x_tmp);
+                                    else myevent(x_tmp);
                                 };
 
                                 System.Windows.Controls.Border border = new System.Windows.Controls.Border();
@@ -613,32 +568,8 @@ namespace LandeVik
 
                                     // Same handling as in the picture branch above; the two
                                     // handlers must stay in step.
-                                    if (talk_page == "friend_individ" && chat_id == x_tmp)
-                                    {
-                                        chatpanel.Visibility = System.Windows.Visibility.Hidden;
-                                        scrollViewer1_1.Visibility = System.Windows.Visibility.Hidden;
-                                        tabControl2.Visibility = System.Windows.Visibility.Visible;
-                                        grid1.Visibility = System.Windows.Visibility.Hidden;
-                                    }
-                                    else
-                                    {
-                                        tabControl2.Visibility = System.Windows.Visibility.Hidden;
-                                        grid1.Visibility = System.Windows.Visibility.Hidden;
-
-                                        textBox1.Text = (this.FindResource("main-addfriend-tag") as string) + x_tmp;
-                                        scrollViewer1_1.Visibility = System.Windows.Visibility.Visible;
-                                        if (talk_page != "dpage")
-                                            talk_back_page = talk_page;
-                                        talk_page = "dpage"; chat_id = x_tmp;
-                                        if (talk_back_page == "groupspage")
-                                            label9.Visibility = System.Windows.Visibility.Visible;
-                                        else
-                                            label9.Visibility = System.Windows.Visibility.Hidden;
-                                        if (talk_back_page == "message")
-                                            talk_back_page = "friend_individ";
-                                        record_panel.Visibility = System.Windows.Visibility.Hidden;
-                                        if (talk_back_page == "friend_individ") talk_to(chat_id);
-                                    }
+                                    if (table.ContainsKey(x_tmp)) talk_to(x_tmp);
+                                    else myevent(x_tmp);
                                 };
                                 System.Windows.Controls.Border border = new System.Windows.Controls.Border();
                                 border.BorderThickness = new System.Windows.Thickness(1d, 1d, 1d, 1d);
@@ -682,15 +613,8 @@ namespace LandeVik
                             p.Click += (s, ee) => {
 
                                 // xxs is declared inside the loop, so each menu item adds the
-                                // member of its own tile; add_user_check is cleared before the
-                                // dialog so only this dialog can set it.
-                                add_user_page = "dpage"; add_user = xxs; add_user_chat = false; add_user_check = false;
-                                MessageBox mb = new MessageBox() { Title = xxs, Message = this.FindResource("main-addfrienfrom") as string, button = "y/n" as string };
-                                mb.ShowDialog();
-                                if (add_user_check)
-                                {
-                                   add_user_tree_list(add_user);
-                                }
+                                // member of its own tile.
+                                myevent(xxs);
 
                             };
 

@@ -94,20 +94,12 @@ namespace LandeVik
                                 user_pic.HorizontalAlignment = HorizontalAlignment.Left;
                                 user_pic.VerticalAlignment = VerticalAlignment.Top;
                                 // This runs on a later click, after the surrounding try has
-                                // finished, so an exception from the request propagates from the
-                                // event handler. The server reply is not checked before the view
-                                // switches to tab7 and FlyStdent is called.
+                                // finished: a contact's chat opens, anyone else is offered as a
+                                // contact.
                                 user_pic.MouseLeftButtonUp += delegate
                                 {
-                                    HCN_HttpWeb httpweb = new HCN_HttpWeb();
-                                    // Both ids are passed through Uri.EscapeDataString before
-                                    // being put in the query string.
-                                    string result1 = httpweb.sendhttp("http://app-host.example/upd_talk.php?user_id1=" + Uri.EscapeDataString(Convert.ToString(login_id)) + "&user_id2=" + Uri.EscapeDataString(user_id_s) + "&sql102=" + "0");
-
-                                    tabItem7.IsSelected = true;
-                                    tab7.IsSelected = true;
-
-                                    FlyStdent(user_id_s);
+                                    if (table.ContainsKey(user_id_s)) talk_to(user_id_s);
+                                    else myevent(user_id_s);
                                 };
 
                                 Border bd1 = new Border();
@@ -132,13 +124,8 @@ namespace LandeVik
                                 user_pic.VerticalAlignment = VerticalAlignment.Top;
                                 user_pic.MouseLeftButtonUp += delegate
                                 {
-                                    HCN_HttpWeb httpweb = new HCN_HttpWeb();
-                                    string result1 = httpweb.sendhttp("http://app-host.example/upd_talk.php?user_id1=" + Uri.EscapeDataString(Convert.ToString(login_id)) + "&user_id2=" + Uri.EscapeDataString(user_id_s) + "&sql102=" + "0");
-
-                                    tabItem7.IsSelected = true;
-                                    tab7.IsSelected = true;
-
-                                    FlyStdent(user_id_s);
+                                    if (table.ContainsKey(user_id_s)) talk_to(user_id_s);
+                                    else myevent(user_id_s);
                                 };
 
                                 Border bd1 = new Border();
@@ -183,25 +170,7 @@ namespace LandeVik
                             mi1.Header = this.FindResource("main-adduser") as string;
                             mi1.Click += delegate
                             {
-                                string result2;
-                                try
-                                {
-                                    HCN_HttpWeb httpweb = new HCN_HttpWeb();
-                                    result2 = httpweb.sendhttp("http://www.app-host.example/remind.php?login_id=" + Uri.EscapeDataString(Convert.ToString(login_id)) + "&follower=" + Uri.EscapeDataString(user_id_s) + "&remindcat=" + "1" + "&rmd_num=" + "1");
-                                }
-                                catch (WebException)
-                                {
-                                    System.Windows.MessageBox.Show(this.FindResource("login-net") as string);
-                                    return;
-                                }
-                                // A reply of exactly "1" counts as success. Any other reply text
-                                // shows main-pkct.
-                                if (result2 == "1")
-                                {
-                                    System.Windows.MessageBox.Show(this.FindResource("main-pklk") as string);
-                                }
-                                else
-                                    System.Windows.MessageBox.Show(this.FindResource("main-pkct") as string);
+                                myevent(user_id_s);
                             };
                             cmu.Items.Add(mi1);
 

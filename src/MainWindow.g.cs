@@ -33,24 +33,14 @@ namespace LandeVik {
                 b_open_user.Header = FindResource("main-openuser") as string;
                 cutm.Items.Add(b_open_user);
                 b_open_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
-                    if (solvirio_net.unblock_account(id).error_code != 0) {
-                        System.Windows.MessageBox.Show(solvirio_net.unblock_account(id).error_msg);
-                        return;
-                    }
-                    tree_list.Items.RemoveAt(table[id]);
-                    contact_tree(id);
+                    open_user_function(id);
                 };
             } else {
                 System.Windows.Controls.MenuItem b_del_user = new System.Windows.Controls.MenuItem();
                 b_del_user.Header = FindResource("main-closeuser") as string;
                 cutm.Items.Add(b_del_user);
                 b_del_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
-                    if (solvirio_net.block_account(id).error_code != 0) {
-                        System.Windows.MessageBox.Show(solvirio_net.block_account(id).error_msg);
-                        return;
-                    }
-                    tree_list.Items.RemoveAt(table[id]);
-                    contact_tree(id);
+                    close_user_function(id);
                 };
             }
             // del operation
@@ -58,11 +48,7 @@ namespace LandeVik {
             m_del_user.Header = FindResource("main-deluser") as string;
             cutm.Items.Add(m_del_user);
             m_del_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
-                if (solvirio_net.del_account(id).error_code != 0) {
-                    System.Windows.MessageBox.Show(solvirio_net.del_account(id).error_msg);
-                    return;
-                }
-                tree_list.Items.RemoveAt(table[id]);
+                del_user_function(id);
             };
             // offline or online
             LIB_HTTP.http_lib.user_status us = solvirio_net.get_status(id);

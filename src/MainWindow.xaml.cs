@@ -136,50 +136,7 @@ namespace LandeVik
                                 user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-offline");
                             user_grid_list.list.MouseDoubleClick += (a, c) =>
                             {
-                                // The click path is chosen by searching the label text for the
-                                // main-online resource string.
-                                if ((user_grid_list.list.Content.ToString()).IndexOf(this.FindResource("main-online") as string) > -1)
-                                {
-                                    background_worker("update_msg", d =>
-                                    {
-                                        getmsg(user_grid_list.ix);
-                                    },
-                                    e =>
-                                    {
-                                        // The message box is cleared only when switching to a
-                                        // different id than za.
-                                        if (za != user_grid_list.ix) clean_message_box();
-                                        voip_id = user_grid_list.ix;
-                                        initial_view(user_grid_list.ix);
-                                        chat_id = "";
-                                        chat_server = "";
-                                        chat_way = "single_chat";
-                                        pic_id = user_grid_list.ix;
-                                    }
-                                    );
-                                }
-                                else
-                                {
-                                    background_worker("update_msg", d =>
-                                    {
-                                        getmsg(user_grid_list.ix);
-                                    },e =>
-                                    {
-                                        // If the label text contains the android or ios marker,
-                                        // the user is told about the limit. Otherwise an
-                                        // add_friend dialog opens for this id.
-                                        if ((user_grid_list.list.Content.ToString()).IndexOf("( " + this.FindResource("main-android") as string + " )") > -1 || (user_grid_list.list.Content.ToString()).IndexOf("( " + this.FindResource("main-ios") as string + " )") > -1)
-                                        {
-                                            MessageBox.Show(this.FindResource("main-sorryin") as string + user_grid_list.ix + this.FindResource("main-limit") as string);
-                                            clean_message_box();
-                                        }
-                                        else
-                                        {
-                                            za = user_grid_list.ix;
-                                            new add_friend() { Title = this.FindResource("add_friend-yousentcontact") as string + user_grid_list.ix + this.FindResource("add_friend-beenplease") as string }.ShowDialog();
-                                        }
-                                    });
-                                }
+                                talk_to(user_grid_list.ix);
                             };
                             user_grid_list.list.MouseEnter += (a, c) =>
                             {
@@ -203,30 +160,11 @@ namespace LandeVik
                             {
                                 Mouse.OverrideCursor = null;
                             };
-                            // Members not in table respond to a single left click. The handler
-                            // acts only when the label text contains the main-offline resource
-                            // string.
+                            // Members not in table respond to a single left click, which offers
+                            // them as a contact.
                             user_grid_list.list.MouseLeftButtonUp += (a, c) =>
                             {
-                                if ((user_grid_list.list.Content.ToString()).IndexOf(this.FindResource("main-offline") as string) > -1)
-                                {
-                                    background_worker("update_msg", d =>
-                                    {
-                                        getmsg(user_grid_list.ix);
-                                    },
-                                    e =>
-                                    {
-                                        if (za != user_grid_list.ix) clean_message_box();
-                                        voip_id = user_grid_list.ix;
-                                        initial_view(user_grid_list.ix);
-                                        chat_id = "";
-                                        chat_server = "";
-                                        chat_way = "single_chat";
-                                        pic_id = user_grid_list.ix;
-                                        solvirio_net.get_user_info(user_grid_list.ix);
-                                    }
-                                    );
-                                }
+                                myevent(user_grid_list.ix);
                             };
                         }
                         user_grid_list.list.FontSize = 16;
@@ -463,11 +401,7 @@ namespace LandeVik
                     // when the icon is clicked.
                     img2_group_tmp.MouseLeftButtonUp += (b, c) =>
                     {
-                        last_choose = "Redirector";
-                        MapServer.Markers.Clear();
-                        MapServer.Markers.Add("123", GMarkerGoogleType.red, new PointLatLng(Convert.ToDouble(lat), Convert.ToDouble(lon)));
-                        MapServer.CurrentPosition = new PointLatLng(Convert.ToDouble(lat), Convert.ToDouble(lon));
-                        MapServer.Zoom = 16;
+                        chat_map("sendloc", lat, lon, "0");
                     };
                     img2_group_tmp.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     Grid grid_item_group_tmp = new Grid();

@@ -210,5 +210,18 @@ namespace LandeVik
                 }
             }
         }
+
+        /// <summary>
+        /// Centres the big map on a location shared in a chat, as a click on a contact's picture
+        /// in the popup bar does. type is the message type; zoom "0" means the street zoom 16.
+        /// lat and lon are converted with the current culture.
+        /// </summary>
+        public void chat_map(string type, string lat, string lon, string zoom)
+        {
+            this.MainMap.Position = new PointLatLng(Convert.ToDouble(lat), Convert.ToDouble(lon));
+            MainMap.MinZoom = 1;
+            MainMap.MaxZoom = 16;
+            MainMap.Zoom = Convert.ToDouble(zoom) > 0 ? Convert.ToDouble(zoom) : 16;
+        }
     }
 }

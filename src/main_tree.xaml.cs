@@ -226,33 +226,7 @@ namespace LandeVik
 
             menuItem.Click += delegate
             {
-
-                // The server is told first with close_client_contact_user. The local state is
-                // dropped and the row rebuilt in closed form only when the local
-                // close_client_contact_user call returns true.
-                ListitemData data = (MainWindow.solvirio_net.solvirio_client.get_close_client_contact_user_data(id));
-
-                string IP = MainWindow.solvirio_net.solvirio_client.get_IP();
-                int PORT = MainWindow.solvirio_net.solvirio_client.get_client_contact_port();
-                clientData Client = new clientData(IP, PORT, "", "");
-                // login_id must be a numeric string, because Convert.ToInt32 throws on any other
-                // text.
-                Client.id = Convert.ToInt32(MainWindow.login_id);
-                Client.data = data;
-
-                Request_data query = new Request_data();
-                query.action = "close_client_contact_user";
-                string sendstr = JsonConvert.SerializeObject(query);
-
-                string valuestr = JsonConvert.SerializeObject(Client);
-                string getString = MainWindow.solvirio_net.SendPost(MainWindow.solvirio_net.solvirio_server.get_IP(), MainWindow.solvirio_net.solvirio_server.get_port(), sendstr, valuestr);
-
-                if (MainWindow.solvirio_net.solvirio_client.close_client_contact_user(id))
-                {
-                    MainWindow.solvirio_net.solvirio_client.client_state.remove(id);
-                    close_user_tree_list(id);
-                    this.grid1.IsEnabled = false;
-                }
+                close_user_function(id);
             };
 
             MenuItem menuItem2 = new MenuItem();
@@ -261,27 +235,6 @@ namespace LandeVik
             menuItem2.Click += delegate
             {
                 del_user_function(id);
-
-                ListitemData data = (MainWindow.solvirio_net.solvirio_client.get_close_client_contact_user_data(id));
-
-                string IP = MainWindow.solvirio_net.solvirio_client.get_IP();
-                int PORT = MainWindow.solvirio_net.solvirio_client.get_client_contact_port();
-                clientData Client = new clientData(IP, PORT, "", "");
-                Client.id = Convert.ToInt32(MainWindow.login_id);
-                Client.data = data;
-
-                Request_data query = new Request_data();
-                query.action = "close_client_contact_user";
-                string sendstr = JsonConvert.SerializeObject(query);
-
-                string valuestr = JsonConvert.SerializeObject(Client);
-                string getString = MainWindow.solvirio_net.SendPost(MainWindow.solvirio_net.solvirio_server.get_IP(), MainWindow.solvirio_net.solvirio_server.get_port(), sendstr, valuestr);
-
-                if (MainWindow.solvirio_net.solvirio_client.close_client_contact_user(id))
-                {
-                    MainWindow.solvirio_net.solvirio_client.client_state.remove(id);
-                    close_user_tree_list(id);
-                }
             };
 
             user_status qq = MainWindow.solvirio_net.get_status(id);
@@ -494,32 +447,7 @@ namespace LandeVik
 
             menuItem.Click += delegate
             {
-                // Reopening mirrors closing: the server gets new_client_contact_user first. Only
-                // when the local open_client_contact_user call returns true is a fresh
-                // Client_State added and the row rebuilt in open form.
-                ListitemData data = (MainWindow.solvirio_net.solvirio_client.get_new_client_contact_user_data(id));
-
-                string IP = MainWindow.solvirio_net.solvirio_client.get_IP();
-                int PORT = MainWindow.solvirio_net.solvirio_client.get_client_contact_port();
-                clientData Client = new clientData(IP, PORT, "", "");
-                Client.id = Convert.ToInt32(MainWindow.login_id);
-                Client.data = data;
-
-                Request_data query = new Request_data();
-                query.action = "new_client_contact_user";
-                string sendstr = JsonConvert.SerializeObject(query);
-
-                string valuestr = JsonConvert.SerializeObject(Client);
-                string getString = MainWindow.solvirio_net.SendPost(MainWindow.solvirio_net.solvirio_server.get_IP(), MainWindow.solvirio_net.solvirio_server.get_port(), sendstr, valuestr);
-
-                if (MainWindow.solvirio_net.solvirio_client.open_client_contact_user(id))
-                {
-                    MainWindow.solvirio_net.solvirio_client.client_state.add(id, new Client_State());
-     
-
-                    open_user_tree_list(id);
-                    if (this.grid1.Visibility == System.Windows.Visibility.Visible && MainWindow.chat_id == id) this.grid1.IsEnabled = true;
-                }
+                open_user_function(id);
             };
 
 
@@ -530,28 +458,6 @@ namespace LandeVik
             menuItem2.Click += delegate
             {
                 del_user_function(id);
-
-                ListitemData data = (MainWindow.solvirio_net.solvirio_client.get_new_client_contact_user_data(id));
-
-                string IP = MainWindow.solvirio_net.solvirio_client.get_IP();
-                int PORT = MainWindow.solvirio_net.solvirio_client.get_client_contact_port();
-                clientData Client = new clientData(IP, PORT, "", "");
-                Client.id = Convert.ToInt32(MainWindow.login_id);
-                Client.data = data;
-
-                Request_data query = new Request_data();
-                query.action = "new_client_contact_user";
-                string sendstr = JsonConvert.SerializeObject(query);
-
-                string valuestr = JsonConvert.SerializeObject(Client);
-                string getString = MainWindow.solvirio_net.SendPost(MainWindow.solvirio_net.solvirio_server.get_IP(), MainWindow.solvirio_net.solvirio_server.get_port(), sendstr, valuestr);
-
-                if (MainWindow.solvirio_net.solvirio_client.open_client_contact_user(id))
-                {
-                    MainWindow.solvirio_net.solvirio_client.client_state.add(id, new Client_State());
-                    open_user_tree_list(id);
-                    if (this.grid1.Visibility == System.Windows.Visibility.Visible && MainWindow.chat_id == id) this.grid1.IsEnabled = true;
-                }
             };
 
 
