@@ -69,6 +69,10 @@ namespace GMap.NET.WindowsPresentation
             MinZoom = 1;
             MaxZoom = 17;
             ItemsSource = Markers;
+            // A marker shows its Shape; with no tiles there is nothing to place it on.
+            var shape = new FrameworkElementFactory(typeof(ContentPresenter));
+            shape.SetBinding(ContentPresenter.ContentProperty, new System.Windows.Data.Binding("Shape"));
+            ItemTemplate = new DataTemplate { VisualTree = shape };
         }
 
         public ObservableCollection<GMapMarker> Markers { get; } = new ObservableCollection<GMapMarker>();
