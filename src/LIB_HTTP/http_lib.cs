@@ -393,6 +393,8 @@ namespace LIB_HTTP
             postData.Add("room_act", "quit");
             postData.Add("room_id", room_id);
             string ss = get_http_data(url_way + room_svr + SOLVIRIO_node + id_token, to_post_data(postData));
+            if (ss == "")
+                return "";
             JObject jo = JObject.Parse(ss);
             JToken jsontemp;
             jo.TryGetValue("err", out jsontemp);
@@ -1114,8 +1116,8 @@ namespace LIB_HTTP
             {
                 stat.lat = "";
                 stat.lon = "";
-                stat.login_ts = "";
-                stat.logout_ts = "";
+                stat.login_ts = "0";
+                stat.logout_ts = "0";
                 stat.nickname = "";
                 stat.status_msg = "";
                 stat.status = 0;
