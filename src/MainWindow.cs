@@ -531,8 +531,10 @@ namespace LandeVik
             }
             foreach (string id in new HashSet<string>(unread))
             {
-                if (jo["type"].ToString() == "msg") set_zero(id);
-                else set_zero_group(jo["room_svr"].ToString(), id);
+                // An open contact row is rebuilt with its unread badge; a closed one (9
+                // children, as talk_to tells them) keeps its closed form.
+                if (jo["type"].ToString() == "room") set_zero_group(jo["room_svr"].ToString(), id);
+                else if (table.ContainsKey(id) && (tree_list.Items[table[id]] as Grid).Children.Count != 9) open_user_tree_list(id);
             }
         }
     }
