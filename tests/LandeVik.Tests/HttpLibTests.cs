@@ -151,9 +151,13 @@ namespace LandeVik.Tests
             LogIn(ann);
             IsNow(net.msg_send(bob, "hi bob"));
             IsNow(net.pic_send(bob, pic));
+            // A shared location, as another device answers a location request.
+            http_lib.get_http_data(http_lib.SOLVIRIO_URL + "/msgmgr/send/" + http_lib.id_token, net.to_post_data(new Dictionary<string, string> {
+                { "target_user_id", bob }, { "json_msg", "{\"type\":\"sendloc\",\"msg\":{\"lat\":\"59.91\",\"lon\":\"10.75\"}}" } }));
             LogIn(bob);
             var got = net.msg_get("0");
-            Assert.Equal(new[] { "chat", "photo" }, got.Select(m => m.type));
+            Assert.Equal(new[] { "chat", "photo", "sendloc" }, got.Select(m => m.type));
+            Assert.Equal("59.91,10.75", got[2].lat + "," + got[2].lon);
             Assert.All(got, m => Assert.Equal(ann, m.from));
             Assert.Equal("hi bob", got[0].text);
             Assert.Equal(pic, JObject.Parse(got[1].json_msg)["msg"]["photo"].ToString());
