@@ -487,9 +487,10 @@ namespace LandeVik
         {
             if (push == "") return;
             JObject jo = JObject.Parse(push);
+            string type = jo["type"].ToString(), room_svr = type == "room" ? jo["room_svr"].ToString() : "";
             List<string> unread = new List<string>();
             bool redraw = false;
-            if (jo["type"].ToString() == "msg")
+            if (type == "msg")
             {
                 foreach (http_lib.msg_data m in solvirio_net.msg_get(solvirio_net.ref_mid_get))
                 {
@@ -497,9 +498,9 @@ namespace LandeVik
                     {
                         JObject invite = JObject.Parse(m.json_msg);
                         string room_id = invite["room_id"].ToString();
-                        string room_svr = JObject.Parse(invite["msg"].ToString())["roomHost"].ToString();
-                        solvirio_net.get_chatroom_join(room_svr, room_id);
-                        if (!group_table.ContainsKey(room_id)) add_group_tree_list(room_svr, room_id);
+                        string host = JObject.Parse(invite["msg"].ToString())["roomHost"].ToString();
+                        solvirio_net.get_chatroom_join(host, room_id);
+                        if (!group_table.ContainsKey(room_id)) add_group_tree_list(host, room_id);
                         continue;
                     }
                     sql_obj.add_new_msg(login_id, m.from, m.from, m.text, m.json_msg, m.mid, m.type, m.ts);
@@ -509,9 +510,8 @@ namespace LandeVik
                 }
                 if (redraw) talk_to(chat_id);
             }
-            else if (jo["type"].ToString() == "room")
+            else if (type == "room")
             {
-                string room_svr = jo["room_svr"].ToString();
                 foreach (http_lib.msg_data_chatroom m in solvirio_net.get_chatroom_fetch(room_svr, solvirio_net.ref_mid_fetch))
                 {
                     // Own chat lines and photos were stored when they were sent.
@@ -533,7 +533,7 @@ namespace LandeVik
             {
                 // An open contact row is rebuilt with its unread badge; a closed one (9
                 // children, as talk_to tells them) keeps its closed form.
-                if (jo["type"].ToString() == "room") set_zero_group(jo["room_svr"].ToString(), id);
+                if (type == "room") set_zero_group(room_svr, id);
                 else if (table.ContainsKey(id) && (tree_list.Items[table[id]] as Grid).Children.Count != 9) open_user_tree_list(id);
             }
         }
