@@ -57,6 +57,8 @@ namespace LandeVik
 
         private void app_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
+            // Handled, so the report closes the program instead of the exception crashing it.
+            e.Handled = true;
             try
             {
                 MessageBox.Show(this.FindResource("err_report") as string);

@@ -264,6 +264,7 @@ namespace LandeVik
             // The picture string is recorded both in user_pic and in table_pic keyed by id,
             // including when it is empty.
             table_pic[id] = baseString;
+            sql_obj.set_map_pic(login_id, id, baseString);
 
             if (baseString != "")
             {
@@ -372,8 +373,8 @@ namespace LandeVik
 
         private void click_exit(object sender, RoutedEventArgs e)
         {
-            // Logs out, stops the background work flag and resets ref_mid_get before showing the
-            // login window.
+            // Logs out, stops the background work flag, closes the open chat and resets both
+            // ref_mids before showing the login window.
             this.Visibility = Visibility.Hidden;
             solvirio_net.get_renew_logout();
 
@@ -381,6 +382,9 @@ namespace LandeVik
             this.Visibility = Visibility.Hidden;
             threading = false;
             solvirio_net.ref_mid_get = "0";
+            solvirio_net.ref_mid_fetch = "0";
+            grid1.Visibility = Visibility.Hidden;
+            chat_id = "";
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 this.login_win.Show();

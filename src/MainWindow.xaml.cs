@@ -532,16 +532,21 @@ namespace LandeVik
         }
 
         /// <summary>
-        /// Rebuilds the group tree from the server's room list, in that order.
+        /// Rebuilds the group tree from the server's room list, in that order, and adds the
+        /// rooms' unread counters to the badge that clean_tree_list filled.
         /// </summary>
         public void clean_tree_group()
         {
             group_list.Items.Clear();
             group_table.Clear();
+            int all_msg = Convert.ToInt32(label22.Content);
             foreach (http_lib.list_room room in solvirio_net.get_list_chatroom())
             {
                 add_group_tree_list(room.room_svr, room.room_id);
+                if (group_table.ContainsKey(room.room_id)) all_msg += Convert.ToInt32(sql_obj.get_msg_counter(login_id, room.room_id));
             }
+            label22.Content = all_msg.ToString();
+            label22.Visibility = image5.Visibility = all_msg == 0 ? Visibility.Hidden : Visibility.Visible;
         }
 
         /// <summary>

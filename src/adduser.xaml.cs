@@ -52,7 +52,7 @@ namespace LandeVik
 
             string result = "";
 
-            string b = MainWindow.solvirio_net.get_modify_contact_add(textBox1.Text);
+            string b = MainWindow.solvirio_net.get_modify_contact_add(textBox1.Text.ToLower());
 
             // An empty reply means a network failure. Otherwise the reply is a JSON object whose
             // "err" is "0" on success.
@@ -87,7 +87,7 @@ namespace LandeVik
                     // Set only on success, so a failed attempt leaves the previous values in
                     // MainWindow untouched.
                     MainWindow.add_user_check = true;
-                    MainWindow.add_user = textBox1.Text;
+                    MainWindow.add_user = textBox1.Text.ToLower();
                     Close();
 
                 }

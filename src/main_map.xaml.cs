@@ -19,6 +19,12 @@ namespace LandeVik
         /// </summary>
         private void init_map()
         {
+            // A new login starts on the first page with none of the previous account's slots or markers.
+            map_pop.Children.RemoveRange(4, map_pop.Children.Count - 4);
+            MainMap.Markers.Clear();
+            map_page = 0;
+            Left_next.Visibility = Visibility.Hidden;
+            Right_next.Visibility = Visibility.Visible;
             // Fills the six picture slots of the popup bar in grid columns 2 to 7 (i + 2).
             // Contacts beyond the sixth get no slot here.
             for (int i = 0; i <= 5; i++)

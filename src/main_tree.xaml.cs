@@ -592,6 +592,12 @@ namespace LandeVik
         /// <param name="id"></param>
         private void myevent(string id)
         {
+            // A contact already in table is only reported, as the search menu does.
+            if (table.ContainsKey(id))
+            {
+                MessageBox.Show(this.FindResource("main-added") as String);
+                return;
+            }
             // The id goes into add_user before the modal dialog opens. add_user_check is read
             // after the dialog closes and then reset for the next call.
             MainWindow.add_user = id;

@@ -973,15 +973,21 @@ namespace LIB_HTTP
             if (birthday_m_m == "")
                 birthday_m_m = "1";
             jo3.Add("year",birthday_m_y);
+            birthday_year = birthday_m_y;
             jo3.Add("month", (Convert.ToInt16(birthday_m_m) - 1).ToString());
+            birthday_month = birthday_m_m;
             jo3.Add("day", birthday_m_d);
+            birthday_day = birthday_m_d;
             Newtonsoft.Json.Linq.JObject jo2 = new JObject();
             jo2.Add(new JProperty("fullname",fullname_m));
+            fullname = fullname_m;
             jo2.Add(new JProperty("city",city_m));
+            city = city_m;
             jo2.Add(new JProperty("birthday",jo3));
             jo2.Add(new JProperty("picture",picture));
             JArray jarray = new JArray();
             jarray.Add(phone_no_m);
+            phone_no = phone_no_m;
             jarray.Add("");
             jo2.Add(new JProperty("phone_no", jarray));
             Newtonsoft.Json.Linq.JObject jo4 = new JObject();

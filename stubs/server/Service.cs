@@ -23,7 +23,7 @@ namespace Server
         {
             public string id, pin, email, nickname, status_msg = "";
             public int status;
-            public long login_ts, logout_ts, pushed_msg;
+            public long login_ts, logout_ts, pushed_msg, fetched;
             public JObject add;
             public List<string> contacts = new List<string>(), blocked = new List<string>(), rooms = new List<string>();
             public List<Entry> queue = new List<Entry>();
@@ -258,8 +258,9 @@ namespace Server
                     return J(new { room_svr = svr, room_id = rid });
                 case "/roomdispatcher/list_chatroom/":
                     return J(new { room_arr = me.rooms.Select(r => new { room_id = r, room_svr = svr }) });
-                case "/chatmgr/fetch/":
-                    return Batch(ref_mid, stream.Where(e => e.mid > ref_mid && me.rooms.Contains(e.room)).ToList());
+                case "/chatmgr/fetch/": // as GET: ref_mid acknowledges, and what was acknowledged is not handed out again
+                    me.fetched = Math.Max(me.fetched, ref_mid);
+                    return Batch(ref_mid, stream.Where(e => e.mid > me.fetched && me.rooms.Contains(e.room)).ToList());
                 case "/chatmgr/node/":
                     if (!rooms.TryGetValue(F("room_id"), out Room room)) return Err(-1);
                     string act2 = F("room_act");

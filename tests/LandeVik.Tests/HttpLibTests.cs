@@ -221,8 +221,9 @@ namespace LandeVik.Tests
         {
             string ann = SignUp("ann");
             LogIn(ann);
-            Assert.Equal("0", Err(net.get_renew_picture(pic)));
             Assert.Equal("0", Err(net.get_renew_info("Ann Lee", "Oslo", "5550101", "1990", "5", "17", "annie")));
+            // The picture re-sends the info, which must be the one just saved.
+            Assert.Equal("0", Err(net.get_renew_picture(pic)));
             Assert.Equal("0", Err(net.get_renew_status_msg("away")));
             var info = LogIn(ann);
             Assert.Equal(new[] { "Ann Lee", "Oslo", "5550101", "1990", "5", "17", "annie", "away", pic },
