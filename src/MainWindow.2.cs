@@ -637,17 +637,8 @@ namespace LandeVik
                                 mi.Header = FindResource("main-adduser") as string;
                                 mi.Click += (o, evArgs) =>
                                 {
-                                    // A contact already in table is only reported. Otherwise
-                                    // the user is offered as a contact.
-                                    if (table.ContainsKey(tmp_s))
-                                    {
-                                        MessageBox.Show(this.FindResource("main-added") as String);
-                                    }
-                                    else
-                                    {
-                                        myevent(tmp_s);
-                                    }
-
+                                    // myevent reports a contact already in table.
+                                    myevent(tmp_s);
                                 };
                                 ctxm.Items.Add(mi);
 

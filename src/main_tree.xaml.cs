@@ -592,7 +592,7 @@ namespace LandeVik
         /// <param name="id"></param>
         private void myevent(string id)
         {
-            // A contact already in table is only reported, as the search menu does.
+            // A contact already in table is only reported; anyone else is offered as a contact.
             if (table.ContainsKey(id))
             {
                 MessageBox.Show(this.FindResource("main-added") as String);
