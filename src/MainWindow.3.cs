@@ -133,5 +133,8 @@ namespace LandeVik
         public static int map_page = 0;
         public static string push_url = "";
         public static SQL_LIB.sql_class sql_obj = new SQL_LIB.sql_class();
+        /// <summary>Frees the GDI bitmap that GetHbitmap hands out once its BitmapSource is made.</summary>
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
     }
 }
