@@ -94,6 +94,8 @@ namespace LandeVik
                 baseBitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                         basebitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                         System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(basebmp.Width, basebmp.Height));
+                DeleteObject(basebitMapIntPtr);
+                basebmp.Dispose();
 
                 House_Image.Source = baseBitmapSource;
             }
@@ -279,6 +281,8 @@ namespace LandeVik
                 baseBitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                        basebitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                        System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(basebmp.Width, basebmp.Height));
+                DeleteObject(basebitMapIntPtr);
+                basebmp.Dispose();
                 House_Image.Width = 40;
                 House_Image.Height = 40;
                 House_Image.Source = baseBitmapSource;
@@ -479,14 +483,15 @@ namespace LandeVik
             string y = solvirio_net.get_my_picture();
             if (y != "")
             {
-                // The picture is decoded from base64 three times, once for the handle and once
-                // for each dimension.
-                IntPtr bitMapIntPtr = solvirio_net.BitmapFromBase64(y).GetHbitmap();
+                System.Drawing.Bitmap my_bmp = solvirio_net.BitmapFromBase64(y);
+                IntPtr bitMapIntPtr = my_bmp.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource BitmapSource =
                     System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     bitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                     System.Windows.Media.Imaging.BitmapSizeOptions
-                    .FromWidthAndHeight(solvirio_net.BitmapFromBase64(y).Width, solvirio_net.BitmapFromBase64(y).Height));
+                    .FromWidthAndHeight(my_bmp.Width, my_bmp.Height));
+                DeleteObject(bitMapIntPtr);
+                my_bmp.Dispose();
 
                 image3.Source = image1.Source = me_pic.Source = BitmapSource;
             }
@@ -595,12 +600,15 @@ namespace LandeVik
                 string savefile = db_local + "\\temp.jpg";
                 // The chosen file is scaled to at most 128 wide, re-encoded as JPEG into temp.jpg
                 // and uploaded as base64, whatever the input format.
-                IntPtr bitMapIntPtr = ResizeImage(openfile, 128, 128).GetHbitmap();
+                System.Drawing.Bitmap resized = ResizeImage(openfile, 128, 128);
+                IntPtr bitMapIntPtr = resized.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource BitmapSource = 
                     System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     bitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, 
                     System.Windows.Media.Imaging.BitmapSizeOptions
-                    .FromWidthAndHeight(ResizeImage(openfile, 128, 128).Width, ResizeImage(openfile, 128, 128).Height));
+                    .FromWidthAndHeight(resized.Width, resized.Height));
+                DeleteObject(bitMapIntPtr);
+                resized.Dispose();
 
                 // The stream is closed before ReadAllBytes reopens the same file.
                 System.IO.FileStream stream = new System.IO.FileStream(savefile, System.IO.FileMode.Create);
@@ -761,6 +769,8 @@ namespace LandeVik
                 baseBitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                         basebitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                         System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(basebmp.Width, basebmp.Height));
+                DeleteObject(basebitMapIntPtr);
+                basebmp.Dispose();
 
                 House_Image.Source = baseBitmapSource;
             }

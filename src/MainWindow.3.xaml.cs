@@ -117,13 +117,15 @@ namespace LandeVik
                                 {
                                     System.Windows.Controls.Image image = new System.Windows.Controls.Image();
 
-                                    System.IntPtr ip = solvirio_net.
-                                    BitmapFromBase64(picture_s).GetHbitmap();
+                                    System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(picture_s);
+                                    System.IntPtr ip = bmp.GetHbitmap();
 
                                     // Int32Rect.Empty takes the whole bitmap, and the size options
                                     // keep its decoded width and height; the 40 × 40 Image then
                                     // scales it.
-                                    System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_net.BitmapFromBase64(picture_s).Height));
+                                    System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+                                    DeleteObject(ip);
+                                    bmp.Dispose();
                                     image.Width = 40;
                                     image.Height = 40;
                                     image.VerticalAlignment = System.Windows.VerticalAlignment.Center;
@@ -311,10 +313,12 @@ namespace LandeVik
                                     {
                                         System.Windows.Controls.Image image = new System.Windows.Controls.Image();
 
-                                        System.IntPtr ip = solvirio_net.
-                                        BitmapFromBase64(picture_s).GetHbitmap();
+                                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(picture_s);
+                                        System.IntPtr ip = bmp.GetHbitmap();
 
-                                        System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_net.BitmapFromBase64(picture_s).Height));
+                                        System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+                                        DeleteObject(ip);
+                                        bmp.Dispose();
                                         image.Width = 40;
                                         image.Height = 40;
                                         image.VerticalAlignment = System.Windows.VerticalAlignment.Center;
@@ -514,9 +518,11 @@ namespace LandeVik
                             if (picture_s != "")
                             {
                                 System.Windows.Controls.Image test = new System.Windows.Controls.Image();
-                                System.IntPtr ip = solvirio_net.
-                                BitmapFromBase64(picture_s).GetHbitmap();
-                                System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picture_s).Width, solvirio_net.BitmapFromBase64(picture_s).Height));
+                                System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(picture_s);
+                                System.IntPtr ip = bmp.GetHbitmap();
+                                System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+                                DeleteObject(ip);
+                                bmp.Dispose();
                                 test.Source = bs;
                                 test.Width = 64;
                                 test.Height = 64;

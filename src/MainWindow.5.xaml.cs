@@ -82,11 +82,13 @@ namespace LandeVik
                             if (ada != "")
                             {
                                 Image user_pic = new Image();
-                                // The base64 text is decoded once for the GDI handle and twice
-                                // more for width and height. The source keeps the decoded pixel
-                                // size and is then stretched to 64x64.
-                                IntPtr hBitmap1 = MainWindow.solvirio_net.BitmapFromBase64(ada).GetHbitmap();
-                                BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(MainWindow.solvirio_net.BitmapFromBase64(ada).Width, MainWindow.solvirio_net.BitmapFromBase64(ada).Height));
+                                // The source keeps the decoded pixel size and is then
+                                // stretched to 64x64.
+                                System.Drawing.Bitmap bmp = MainWindow.solvirio_net.BitmapFromBase64(ada);
+                                IntPtr hBitmap1 = bmp.GetHbitmap();
+                                BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+                                DeleteObject(hBitmap1);
+                                bmp.Dispose();
                                 user_pic.Source = file;
                                 user_pic.Width = 64;
                                 user_pic.Height = 64;
@@ -460,8 +462,11 @@ namespace LandeVik
                     if (ata != "")
                     {
                         Image slt1 = new Image();
-                        IntPtr hBitmap1 = solvirio_net.BitmapFromBase64(ata).GetHbitmap();
-                        BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(ata).Width, solvirio_net.BitmapFromBase64(ata).Height));
+                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(ata);
+                        IntPtr hBitmap1 = bmp.GetHbitmap();
+                        BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+                        DeleteObject(hBitmap1);
+                        bmp.Dispose();
 
                         slt1.HorizontalAlignment = HorizontalAlignment.Center;
                         slt1.VerticalAlignment = VerticalAlignment.Center;
@@ -569,8 +574,11 @@ namespace LandeVik
                     if (ata != "")
                     {
                         Image slt1 = new Image();
-                        IntPtr hBitmap1 = solvirio_net.BitmapFromBase64(ata).GetHbitmap();
-                        BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(ata).Width, solvirio_net.BitmapFromBase64(ata).Height));
+                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(ata);
+                        IntPtr hBitmap1 = bmp.GetHbitmap();
+                        BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+                        DeleteObject(hBitmap1);
+                        bmp.Dispose();
 
                         slt1.HorizontalAlignment = HorizontalAlignment.Center;
                         slt1.VerticalAlignment = VerticalAlignment.Center;

@@ -58,6 +58,8 @@ namespace LandeVik
                         // The size options keep the decoded bitmap at its own pixel width and
                         // height, and the Image then scales it to 40 by 40.
                         System.Windows.Media.Imaging.BitmapSource bmpSource = Imaging.CreateBitmapSourceFromHBitmap(hbitm, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(tmp_bp.Width, tmp_bp.Height));
+                        DeleteObject(hbitm);
+                        tmp_bp.Dispose();
 
                         popup_head.HorizontalAlignment = HorizontalAlignment.Center;
                         popup_head.VerticalAlignment = VerticalAlignment.Center;
@@ -159,6 +161,8 @@ namespace LandeVik
                         System.Drawing.Bitmap tmp_bp = solvirio_net.BitmapFromBase64(map_tmp);
                         IntPtr hbitm = tmp_bp.GetHbitmap();
                         System.Windows.Media.Imaging.BitmapSource bmpSource = Imaging.CreateBitmapSourceFromHBitmap(hbitm, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(tmp_bp.Width, tmp_bp.Height));
+                        DeleteObject(hbitm);
+                        tmp_bp.Dispose();
                         popup_head.Width = 30;
                         popup_head.Height = 58;
                         popup_head.Source = bmpSource;

@@ -296,6 +296,8 @@ namespace LandeVik
                 if (is_online) tmp_bp = solvirio_net.BitmapFromBase64(gg_pic); else tmp_bp = solvirio_net.gray_BitmapFromBase64(gg_pic);
                 IntPtr hbitm = tmp_bp.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource bmpSource = Imaging.CreateBitmapSourceFromHBitmap(hbitm, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(tmp_bp.Width, tmp_bp.Height));
+                DeleteObject(hbitm);
+                tmp_bp.Dispose();
                 popup_head.Width = 40;
                 popup_head.Height = 40;
                 popup_head.Source = bmpSource;
@@ -510,6 +512,8 @@ namespace LandeVik
                 if (is_online) tmp_bp = solvirio_net.BitmapFromBase64(gg_pic); else tmp_bp = solvirio_net.gray_BitmapFromBase64(gg_pic);
                 IntPtr hbitm = tmp_bp.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource bmpSource = Imaging.CreateBitmapSourceFromHBitmap(hbitm, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(tmp_bp.Width, tmp_bp.Height));
+                DeleteObject(hbitm);
+                tmp_bp.Dispose();
                 popup_head.Width = 40;
                 popup_head.Height = 40;
                 popup_head.Source = bmpSource;
