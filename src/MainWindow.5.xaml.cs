@@ -550,6 +550,9 @@ namespace LandeVik
                 map_page--;
                 int in_sert2 = (map_page * 2) + 5;
                 int in_sert3 = map_page * 2;
+                // As on the right arrow, the end index stops at the last entry.
+                if (in_sert2 >= table_pic.Count)
+                    in_sert2 = table_pic.Count - 1;
                 if (map_page + 1 == 1)
                     Left_next.Visibility = Visibility.Hidden;
                 if (map_page + 1 < in_sert_ok)
