@@ -552,6 +552,7 @@ namespace LandeVik
                 else
                 {
                     string ret = solvirio_net.get_renew_password(passwordBox1.Password, passwordBox2.Password);
+                    if (ret == "") { MessageBox.Show("sorry! Internet Error!"); return; }
                     JObject jsonObj = JObject.Parse(ret);
                     string key, err;
                     JToken value;
