@@ -599,7 +599,7 @@ namespace LandeVik
                 string openfile = dlg.FileName;
                 // 檔名
                 string savefile = db_local + "\\temp.jpg";
-                // The chosen file is scaled to at most 128 wide, re-encoded as JPEG into temp.jpg
+                // The chosen file is scaled to fit 128x128, re-encoded as JPEG into temp.jpg
                 // and uploaded as base64, whatever the input format.
                 System.Drawing.Bitmap resized = ResizeImage(openfile, 128, 128);
                 IntPtr bitMapIntPtr = resized.GetHbitmap();
@@ -636,19 +636,19 @@ namespace LandeVik
         //剪裁图像
         private System.Drawing.Bitmap ResizeImage(string file, int maxWidth, int maxHeight)
         {
-            // With wRatio at 1, an image wider than maxWidth becomes square: 640x480 gives
-            // 128x128. An image maxWidth or fewer pixels wide keeps its size, and its height is
-            // never limited.
+            // wRatio is width over height, so the longer side is cut to its maximum and the
+            // other follows: 640x480 gives 128x96 and 100x1000 gives 13x128. An image within
+            // both maxima keeps its size.
             System.Drawing.Bitmap orgImage = new System.Drawing.Bitmap(file);
             int newWidth = orgImage.Width;
             int newHeight = orgImage.Height;
-            double wRatio = 1;
-            if (wRatio <= 1 && orgImage.Width > maxWidth)
+            double wRatio = (double)orgImage.Width / orgImage.Height;
+            if (wRatio >= 1 && orgImage.Width > maxWidth)
             {
                 newWidth = maxWidth;
                 newHeight = (int)Math.Round(newWidth / wRatio);
             }
-            else if (wRatio > 1 && orgImage.Height > maxHeight)
+            else if (wRatio < 1 && orgImage.Height > maxHeight)
             {
                 newHeight = maxHeight;
                 newWidth = (int)Math.Round(newHeight * wRatio);
@@ -663,6 +663,7 @@ namespace LandeVik
 
             // draws resized image to the exact width and height
             g.DrawImage(orgImage, 0, 0, newThumbImg.Width, newThumbImg.Height);
+            g.Dispose();
 
             // GDI+ keeps the source file locked while a Bitmap made from it is open, so it is
             // disposed once drawing is done.
