@@ -71,9 +71,10 @@ namespace LandeVik
         /// <param name="e"></param>
         private void group_user_Drop(object sender, DragEventArgs e)
         {
-            // Only drags started in DragImage put a Grid under this format. The id is read from it
-            // the same way, through Children[3].
+            // Only drags started in DragImage put a Grid under this format, so any other drop, such
+            // as a file, is ignored. The id is read from it the same way, through Children[3].
             Grid panelNew = e.Data.GetData(typeof(Grid)) as Grid;
+            if (panelNew == null) return;
             MainWindow.user_check = ((panelNew.Children[3] as Border).Child as Image).ToolTip.ToString();
             string qq = solvirio_net.get_chatroom_invite(MainWindow.user_check, MainWindow.chat_server, MainWindow.chat_id);
             // An empty reply from get_chatroom_invite is taken as a network failure, and any other
