@@ -94,6 +94,8 @@ namespace LandeVik
                 baseBitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                         basebitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                         System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(basebmp.Width, basebmp.Height));
+                DeleteObject(basebitMapIntPtr);
+                basebmp.Dispose();
 
                 House_Image.Source = baseBitmapSource;
             }
@@ -279,6 +281,8 @@ namespace LandeVik
                 baseBitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                        basebitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                        System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(basebmp.Width, basebmp.Height));
+                DeleteObject(basebitMapIntPtr);
+                basebmp.Dispose();
                 House_Image.Width = 40;
                 House_Image.Height = 40;
                 House_Image.Source = baseBitmapSource;
@@ -479,14 +483,15 @@ namespace LandeVik
             string y = solvirio_net.get_my_picture();
             if (y != "")
             {
-                // The picture is decoded from base64 three times, once for the handle and once
-                // for each dimension.
-                IntPtr bitMapIntPtr = solvirio_net.BitmapFromBase64(y).GetHbitmap();
+                System.Drawing.Bitmap my_bmp = solvirio_net.BitmapFromBase64(y);
+                IntPtr bitMapIntPtr = my_bmp.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource BitmapSource =
                     System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     bitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                     System.Windows.Media.Imaging.BitmapSizeOptions
-                    .FromWidthAndHeight(solvirio_net.BitmapFromBase64(y).Width, solvirio_net.BitmapFromBase64(y).Height));
+                    .FromWidthAndHeight(my_bmp.Width, my_bmp.Height));
+                DeleteObject(bitMapIntPtr);
+                my_bmp.Dispose();
 
                 image3.Source = image1.Source = me_pic.Source = BitmapSource;
             }
@@ -547,6 +552,7 @@ namespace LandeVik
                 else
                 {
                     string ret = solvirio_net.get_renew_password(passwordBox1.Password, passwordBox2.Password);
+                    if (ret == "") { MessageBox.Show("sorry! Internet Error!"); return; }
                     JObject jsonObj = JObject.Parse(ret);
                     string key, err;
                     JToken value;
@@ -593,14 +599,17 @@ namespace LandeVik
                 string openfile = dlg.FileName;
                 // 檔名
                 string savefile = db_local + "\\temp.jpg";
-                // The chosen file is scaled to at most 128 wide, re-encoded as JPEG into temp.jpg
+                // The chosen file is scaled to fit 128x128, re-encoded as JPEG into temp.jpg
                 // and uploaded as base64, whatever the input format.
-                IntPtr bitMapIntPtr = ResizeImage(openfile, 128, 128).GetHbitmap();
+                System.Drawing.Bitmap resized = ResizeImage(openfile, 128, 128);
+                IntPtr bitMapIntPtr = resized.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource BitmapSource = 
                     System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     bitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, 
                     System.Windows.Media.Imaging.BitmapSizeOptions
-                    .FromWidthAndHeight(ResizeImage(openfile, 128, 128).Width, ResizeImage(openfile, 128, 128).Height));
+                    .FromWidthAndHeight(resized.Width, resized.Height));
+                DeleteObject(bitMapIntPtr);
+                resized.Dispose();
 
                 // The stream is closed before ReadAllBytes reopens the same file.
                 System.IO.FileStream stream = new System.IO.FileStream(savefile, System.IO.FileMode.Create);
@@ -627,19 +636,19 @@ namespace LandeVik
         //剪裁图像
         private System.Drawing.Bitmap ResizeImage(string file, int maxWidth, int maxHeight)
         {
-            // With wRatio at 1, an image wider than maxWidth becomes square: 640x480 gives
-            // 128x128. An image maxWidth or fewer pixels wide keeps its size, and its height is
-            // never limited.
+            // wRatio is width over height, so the longer side is cut to its maximum and the
+            // other follows: 640x480 gives 128x96 and 100x1000 gives 13x128. An image within
+            // both maxima keeps its size.
             System.Drawing.Bitmap orgImage = new System.Drawing.Bitmap(file);
             int newWidth = orgImage.Width;
             int newHeight = orgImage.Height;
-            double wRatio = 1;
-            if (wRatio <= 1 && orgImage.Width > maxWidth)
+            double wRatio = (double)orgImage.Width / orgImage.Height;
+            if (wRatio >= 1 && orgImage.Width > maxWidth)
             {
                 newWidth = maxWidth;
                 newHeight = (int)Math.Round(newWidth / wRatio);
             }
-            else if (wRatio > 1 && orgImage.Height > maxHeight)
+            else if (wRatio < 1 && orgImage.Height > maxHeight)
             {
                 newHeight = maxHeight;
                 newWidth = (int)Math.Round(newHeight * wRatio);
@@ -654,6 +663,7 @@ namespace LandeVik
 
             // draws resized image to the exact width and height
             g.DrawImage(orgImage, 0, 0, newThumbImg.Width, newThumbImg.Height);
+            g.Dispose();
 
             // GDI+ keeps the source file locked while a Bitmap made from it is open, so it is
             // disposed once drawing is done.
@@ -761,6 +771,8 @@ namespace LandeVik
                 baseBitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                         basebitMapIntPtr, System.IntPtr.Zero, System.Windows.Int32Rect.Empty,
                         System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(basebmp.Width, basebmp.Height));
+                DeleteObject(basebitMapIntPtr);
+                basebmp.Dispose();
 
                 House_Image.Source = baseBitmapSource;
             }
