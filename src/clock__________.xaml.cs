@@ -109,13 +109,15 @@ namespace LandeVik
             else
                 selected_hour = comboBox5.SelectedIndex+12;
 
+            // A day past the end of the month (for example 02-30) is taken as the month's last day.
+            comboBox3.SelectedIndex = Math.Min(comboBox3.SelectedIndex, DateTime.DaysInMonth(comboBox1.SelectedIndex + 2011, comboBox2.SelectedIndex + 1) - 1);
+
             // The start string uses the item text, a fixed 30 seconds and "+8". The hour is not
             // padded, giving "2015-03-07   15:05:30 +8".
             string select_time = (comboBox1.SelectedItem as ComboBoxItem).Content.ToString() + "-" + (comboBox2.SelectedItem as ComboBoxItem).Content.ToString() + "-" + (comboBox3.SelectedItem as ComboBoxItem).Content.ToString()+"   "+selected_hour.ToString()+":"+(comboBox6.SelectedItem as ComboBoxItem).Content.ToString()+":30 +8";
 
             // The end time is the start plus 4 hours and rolls over into the next day, month or
-            // year. For example, 2015-12-31 22:05:30 becomes 2016-01-01 02:05:30. An impossible
-            // date such as 02-30 makes the DateTime constructor throw.
+            // year. For example, 2015-12-31 22:05:30 becomes 2016-01-01 02:05:30.
             DateTime time = new DateTime(comboBox1.SelectedIndex + 2011, comboBox2.SelectedIndex + 1, comboBox3.SelectedIndex + 1, selected_hour, comboBox6.SelectedIndex, 30).AddHours(4);
 
             // Here the date parts are unpadded while the time is padded, giving "2016-1-1
