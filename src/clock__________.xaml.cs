@@ -48,7 +48,8 @@ namespace LandeVik
             }
             else
             {
-                DateTime date_start = DateTime.Now;
+                // Shows the start time saved by the last OK.
+                DateTime date_start = new DateTime(int.Parse(MainWindow.geomsg_time_start_year), int.Parse(MainWindow.geomsg_time_start_month), int.Parse(MainWindow.geomsg_time_start_day), int.Parse(MainWindow.geomsg_time_start_hour), int.Parse(MainWindow.geomsg_time_start_min), 0);
                 comboBox3.SelectedIndex = date_start.Day - 1;
                 comboBox2.SelectedIndex = date_start.Month - 1;
                 comboBox1.SelectedIndex = date_start.Year - 2011;
