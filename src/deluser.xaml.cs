@@ -100,10 +100,10 @@ namespace LandeVik
                     MessageBox.Show(FindResource("main-pky") as string);
                 } else {
                     listBox1.Items.Clear();
-                    // The search text is used as a regular expression that may match anywhere in a
-                    // name, so "ab" finds "cab". The same filter runs on the search image click,
-                    // and both copies must stay in step.
-                    Regex reg = new Regex(textBox1.Text);
+                    // Escaping makes the search text a literal, case-sensitive substring that may
+                    // match anywhere in a name, so "ab" finds "cab". The same filter runs on the
+                    // search image click, and both copies must stay in step.
+                    Regex reg = new Regex(Regex.Escape(textBox1.Text));
                     foreach (string user in active_user)
                     {
                         Match match = reg.Match(user);
@@ -168,7 +168,7 @@ namespace LandeVik
             else
             {
                 listBox1.Items.Clear();
-                Regex reg = new Regex(textBox1.Text);
+                Regex reg = new Regex(Regex.Escape(textBox1.Text));
                 foreach (string user in active_user)
                 {
                     Match match = reg.Match(user);
