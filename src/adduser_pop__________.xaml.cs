@@ -41,11 +41,15 @@ namespace LandeVik
 
             string modify_contact_add=MainWindow.solvirio_net.get_modify_contact_add(MainWindow.add_user);
 
-            // An empty reply counts as a network failure. Any other reply counts as success, and
-            // its content is never checked.
+            // An empty reply counts as a network failure. Otherwise the reply's "err" is "0" only
+            // when the contact was added.
             if (modify_contact_add == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
+            }
+            else if (JObject.Parse(modify_contact_add)["err"].ToString() != "0")
+            {
+                MessageBox.Show((this.FindResource("adduser-add") as string) + MainWindow.add_user + this.FindResource("adduser-err"));
             }
             else
             {
