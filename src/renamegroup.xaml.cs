@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Threading;
 using System.Windows.Controls;
+using Newtonsoft.Json.Linq;
 
 namespace LandeVik
 {
@@ -48,6 +49,13 @@ namespace LandeVik
             else
             {
                 string kq = MainWindow.solvirio_net.get_chatroom_rename(MainWindow.rename_group_svr, MainWindow.rename_group_id, textBox1.Text);
+                // An empty reply or a nonzero "err" means the room kept its name, and the dialog
+                // stays open.
+                if (kq == "" || JObject.Parse(kq)["err"].ToString() != "0")
+                {
+                    MessageBox.Show("sorry! Internet Error!");
+                    return;
+                }
 
                 MessageBox.Show((this.FindResource("renamegroup-txt4") as string) + textBox1.Text + this.FindResource("renamegroup-txt5"));
                 // Tells the main window that a rename took place.
