@@ -127,15 +127,6 @@ namespace LandeVik
                 image2.Source = bi3;
                 password_ok = true;
 
-                if (password_check_ok == true && email_ok == true)
-                {
-                    if (textBox1.Text.Length >= 6)
-                    {
-                        button1.IsEnabled = true;
-                    }
-                }
-
-
                 // The confirmation is compared again here because editing the first box can make
                 // an earlier match stale.
                 if (passwordBox.Password == passwordBox1.Password)
@@ -150,6 +141,15 @@ namespace LandeVik
                     button1.IsEnabled = false;
                     password_check_ok = false;
                     label8.Content = FindResource("registerid-pserr") as string;
+                }
+
+
+                if (password_check_ok == true && email_ok == true)
+                {
+                    if (textBox1.Text.Length >= 6)
+                    {
+                        button1.IsEnabled = true;
+                    }
                 }
 
 
