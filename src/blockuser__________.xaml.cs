@@ -59,11 +59,12 @@ namespace LandeVik
         System.Collections.Generic.List<string> ban_user = new System.Collections.Generic.List<string>();
         /// <summary>
         /// Clearing listBox1 while an item is selected raises this with a null SelectedItem, which
-        /// empties textBox1.
+        /// leaves textBox1 and the typed search text as they are.
         /// </summary>
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            textBox1.Text = (string)listBox1.SelectedItem;
+            if (listBox1.SelectedItem != null)
+                textBox1.Text = (string)listBox1.SelectedItem;
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)

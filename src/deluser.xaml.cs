@@ -37,7 +37,9 @@ namespace LandeVik
 
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            textBox1.Text = (string)listBox1.SelectedItem;
+            // Clearing the list for a new search deselects with a null item; the typed text stays.
+            if (listBox1.SelectedItem != null)
+                textBox1.Text = (string)listBox1.SelectedItem;
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
