@@ -88,8 +88,10 @@ namespace LandeVik
             button1.Refresh();
             Thread.Sleep(100);
 
-            // Only the list selection is used here; text typed into textBox1 is ignored.
+            // Only the list selection is used here; text typed into textBox1 is ignored, and
+            // with nothing selected the button does nothing.
             string selectuser = (string)listBox1.SelectedItem;
+            if (selectuser == null) return;
             MessageBoxResult close_user = MessageBox.Show((this.FindResource("blockuser-txt1") as string) + selectuser + this.FindResource("blockuser-txt2"), this.FindResource("blockuser-check") as string, MessageBoxButton.YesNo);
 
             if (close_user == MessageBoxResult.Yes)
