@@ -64,7 +64,9 @@ namespace LandeVik
             button1.Refresh();
             Thread.Sleep(100);
             // The contact removed is the list selection, not the text typed in the search box.
+            // With nothing selected the button does nothing.
             string user = (string)listBox1.SelectedItem;
+            if (user == null) return;
 
             MessageBoxResult result = 
             MessageBox.Show(FindResource("deluser-txt1") as string + user + FindResource("deluser-txt2") as string, FindResource("deluser-check") as string, MessageBoxButton.YesNo);
