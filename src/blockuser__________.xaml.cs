@@ -96,18 +96,18 @@ namespace LandeVik
 
             if (close_user == MessageBoxResult.Yes)
             {
-                // The block request is sent only after the user answers Yes. An empty reply is
-                // treated as a network failure.
+                // The block request is sent only after the user answers Yes. An empty reply, or
+                // one whose "err" is not "0", is treated as a failure.
                 string blockswitch = MainWindow.solvirio_net.get_blockswitch(selectuser);
 
-                if (blockswitch == "")
+                if (blockswitch == "" || JObject.Parse(blockswitch)["err"].ToString() != "0")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                 }
                 else
                 {
                     MessageBox.Show((this.FindResource("blockuser-ok") as string) + selectuser + " !");
-                    // Both values are set together, and only after a non-empty reply, before the
+                    // Both values are set together, and only after a successful reply, before the
                     // window closes.
                     MainWindow.close_user_check = true;
                     MainWindow.close_user = selectuser;

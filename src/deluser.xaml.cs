@@ -73,9 +73,9 @@ namespace LandeVik
             if (result == MessageBoxResult.Yes)
             {
                 string ret_code = MainWindow.solvirio_net.get_modify_contact_del(user);
-                // An empty return code is treated as a network failure and the dialog stays open.
-                // Any other value counts as success.
-                if(ret_code == "")
+                // An empty return code, or one whose "err" is not "0", is treated as a failure and
+                // the dialog stays open.
+                if(ret_code == "" || JObject.Parse(ret_code)["err"].ToString() != "0")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                 } else {
