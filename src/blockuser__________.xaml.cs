@@ -59,11 +59,12 @@ namespace LandeVik
         System.Collections.Generic.List<string> ban_user = new System.Collections.Generic.List<string>();
         /// <summary>
         /// Clearing listBox1 while an item is selected raises this with a null SelectedItem, which
-        /// empties textBox1.
+        /// leaves textBox1 and the typed search text as they are.
         /// </summary>
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            textBox1.Text = (string)listBox1.SelectedItem;
+            if (listBox1.SelectedItem != null)
+                textBox1.Text = (string)listBox1.SelectedItem;
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
@@ -87,24 +88,26 @@ namespace LandeVik
             button1.Refresh();
             Thread.Sleep(100);
 
-            // Only the list selection is used here; text typed into textBox1 is ignored.
+            // Only the list selection is used here; text typed into textBox1 is ignored, and
+            // with nothing selected the button does nothing.
             string selectuser = (string)listBox1.SelectedItem;
+            if (selectuser == null) return;
             MessageBoxResult close_user = MessageBox.Show((this.FindResource("blockuser-txt1") as string) + selectuser + this.FindResource("blockuser-txt2"), this.FindResource("blockuser-check") as string, MessageBoxButton.YesNo);
 
             if (close_user == MessageBoxResult.Yes)
             {
-                // The block request is sent only after the user answers Yes. An empty reply is
-                // treated as a network failure.
+                // The block request is sent only after the user answers Yes. An empty reply, or
+                // one whose "err" is not "0", is treated as a failure.
                 string blockswitch = MainWindow.solvirio_net.get_blockswitch(selectuser);
 
-                if (blockswitch == "")
+                if (blockswitch == "" || JObject.Parse(blockswitch)["err"].ToString() != "0")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                 }
                 else
                 {
                     MessageBox.Show((this.FindResource("blockuser-ok") as string) + selectuser + " !");
-                    // Both values are set together, and only after a non-empty reply, before the
+                    // Both values are set together, and only after a successful reply, before the
                     // window closes.
                     MainWindow.close_user_check = true;
                     MainWindow.close_user = selectuser;

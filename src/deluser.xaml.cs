@@ -37,7 +37,9 @@ namespace LandeVik
 
         private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            textBox1.Text = (string)listBox1.SelectedItem;
+            // Clearing the list for a new search deselects with a null item; the typed text stays.
+            if (listBox1.SelectedItem != null)
+                textBox1.Text = (string)listBox1.SelectedItem;
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
@@ -62,16 +64,18 @@ namespace LandeVik
             button1.Refresh();
             Thread.Sleep(100);
             // The contact removed is the list selection, not the text typed in the search box.
+            // With nothing selected the button does nothing.
             string user = (string)listBox1.SelectedItem;
+            if (user == null) return;
 
             MessageBoxResult result = 
             MessageBox.Show(FindResource("deluser-txt1") as string + user + FindResource("deluser-txt2") as string, FindResource("deluser-check") as string, MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
                 string ret_code = MainWindow.solvirio_net.get_modify_contact_del(user);
-                // An empty return code is treated as a network failure and the dialog stays open.
-                // Any other value counts as success.
-                if(ret_code == "")
+                // An empty return code, or one whose "err" is not "0", is treated as a failure and
+                // the dialog stays open.
+                if(ret_code == "" || JObject.Parse(ret_code)["err"].ToString() != "0")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                 } else {
@@ -100,10 +104,10 @@ namespace LandeVik
                     MessageBox.Show(FindResource("main-pky") as string);
                 } else {
                     listBox1.Items.Clear();
-                    // The search text is used as a regular expression that may match anywhere in a
-                    // name, so "ab" finds "cab". The same filter runs on the search image click,
-                    // and both copies must stay in step.
-                    Regex reg = new Regex(textBox1.Text);
+                    // Escaping makes the search text a literal, case-sensitive substring that may
+                    // match anywhere in a name, so "ab" finds "cab". The same filter runs on the
+                    // search image click, and both copies must stay in step.
+                    Regex reg = new Regex(Regex.Escape(textBox1.Text));
                     foreach (string user in active_user)
                     {
                         Match match = reg.Match(user);
@@ -168,7 +172,7 @@ namespace LandeVik
             else
             {
                 listBox1.Items.Clear();
-                Regex reg = new Regex(textBox1.Text);
+                Regex reg = new Regex(Regex.Escape(textBox1.Text));
                 foreach (string user in active_user)
                 {
                     Match match = reg.Match(user);
