@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Threading;
 using System.Windows.Controls;
+using Newtonsoft.Json.Linq;
 
 namespace LandeVik
 {
@@ -68,10 +69,10 @@ namespace LandeVik
             button1.Refresh();
             Thread.Sleep(100);
 
-            // An empty reply counts as a failed request: the flag is not set and the window stays
-            // open for another try.
+            // An empty reply, or one whose "err" is not "0", counts as a failed request: the flag is
+            // not set and the window stays open for another try.
             string kq = MainWindow.solvirio_net.get_blockswitch(MainWindow.close_user);
-            if (kq == "") MessageBox.Show("sorry! Internet Error!");
+            if (kq == "" || JObject.Parse(kq)["err"].ToString() != "0") MessageBox.Show("sorry! Internet Error!");
             else
             {
                 MessageBoxResult lol = MessageBox.Show((this.FindResource("closeuser-txt3") as string) + MainWindow.close_user + this.FindResource("closeuser-txt4"));
