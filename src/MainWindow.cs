@@ -42,6 +42,9 @@ namespace LandeVik
         Ellipse b = new Ellipse();
         public login_win login_win = new login_win();
         Paragraph p3 = new Paragraph();
+        // The single-instance mutex lives as long as the window; a constructor local could be
+        // collected and the mutex released while the program still runs.
+        Mutex mtex = null;
         
         private Double[] table_geo={ 0.0,1386.53205338093,1370.89743186027,1355.42961015844,1340.12220910923,1324.96905679675,1309.96417708944,1295.10177876268,1280.37624518374,1265.78212451598,1251.31412039221,1236.96708303816,1222.73600079958,1208.61599203172,1194.60229735791,1180.69027221505,1166.87537971609,1153.15318374627,1139.51934232589,1125.96960117176,1112.49978746327,1099.10580375993,1085.78362209765,1072.52927819113,1059.33886575172,1046.20853091284,1033.13446668378,1020.1129074915,1007.14012373403,994.212416333005,981.326111290994,968.477554188825,955.663104632004,942.879130625174,930.122002803297,917.388088549505,904.673745931944,891.975317435215,879.289123450453,866.611455502095,853.938569128593,841.266676415676,828.591938098301,815.910455173649,803.218259982711,790.511306650012,777.785460836402,765.036488652942,752.260044699431,739.451659034373,726.60672295858,713.720473460434,700.787976094568,687.804106083459,674.763527386641,661.660669405775,648.489700966828,635.244501139388,621.918626381038,608.505273363473,594.997236746038,581.386860971562,567.665984980749,553.825878459338,539.857167972389,525.749750811695,511.49269398792,497.074114961262,482.481039873612,467.699233736471,452.712995375813,437.504907618198,422.055529978183,406.343016598112,390.34263558944,374.026156465649,357.361057883595,340.309486059842,322.826859468489,304.859959194717,286.344249539636,267.20000710946,247.326530583885,226.593105960494,204.824150897926,181.773097707488,157.0722144562,130.123412213418,99.8108002482801,63.4334006261858,0.0};
         public MainWindow()
@@ -49,7 +52,6 @@ namespace LandeVik
             InitializeComponent();
 
             bool instanceCountOne = false;
-            Mutex mtex = null;
             try
             {
                 var appGuid = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName.Replace(System.IO.Path.DirectorySeparatorChar, '_');
@@ -413,7 +415,7 @@ namespace LandeVik
                     {
                         HttpWebRequest req2 = (HttpWebRequest)WebRequest.Create(push_url);
                         req2.Timeout = 1800000;
-                        req2.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(new ASCIIEncoding().GetBytes("API_USER:API_KEY")));
+                        req2.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(new ASCIIEncoding().GetBytes(System.Configuration.ConfigurationManager.AppSettings["push_auth"])));
                         req2.Method = "POST";
                         req2.ContentType = "application/x-www-form-urlencoded";
                         byte[] byteArray = null;
@@ -425,8 +427,8 @@ namespace LandeVik
                         HttpWebResponse response2 = (HttpWebResponse)req2.GetResponse();
                         if (response2.StatusCode == HttpStatusCode.OK)
                         {
-                            StreamReader str = new StreamReader(response2.GetResponseStream());
-                            page = str.ReadToEnd();
+                            using (StreamReader str = new StreamReader(response2.GetResponseStream()))
+                                page = str.ReadToEnd();
                             Thread t_push = new Thread(
                             () =>
                             {
@@ -468,6 +470,7 @@ namespace LandeVik
                             );
                             t_push.Start();
                         }
+                        response2.Close();
                     }
                     catch
                     {
