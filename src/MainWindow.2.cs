@@ -28,7 +28,8 @@ namespace LandeVik
         /// <summary>
         /// Activated fires every time this window regains focus, so a choice stored through
         /// set_choose is inserted on the next return. The emoticon goes into the first paragraph,
-        /// which is created if the document is empty.
+        /// which is created if the document is empty; when the first block is no paragraph (a
+        /// pasted list or table), it goes into a new paragraph added at the end.
         /// </summary>
         private void Window_Activated(object sender, EventArgs e)
         {
@@ -38,7 +39,7 @@ namespace LandeVik
                 if (richTextBox2.Document.Blocks.FirstBlock == null)
                     richTextBox2.Document.Blocks.Add(new Paragraph());
 
-                p = richTextBox2.Document.Blocks.FirstBlock as Paragraph;
+                p = richTextBox2.Document.Blocks.FirstBlock as Paragraph ?? p;
 
                 Image img = new Image();
 
@@ -52,7 +53,7 @@ namespace LandeVik
                 img.Name = "n" + filename.ToString();
                 p.Inlines.Add(img);
 
-                richTextBox2.Document.Blocks.Add(p);
+                if (p.Parent == null) richTextBox2.Document.Blocks.Add(p);
                 TextPointer tp =
                     richTextBox2.CaretPosition.Paragraph.ContentEnd;
                 richTextBox2.CaretPosition = tp;
@@ -557,8 +558,11 @@ namespace LandeVik
                                 if (picData != "")
                                 {
                                     Image test = new Image();
-                                    IntPtr myIntPtr = solvirio_net.BitmapFromBase64(picData).GetHbitmap();
-                                    BitmapSource ImageData = Imaging.CreateBitmapSourceFromHBitmap(myIntPtr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(picData).Width, solvirio_net.BitmapFromBase64(picData).Height));
+                                    System.Drawing.Bitmap picBitmap = solvirio_net.BitmapFromBase64(picData);
+                                    IntPtr myIntPtr = picBitmap.GetHbitmap();
+                                    BitmapSource ImageData = Imaging.CreateBitmapSourceFromHBitmap(myIntPtr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(picBitmap.Width, picBitmap.Height));
+                                    DeleteObject(myIntPtr);
+                                    picBitmap.Dispose();
                                     test.Source = ImageData;
                                     test.MouseLeftButtonUp += image_MouseLeftButtonUp;
                                     test.Width = 64;
