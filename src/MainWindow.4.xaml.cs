@@ -122,10 +122,10 @@ namespace LandeVik
                 image9.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/add.png"));
                 tabControl3.Margin = new Thickness(0, 37, 0, 0);
                 // With image13 hidden, the tab reaches 423 (37 + 386), 63 lower than when image13
-                // shows. SCV here is 369, not the height minus 37.
+                // shows. SCV is the tab height minus 37, as in the other layouts.
                 tabControl3.Height = 386;
                 r1.Height = 389;
-                SCV.Height = 369;
+                SCV.Height = 349;
             }
             //self profile開啟時
             else if (image9.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/add.png" && image13.Visibility == Visibility.Hidden)
@@ -227,15 +227,15 @@ namespace LandeVik
                     {
                         tm = richTextBox2.Selection.Text.ToString();
                         string tm2 = "";
-                        // Every block must be a Paragraph, because foreach casts each one. Each
-                        // paragraph becomes one line, joined with "\n".
-                        foreach (Paragraph yy in richTextBox2.Document.Blocks.ToList())
+                        // Each paragraph becomes one line, joined with "\n"; a block that is no
+                        // paragraph (a pasted list or table) gives its plain text.
+                        foreach (Block yy in richTextBox2.Document.Blocks.ToList())
                         {
-                            tm2 = tm2 + deParseChat(yy) + "\n"; //為區分一般string和回車鍵,enter要轉成\n存檔
+                            tm2 = tm2 + (yy is Paragraph yp ? deParseChat(yp) : new TextRange(yy.ContentStart, yy.ContentEnd).Text) + "\n"; //為區分一般string和回車鍵,enter要轉成\n存檔
                         }
-                        // Drops the trailing "\n" added after the last paragraph. "hi" and "there"
+                        // Drops the trailing "\n" added after the last block. "hi" and "there"
                         // become "hi\nthere\n", then "hi\nthere". A non-empty selection means at
-                        // least one paragraph, so the length is at least 1.
+                        // least one block, so the length is at least 1.
                         tm2 = tm2.Substring(0, tm2.Length - 1);
                         // Gives the 24-hour time as "HH : mm" with zero padding. Hours 12–23 get
                         // the pm prefix. 14:05 becomes the "main-pm" text followed by "14 : 05",
@@ -307,9 +307,9 @@ namespace LandeVik
                     if (richTextBox2.Selection.Text.ToString() != "" && !image13.IsVisible)
                     {
                         string tm2 = "";
-                        foreach (Paragraph yy in richTextBox2.Document.Blocks.ToList())
+                        foreach (Block yy in richTextBox2.Document.Blocks.ToList())
                         {
-                            tm2 = tm2 + deParseChat(yy) + "\n";
+                            tm2 = tm2 + (yy is Paragraph yp ? deParseChat(yp) : new TextRange(yy.ContentStart, yy.ContentEnd).Text) + "\n";
                         }
                         tm2 = tm2.Substring(0, tm2.Length - 1);
                         int range;
@@ -329,25 +329,20 @@ namespace LandeVik
                         }
                         string time_s = geomsg_time_start;
                         string time_e = geomsg_time_end;
-                        tmp_chat_string = "";
-                        // The input is cleared before the start time is checked. When no time is
-                        // set, the text is gone and only the "main-psettime" box appears.
-                        richTextBox2.Document.Blocks.Clear();
                         // Only the start time is checked. An empty geomsg_time_start means no time
                         // span was picked, and the end time is not looked at.
                         if (geomsg_time_start != "")
                         {
                             string value = "";
                             // The else belongs to the inner "if (debug)". In debug mode the reply
-                            // is only shown in a box and value stays "", so the check below closes
-                            // the window.
-                            if (chat_way != "chatroom") if (debug) MessageBox.Show(solvirio_net.msg_send_loc(chat_id, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc(chat_id, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
+                            // is also shown in a box.
+                            if (chat_way != "chatroom") if (debug) MessageBox.Show(value = solvirio_net.msg_send_loc(chat_id, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc(chat_id, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
                             if (chat_way == "chatroom")
                             {
                                 LIB_HTTP.http_lib.chatroom_who_data a = new LIB_HTTP.http_lib.chatroom_who_data();
                                 a = solvirio_net.get_chatroom_who(chat_server, chat_id);
                                 // An empty room_type marks a failed lookup. The method returns
-                                // without sending, and the typed text has already been cleared.
+                                // without sending, and the typed text stays in the box.
                                 if (a.room_type == "")
                                 {
                                     MessageBox.Show("sorry! Internet Error!");
@@ -356,16 +351,19 @@ namespace LandeVik
                                 string a1 = "";
                                 // Builds a colon-separated list of the room members other than
                                 // login_id. For members A, B and login_id this gives "A:B:", and
-                                // Remove trims it to "A:B". It needs at least one other member;
-                                // with none, a1 is empty and Remove(-1) throws.
+                                // TrimEnd trims it to "A:B". With no other member it stays "".
                                 foreach (string aa in a.room_user_id)
                                 {
                                     if (aa != login_id) a1 = a1 + aa + ":";
                                 }
-                                string a2 = a1.Remove(a1.Length - 1);
-                                if (debug) MessageBox.Show(solvirio_net.msg_send_loc_group(chat_id, a2, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc_group(chat_id, a2, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
+                                string a2 = a1.TrimEnd(':');
+                                if (debug) MessageBox.Show(value = solvirio_net.msg_send_loc_group(chat_id, a2, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc_group(chat_id, a2, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
                             }
-                            if (value == "") { MessageBox.Show(this.FindResource("main-kickout") as string); this.Close(); }
+                            if (value == "") { MessageBox.Show(this.FindResource("main-kickout") as string); this.Close(); return; }
+                            // The input is cleared only once the message is sent; without a time
+                            // span, or when the room lookup fails, the typed text stays.
+                            tmp_chat_string = "";
+                            richTextBox2.Document.Blocks.Clear();
                             MessageBox.Show(this.FindResource("main-geomessageok") as string);
                             // The time span, set_geomsg and the popup are reset only on this path.
                             // After the "set time" message they keep their state.
