@@ -81,8 +81,11 @@ namespace LandeVik
                     Final_height = (int)(Height * (320.0 / Width));
                 }
 
-                IntPtr hBitmap0 = ResizeImage(filename, Final_height, Final_width).GetHbitmap();
+                System.Drawing.Bitmap resized0 = ResizeImage(filename, Final_height, Final_width);
+                IntPtr hBitmap0 = resized0.GetHbitmap();
                 BitmapSource src0 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap0, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(Final_height, Final_width));
+                DeleteObject(hBitmap0);
+                resized0.Dispose();
 
                 // temp.jpg in db_local is overwritten on every send, and it is deleted once the
                 // row has been built.
@@ -167,8 +170,11 @@ namespace LandeVik
 
 
 
-                 IntPtr hBitmap = solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(tmppp))).GetHbitmap();
-                 BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(tmppp))).Width, solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(tmppp))).Height));
+                 System.Drawing.Bitmap sent = solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                 IntPtr hBitmap = sent.GetHbitmap();
+                 BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(sent.Width, sent.Height));
+                 DeleteObject(hBitmap);
+                 sent.Dispose();
 
 
                  // Images wider than 300 are shown 300 wide with the ratio kept, so 600 by 400
@@ -292,9 +298,9 @@ namespace LandeVik
                             foreach (var item in richTextBox2.Document.Blocks.ToList())
                             {
 
-                                Paragraph tmp = (Paragraph)item;
+                                Paragraph tmp = item as Paragraph;
 
-                                text_tmp = text_tmp + this.deParseChat(tmp) + "\n";
+                                text_tmp = text_tmp + (tmp != null ? this.deParseChat(tmp) : new TextRange(item.ContentStart, item.ContentEnd).Text) + "\n";
                             }
 
                             // This drops the last two characters of the joined text. The last of
@@ -411,9 +417,9 @@ namespace LandeVik
                             foreach (var item in richTextBox2.Document.Blocks.ToList())
                             {
 
-                                Paragraph tmp = (Paragraph)item;
+                                Paragraph tmp = item as Paragraph;
 
-                                text_tmp = text_tmp + this.deParseChat(tmp) + "\n";
+                                text_tmp = text_tmp + (tmp != null ? this.deParseChat(tmp) : new TextRange(item.ContentStart, item.ContentEnd).Text) + "\n";
                             }
 
                             text_tmp = text_tmp.Substring(0, text_tmp.Length - 2);
@@ -460,7 +466,7 @@ namespace LandeVik
                                 {
 
                                     if (debug)
-                                        MessageBox.Show(solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
+                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
                                     else
                                         reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
                                 }
@@ -492,11 +498,11 @@ namespace LandeVik
                                             send_id_list = send_id_list + i + ":" ;
                                     }
 
-                                    // Drops the trailing colon, so "A:B:" becomes "A:B".
-                                    string send_id_list2 = send_id_list.Remove(send_id_list.Length - 1);
+                                    // Drops the trailing colon, so "A:B:" becomes "A:B" (and "" stays "").
+                                    string send_id_list2 = send_id_list.TrimEnd(':');
 
                                     if (debug)
-                                        MessageBox.Show(solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
+                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
                                     else
                                         reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
                                 }
@@ -506,6 +512,7 @@ namespace LandeVik
                                 {
                                     MessageBox.Show(this.FindResource("main-kickout") as string);
                                     this.Close();
+                                    return;
                                 }
 
                                 MessageBox.Show(this.FindResource("main-geomessageok") as string);
@@ -583,8 +590,11 @@ namespace LandeVik
                 string tmppp = AppDomain.CurrentDomain.BaseDirectory + "\\temp.jpg";
 
                 // The profile picture is requested at 128 by 128.
-                IntPtr hBitmap222 = ResizeImage(filename, 128, 128).GetHbitmap();
-                BitmapSource src222 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap222, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(ResizeImage(filename, 128, 128).Width, ResizeImage(filename, 128, 128).Height));
+                System.Drawing.Bitmap resized222 = ResizeImage(filename, 128, 128);
+                IntPtr hBitmap222 = resized222.GetHbitmap();
+                BitmapSource src222 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap222, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(resized222.Width, resized222.Height));
+                DeleteObject(hBitmap222);
+                resized222.Dispose();
 
                 FileStream stream = new FileStream(tmppp, FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
