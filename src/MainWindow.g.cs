@@ -106,9 +106,12 @@ namespace LandeVik {
                 System.Drawing.Bitmap bitma;
                 if (online_status) bitma = solvirio_net.BitmapFromBase64(us_photo);
                 else bitma = solvirio_net.gray_BitmapFromBase64(us_photo);
+                IntPtr hbitma = bitma.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource bms
                     = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    bitma.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bitma.Width, bitma.Height));
+                    hbitma, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bitma.Width, bitma.Height));
+                DeleteObject(hbitma);
+                bitma.Dispose();
                 photo.Width = 40;
                 photo.Height = 40;
                 photo.Source = bms;
@@ -331,8 +334,11 @@ namespace LandeVik {
                         data2 = xxx.ToString();
                     }
                     System.Windows.Controls.Image imagesource = new System.Windows.Controls.Image();
-                    IntPtr ptrds = solvirio_net.BitmapFromBase64(data2).GetHbitmap();
-                    System.Windows.Media.Imaging.BitmapSource bsds = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptrds, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(data2).Width, solvirio_net.BitmapFromBase64(data2).Height));
+                    System.Drawing.Bitmap bmds = solvirio_net.BitmapFromBase64(data2);
+                    IntPtr ptrds = bmds.GetHbitmap();
+                    System.Windows.Media.Imaging.BitmapSource bsds = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptrds, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmds.Width, bmds.Height));
+                    DeleteObject(ptrds);
+                    bmds.Dispose();
                     if (bsds.Width > 300) {
                         imagesource.Width = 300;
                         imagesource.Height = (int) ((double) 300 / bsds.Width * bsds.Height);
@@ -417,8 +423,11 @@ namespace LandeVik {
             string pic = table_pic[GridName];
             if (pic != "") {
                 System.Windows.Controls.Image a = new System.Windows.Controls.Image();
-                IntPtr ptr = solvirio_net.BitmapFromBase64(pic).GetHbitmap();
-                System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(pic).Width, solvirio_net.BitmapFromBase64(pic).Height));
+                System.Drawing.Bitmap bm = solvirio_net.BitmapFromBase64(pic);
+                IntPtr ptr = bm.GetHbitmap();
+                System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bm.Width, bm.Height));
+                DeleteObject(ptr);
+                bm.Dispose();
                 image2.Source = bs;
             } else {
                 System.Windows.Controls.Image a = new System.Windows.Controls.Image();

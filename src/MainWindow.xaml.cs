@@ -438,8 +438,11 @@ namespace LandeVik
                     }
 
                     Image v_group_tmp = new Image();
-                    IntPtr bitmapHandle = solvirio_net.BitmapFromBase64(photo_group_tmp).GetHbitmap();
-                    BitmapSource pic_group_tmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmapHandle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(solvirio_net.BitmapFromBase64(photo_group_tmp).Width, solvirio_net.BitmapFromBase64(photo_group_tmp).Height));
+                    System.Drawing.Bitmap bitmap_group_tmp = solvirio_net.BitmapFromBase64(photo_group_tmp);
+                    IntPtr bitmapHandle = bitmap_group_tmp.GetHbitmap();
+                    BitmapSource pic_group_tmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmapHandle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bitmap_group_tmp.Width, bitmap_group_tmp.Height));
+                    DeleteObject(bitmapHandle);
+                    bitmap_group_tmp.Dispose();
                     // Wide pictures are scaled to 300 pixels wide, keeping the aspect ratio, and
                     // the height is truncated. Example: 450×301 becomes 300×200.
                     if (pic_group_tmp.Width > 300)
@@ -597,9 +600,10 @@ namespace LandeVik
             table.Clear();
             try
             {
-                // table maps the text of child 6 to the tree_list index. A duplicate key or a
-                // non-Label child throws, and the empty catch keeps whatever was added before the
-                // failure.
+                // table maps the text of child 6, the hidden id label of every contact row
+                // (add_user_tree_list, open_/close_user_tree_list, set_zero), to the tree_list
+                // index. A duplicate key or a non-Label child throws, and the empty catch keeps
+                // whatever was added before the failure.
                 for (int i = 0; i < tree_list.Items.Count; i++)
                 {
                     table.Add((((tree_list.Items[i] as Grid).Children[6]) as Label).Content.ToString(), i);
