@@ -450,14 +450,12 @@ namespace LandeVik
                             string tmp12 = geomsg_time_end;
 
 
-                            tmp_chat_string = "";
-                            richTextBox2.Document.Blocks.Clear();
 
 
 
 
                             // A geo message needs a start time. Without one, the user is only
-                            // asked to set a time.
+                            // asked to set a time, and the typed text stays.
                             if (geomsg_time_start != "")
                             {  //選時間
                                 string reply_spoke = "";
@@ -515,6 +513,9 @@ namespace LandeVik
                                     return;
                                 }
 
+                                // The input is cleared only once the message is sent.
+                                tmp_chat_string = "";
+                                richTextBox2.Document.Blocks.Clear();
                                 MessageBox.Show(this.FindResource("main-geomessageok") as string);
 
                                 // Resets the time window and hides the popup, so the next geo
