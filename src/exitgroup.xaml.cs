@@ -36,15 +36,15 @@ namespace LandeVik
             button1.Refresh();
             Thread.Sleep(100);
             string ret_code = MainWindow.solvirio_net.get_chatroom_quit(MainWindow.exit_group_svr, MainWindow.exit_group_id);                       
-            // An empty return code means the request failed. The window stays open and
-            // exit_group_check is left unchanged.
-            if (ret_code == "")
+            // A return code other than "0" (empty when the request failed) means the group was not
+            // left. The window stays open and exit_group_check is left unchanged.
+            if (ret_code != "0")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
             else
             {
-                // Only a non-empty reply marks the group as left.
+                // Only an "err" of 0 marks the group as left.
                 MainWindow.exit_group_check = true;
                 MessageBox.Show(FindResource("exitgroup-txt3") as string + tmp.room_name + FindResource("exitgroup-txt4") as string);
                 Close();
