@@ -837,7 +837,7 @@ namespace LIB_HTTP
             System.IO.MemoryStream ms = new System.IO.MemoryStream(Convert.FromBase64String(base64));
             using (ms)
             {
-                bitmap = new System.Drawing.Bitmap(ms);
+                using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(ms)) bitmap = new System.Drawing.Bitmap(src);
                 for (int i = 0; i < bitmap.Width; i++)
                 {
                     for (int j = 0; j < bitmap.Height; j++)
@@ -859,7 +859,7 @@ namespace LIB_HTTP
             System.IO.MemoryStream ms = new System.IO.MemoryStream(Convert.FromBase64String(base64));
             using (ms)
             {
-                bitmap = new System.Drawing.Bitmap(ms);
+                using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(ms)) bitmap = new System.Drawing.Bitmap(src);
                 ms.Close();
             }
             return bitmap;
