@@ -486,8 +486,8 @@ namespace LIB_HTTP
             jObject1.Add(new JProperty("type", "pushmsg"));//发送料形式
             jObject1.Add(new JProperty("from", login_id));
             jObject1.Add(new JProperty("room_id", room_id));
-            jObject2.Add(new JProperty("lat", lat.ToString()));
-            jObject2.Add(new JProperty("lon", lon.ToString()));
+            jObject2.Add(new JProperty("lat", lat.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+            jObject2.Add(new JProperty("lon", lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             jObject2.Add(new JProperty("radius", radius.ToString()));
             jObject2.Add(new JProperty("begin_ts_str", b_ts));
             jObject2.Add(new JProperty("end_ts_str", e_ts));
@@ -522,8 +522,8 @@ namespace LIB_HTTP
             JObject jObject2 = new JObject();
             jObject1.Add(new JProperty("type", "pushmsg"));//发送料形式
             jObject1.Add(new JProperty("from", login_id));
-            jObject2.Add(new JProperty("lat", lat.ToString()));
-            jObject2.Add(new JProperty("lon", lon.ToString()));
+            jObject2.Add(new JProperty("lat", lat.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+            jObject2.Add(new JProperty("lon", lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             jObject2.Add(new JProperty("radius", radius.ToString()));
             jObject2.Add(new JProperty("begin_ts_str",b_ts));
             jObject2.Add(new JProperty("end_ts_str", e_ts));
@@ -702,7 +702,7 @@ namespace LIB_HTTP
             Dictionary<string, string> postData = new Dictionary<string, string>(); //装载POST参数的Dictionary
             List<msg_data> msg_arr = new List<msg_data>();
             //发送HTTP请求，获取返回数据
-            string target_ref_mid = "";
+            string target_ref_mid = ref_mid_o;
             string msg = "";
             try
             {
@@ -819,6 +819,7 @@ namespace LIB_HTTP
                         StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream());
                         dataRecived = streamReader.ReadToEnd();
                     }
+                    httpWebResponse.Close();
                     return dataRecived;
 
             }
@@ -1450,17 +1451,18 @@ namespace LIB_HTTP
             string mm = get_http_data(SOLVIRIO_URL + SOLVIRIO_SERVICE, "");
             if (mm == "")
                 return false;
-            JObject jo = JObject.Parse(mm);
             JToken jsontemp;
+            int status;
             try
             {
+                JObject jo = JObject.Parse(mm);
                 jo.TryGetValue("status", out jsontemp);
+                status = (int)jsontemp;
             }
             catch
             {
                 return false;
             }
-            int status = (int)jsontemp;
             if (status == 1)
             {
                 return true;

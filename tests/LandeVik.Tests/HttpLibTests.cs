@@ -16,9 +16,6 @@ namespace LandeVik.Tests
         public StandIn()
         {
             Svr = "127.0.0.1:" + service.Start(0);
-            // http_lib never closes a response; under Mono that holds the connection, and the
-            // third request would wait for one of the default two.
-            System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
             http_lib.url_way = "http://";
             http_lib.SOLVIRIO_URL = http_lib.SOLVIRIO_CHAT_URL = "http://" + Svr;
         }
