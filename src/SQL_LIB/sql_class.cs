@@ -248,6 +248,7 @@ namespace SQL_LIB
                 v_return_string = dr.GetString(0);
             }
             dr.Close();
+            cn.Close();
             return v_return_string;
         }
         // 更新讀取的部分
@@ -935,7 +936,7 @@ namespace SQL_LIB
 		        cn.Close();
 		        return_data.zoom = 15;
 		        return_data.lat = "22.613531";
-		        return_data.lon = "120.30411";
+		        return_data.lon = "120.304118";
 		        cn.Close();
 		        return return_data;
 	        }
@@ -1088,6 +1089,7 @@ namespace SQL_LIB
                     v_return.Add(return_data);
                 }
                 dr.Close();
+                cn.Close();
                 return v_return;
             }
 
@@ -1165,6 +1167,7 @@ namespace SQL_LIB
                     v_return.Add(return_data);
                 }
                 dr.Close();
+                cn.Close();
                 return v_return;
             }
 
