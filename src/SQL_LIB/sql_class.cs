@@ -76,7 +76,7 @@ namespace SQL_LIB
         /// File.Exists also returns false for an empty or malformed path or one the process cannot
         /// reach. Callers then take the create branch.
         /// </summary>
-        public  Boolean check_db_exit(string o_datasource)
+        public  Boolean check_db_exists(string o_datasource)
         {
             return File.Exists(o_datasource);
         }
@@ -109,7 +109,7 @@ namespace SQL_LIB
             // writing.
             string v_path = db_local + "\\db" + "\\setup.db";
             // 建立資料庫
-            if (check_db_exit(v_path) == false)
+            if (check_db_exists(v_path) == false)
             {
                 init_setup_db();
             }
@@ -138,7 +138,7 @@ namespace SQL_LIB
         {
             string v_path = db_local + "\\db" + "\\setup.db";
             // 建立資料庫
-            if (check_db_exit(v_path) == false)
+            if (check_db_exists(v_path) == false)
             {
                 init_setup_db();
             }
@@ -217,7 +217,7 @@ namespace SQL_LIB
         public void initialization_db()
         {
         }
-        public Boolean check_table_exixt(string table_name)
+        public Boolean check_table_exists(string table_name)
         {
             return false;
         }
@@ -280,7 +280,7 @@ namespace SQL_LIB
             string v_path = db_local + "\\db\\" + login_id + "\\messages_counter.db";
             
             //判斷資料庫有無存在
-            if (check_db_exit(v_path) == false)
+            if (check_db_exists(v_path) == false)
             {
             
                 if (Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false)
@@ -361,7 +361,7 @@ namespace SQL_LIB
             check_db_path(login_id, v_path);
            
             //判斷資料庫有無存在
-            if (check_db_exit(v_path) == false)
+            if (check_db_exists(v_path) == false)
             {
 
                 if (Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false)
@@ -427,7 +427,7 @@ namespace SQL_LIB
 	        check_db_path(login_id, v_path);
            
 	        //判斷資料庫有無存在
-	        if (check_db_exit(v_path) == false)
+	        if (check_db_exists(v_path) == false)
 	        {
 	
 		        if( Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false){
@@ -490,7 +490,7 @@ namespace SQL_LIB
 	        check_db_path(login_id, v_path);
            
 	        //判斷資料庫有無存在
-	        if (check_db_exit(v_path) == false)
+	        if (check_db_exists(v_path) == false)
 	        {
 		        if( Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false){
 			        Directory.CreateDirectory(db_local + "\\db" + "\\" + login_id );
@@ -575,7 +575,7 @@ namespace SQL_LIB
 	        check_db_path(login_id, v_path);
            
 	        //判斷資料庫有無存在
-	        if (check_db_exit(v_path) == false)
+	        if (check_db_exists(v_path) == false)
 	        {
 		        if( Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false){
 			        Directory.CreateDirectory(db_local + "\\db" + "\\" + login_id );
@@ -659,7 +659,7 @@ namespace SQL_LIB
 	        string v_path = db_local + "\\db" + "\\" + login_id + "\\"  + "map_data.db";
            
 	        //判斷資料庫有無存在
-	        if (check_db_exit(v_path) == false)
+	        if (check_db_exists(v_path) == false)
 	        {
 
 		        if(Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false){
@@ -900,7 +900,7 @@ namespace SQL_LIB
 	
 	        string v_path = db_local + "\\db" + "\\" + login_id + "\\" +   "map_save.db";
             string s = "";
-	        if (check_db_exit(v_path) == false)
+	        if (check_db_exists(v_path) == false)
 	        {
 
 		        if(Directory.Exists(db_local + "\\db" + "\\" + login_id ) == false){
@@ -1026,7 +1026,7 @@ namespace SQL_LIB
             check_db_path(login_id, v_path);
 
             //判斷資料庫有無存在
-            if (check_db_exit(v_path) == false)
+            if (check_db_exists(v_path) == false)
             {
                 if (Directory.Exists(db_local + "\\db" + "\\" + login_id) == false)
                 {
@@ -1107,7 +1107,7 @@ namespace SQL_LIB
             check_db_path(login_id, v_path);
 
             //判斷資料庫有無存在
-            if (check_db_exit(v_path) == false)
+            if (check_db_exists(v_path) == false)
             {
                 if (Directory.Exists(db_local + "\\db" + "\\" + login_id) == false)
                 {
