@@ -18,7 +18,7 @@ namespace LIB_HTTP
 {
     public class http_lib
     {
-        #region misde
+        #region data
         public class msg_data
         {
             public string type = "";
