@@ -1297,7 +1297,6 @@ namespace LIB_HTTP
             Dictionary<string, string> postData = new Dictionary<string, string>(); //装载POST参数的Dictionary
             Dictionary<string, string> return_content = new Dictionary<string, string>();
             login_id = username;
-            string pp = GetSHA1(password);
             postData.Add("key", GetSHA1(password));
             System.Windows.Threading.DispatcherFrame frame = new System.Windows.Threading.DispatcherFrame();
             System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,new System.Threading.SendOrPostCallback(delegate(object arg)
@@ -1390,39 +1389,37 @@ namespace LIB_HTTP
             try
             {
                 jo.TryGetValue("add_json", out jsontemp);
-                string tmp_s = jsontemp.ToString();
-                Newtonsoft.Json.Linq.JObject jo2 = JObject.Parse(tmp_s);
+                Newtonsoft.Json.Linq.JObject add_json = JObject.Parse(jsontemp.ToString());
                 //fullname
-                jo2.TryGetValue("fullname", out jsontemp);
+                add_json.TryGetValue("fullname", out jsontemp);
                 return_content.Add("fullname", jsontemp.ToString());
                 fullname = jsontemp.ToString();
                 //city
-                jo2.TryGetValue("city", out jsontemp);
+                add_json.TryGetValue("city", out jsontemp);
                 return_content.Add("city", jsontemp.ToString());
                 city = jsontemp.ToString();
                 //birthday
-                jo2.TryGetValue("birthday", out jsontemp);
-                string tmp_s2 = jsontemp.ToString();
-                Newtonsoft.Json.Linq.JObject jo3 = JObject.Parse(tmp_s2);
+                add_json.TryGetValue("birthday", out jsontemp);
+                Newtonsoft.Json.Linq.JObject birthday = JObject.Parse(jsontemp.ToString());
                 JToken jsontemp3;
-                jo3.TryGetValue("year", out jsontemp3);
+                birthday.TryGetValue("year", out jsontemp3);
                 return_content.Add("birthday_year", jsontemp3.ToString());
                 birthday_year = jsontemp3.ToString();
-                jo3.TryGetValue("month", out jsontemp3);
+                birthday.TryGetValue("month", out jsontemp3);
                 return_content.Add("birthday_month", (Convert.ToInt16(jsontemp3.ToString()) + 1).ToString());
                 birthday_month = (Convert.ToInt16(jsontemp3.ToString()) + 1).ToString();
-                jo3.TryGetValue("day", out jsontemp3);
+                birthday.TryGetValue("day", out jsontemp3);
                 return_content.Add("birthday_day", jsontemp3.ToString());
                 birthday_day = jsontemp3.ToString();
                 //picture
-                jo2.TryGetValue("picture", out jsontemp);
+                add_json.TryGetValue("picture", out jsontemp);
                 return_content.Add("picture", jsontemp.ToString());
                 picture = jsontemp.ToString();
                 //phone_no
-                jo2.TryGetValue("phone_no", out jsontemp);
-                JArray jy = JArray.Parse(jsontemp.ToString());
-                return_content.Add("phone_no", jy[0].ToString());
-                phone_no = jy[0].ToString();
+                add_json.TryGetValue("phone_no", out jsontemp);
+                JArray phones = JArray.Parse(jsontemp.ToString());
+                return_content.Add("phone_no", phones[0].ToString());
+                phone_no = phones[0].ToString();
             }
             catch
             {
