@@ -890,15 +890,15 @@ namespace LIB_HTTP
         #region user
         public string to_post_data(Dictionary<string, string> postData)
         {
-            StringBuilder new_codeb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             int i = 0;
-            foreach (KeyValuePair<string, string> de in postData)
+            foreach (KeyValuePair<string, string> field in postData)
             {
-                if (i != 0) new_codeb.Append("&");
-                new_codeb.Append(de.Key).Append("=").Append(Uri.EscapeDataString(de.Value));
+                if (i != 0) query.Append("&");
+                query.Append(field.Key).Append("=").Append(Uri.EscapeDataString(field.Value));
                 i++;
             }
-            return new_codeb.ToString();  
+            return query.ToString();  
         }
         public string get_renew_password(string old_pincode, string pincode)
         {
