@@ -182,8 +182,7 @@ namespace LIB_HTTP
                 JArray ja_msg = JArray.Parse(jsontemp.ToString());
                 foreach (string s in ja_msg)
                 {
-                    string json_string_tmp = s;
-                    JObject jo_tmp = JObject.Parse(json_string_tmp);
+                    JObject jo_tmp = JObject.Parse(s);
                     msg_data_chatroom msg_content = new msg_data_chatroom();
                     msg_content.room_svr = room_svr;
                     msg_content.json_msg = Newtonsoft.Json.JsonConvert.SerializeObject(jo_tmp);
@@ -398,21 +397,19 @@ namespace LIB_HTTP
             JObject jo = JObject.Parse(ss);
             JToken jsontemp;
             jo.TryGetValue("err", out jsontemp);
-            string tt = jsontemp.ToString();
-            return tt;
+            return jsontemp.ToString();
         }
 
         public list_room get_chatroom_add_n(string name)
         {
             list_room room = new list_room();
-            string tt = "";
             room = get_chatroom_add();
             if (room.room_id == "")
                 return room;
             get_chatroom_join(room.room_svr,room.room_id);
             if(name!="")
             {
-                tt=get_chatroom_rename(room.room_svr,room.room_id,name);
+                get_chatroom_rename(room.room_svr,room.room_id,name);
             }
             return room;
         }
@@ -733,8 +730,7 @@ namespace LIB_HTTP
                     JArray ja_msg = JArray.Parse(jsontemp.ToString());
                     foreach (string s in ja_msg)
                     {
-                        string json_string_tmp = s;
-                        JObject jo_tmp = JObject.Parse(json_string_tmp);
+                        JObject jo_tmp = JObject.Parse(s);
                         msg_data msg_content = new msg_data();
                         msg_content.json_msg = Newtonsoft.Json.JsonConvert.SerializeObject(jo_tmp);
                         jo_tmp.TryGetValue("type", out jsontemp);
