@@ -1185,27 +1185,27 @@ namespace LIB_HTTP
         }
         public user_list get_list_contact()
         {
-                user_list use = new user_list();
+                user_list contacts = new user_list();
             string ss = get_http_data(SOLVIRIO_URL + SOLVIRIO_LIST_CONTACT + id_token, "");
             if (ss == "")
-                return use;
+                return contacts;
             try
             {
             JObject jo = JObject.Parse(ss);
             JToken jsontemp;
             jo.TryGetValue("active_user", out jsontemp);
             JArray ja =JArray.Parse(jsontemp.ToString());
-            use.active_user_all=(int)ja.LongCount();
-            use.active_user = ja;
+            contacts.active_user_all=(int)ja.LongCount();
+            contacts.active_user = ja;
             jo.TryGetValue("block_user", out jsontemp);
             JArray jb=JArray.Parse(jsontemp.ToString());
-            use.block_user_all=(int)jb.LongCount();
-            use.block_user = jb;
-            return use;
+            contacts.block_user_all=(int)jb.LongCount();
+            contacts.block_user = jb;
+            return contacts;
             }
             catch
             {
-                return use;
+                return contacts;
             }
             
         }
