@@ -799,14 +799,14 @@ namespace LIB_HTTP
             
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/x-www-form-urlencoded";
-            byte[] btBodys = null;
-            btBodys=Encoding.UTF8.GetBytes(post_data);
-            httpWebRequest.ContentLength = btBodys.Length;
+            byte[] body = null;
+            body=Encoding.UTF8.GetBytes(post_data);
+            httpWebRequest.ContentLength = body.Length;
             
             try
             {
                 System.IO.Stream stream = httpWebRequest.GetRequestStream();
-                stream.Write(btBodys, 0, btBodys.Length);
+                stream.Write(body, 0, body.Length);
                 stream.Close();
             string dataRecived = "";
                     HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
