@@ -1441,14 +1441,14 @@ namespace LIB_HTTP
 
         public bool check_solvirio_net()
         {
-            string mm = get_http_data(SOLVIRIO_URL + SOLVIRIO_SERVICE, "");
-            if (mm == "")
+            string reply = get_http_data(SOLVIRIO_URL + SOLVIRIO_SERVICE, "");
+            if (reply == "")
                 return false;
             JToken jsontemp;
             int status;
             try
             {
-                JObject jo = JObject.Parse(mm);
+                JObject jo = JObject.Parse(reply);
                 jo.TryGetValue("status", out jsontemp);
                 status = (int)jsontemp;
             }
