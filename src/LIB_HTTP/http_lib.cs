@@ -1071,17 +1071,17 @@ namespace LIB_HTTP
         }
         public List<recommandation> get_recommandation()
         {
-            List<recommandation> re = new List<recommandation>();
+            List<recommandation> result = new List<recommandation>();
             string ss = get_http_data(SOLVIRIO_URL + SOLVIRIO_RECOMMANDATION + id_token, "");
             if (ss == "")
-                return re;
+                return result;
             try
             {
                 JObject jo = JObject.Parse(ss);
                 JToken jsontemp;
                 jo.TryGetValue("recmd_json", out jsontemp);
                 if (jsontemp.ToString() == "[]")
-                    return re;
+                    return result;
                 JArray ja = JArray.Parse(jsontemp.ToString());
                 foreach (JObject jsontemp2 in ja)
                 {
@@ -1092,17 +1092,17 @@ namespace LIB_HTTP
                     string fullname_tmp = jsontemp.ToString();
                     jo.TryGetValue("city", out jsontemp);
                     string city_tmp = jsontemp.ToString();
-                    recommandation rer = new recommandation();
-                    rer.fullname = fullname_tmp;
-                    rer.city = city_tmp;
-                    rer.user_id = user_id_tmp;
-                    re.Add(rer);
+                    recommandation item = new recommandation();
+                    item.fullname = fullname_tmp;
+                    item.city = city_tmp;
+                    item.user_id = user_id_tmp;
+                    result.Add(item);
                 }
-                return re;
+                return result;
             }
             catch
             {
-                return re;
+                return result;
             }
         }
         public user_status get_status(string username)
