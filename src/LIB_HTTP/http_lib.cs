@@ -474,10 +474,10 @@ namespace LIB_HTTP
         {
             return picture;
         }
-        public string msg_send_loc_group(string room_id,string user_list, string msg_m, double lat, double lon,int radius,string b_ts,string e_ts)
+        public string msg_send_loc_group(string room_id,string target_ids, string msg_m, double lat, double lon,int radius,string begin_ts,string end_ts)
         {
             Dictionary<string, string> postData = new Dictionary<string, string>(); //装载POST参数的Dictionary   
-            postData.Add("target_user_id", user_list);
+            postData.Add("target_user_id", target_ids);
             JObject jObject1 = new JObject();
             JObject jObject2 = new JObject();
             jObject1.Add(new JProperty("type", "pushmsg"));//发送料形式
@@ -486,8 +486,8 @@ namespace LIB_HTTP
             jObject2.Add(new JProperty("lat", lat.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             jObject2.Add(new JProperty("lon", lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             jObject2.Add(new JProperty("radius", radius.ToString()));
-            jObject2.Add(new JProperty("begin_ts_str", b_ts));
-            jObject2.Add(new JProperty("end_ts_str", e_ts));
+            jObject2.Add(new JProperty("begin_ts_str", begin_ts));
+            jObject2.Add(new JProperty("end_ts_str", end_ts));
             jObject2.Add(new JProperty("text", msg_m));
             jObject1.Add(new JProperty("msg", jObject2));
             postData.Add("json_msg", Newtonsoft.Json.JsonConvert.SerializeObject(jObject1));
@@ -511,7 +511,7 @@ namespace LIB_HTTP
                 return "";
             }
         }
-        public string msg_send_loc(string target,string msg_m,double lat,double lon,int radius,string b_ts,string e_ts)
+        public string msg_send_loc(string target,string msg_m,double lat,double lon,int radius,string begin_ts,string end_ts)
         {
             Dictionary<string, string> postData = new Dictionary<string, string>(); //装载POST参数的Dictionary   
             postData.Add("target_user_id", target);
@@ -522,8 +522,8 @@ namespace LIB_HTTP
             jObject2.Add(new JProperty("lat", lat.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             jObject2.Add(new JProperty("lon", lon.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             jObject2.Add(new JProperty("radius", radius.ToString()));
-            jObject2.Add(new JProperty("begin_ts_str",b_ts));
-            jObject2.Add(new JProperty("end_ts_str", e_ts));
+            jObject2.Add(new JProperty("begin_ts_str",begin_ts));
+            jObject2.Add(new JProperty("end_ts_str", end_ts));
             jObject2.Add(new JProperty("text", msg_m));
             jObject1.Add(new JProperty("msg", jObject2));
             postData.Add("json_msg",Newtonsoft.Json.JsonConvert.SerializeObject(jObject1));
