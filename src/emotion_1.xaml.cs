@@ -11,10 +11,10 @@ namespace LandeVik
     {
 
         /// <summary>
-        /// c marks that an icon was picked, so Deactivated does not close a window that is already
+        /// picked marks that an icon was chosen, so Deactivated does not close a window that is already
         /// closing.
         /// </summary>
-        bool c = false;
+        bool picked = false;
         string choosex = "";
         /// <summary>
         /// 130 codes, each mapped to emo_new/eicon_&lt;code&gt;.png. This is the same list as
@@ -75,7 +75,7 @@ namespace LandeVik
             MainWindow.set_choose(a);
             choosex = a;
 
-            c = true;
+            picked = true;
             this.Close();
         }
 
@@ -104,7 +104,7 @@ namespace LandeVik
         /// </summary>
         private void Window_Deactivated(object sender, System.EventArgs e)
         {
-            if (c == false)
+            if (picked == false)
                 this.Close();
         }
 
@@ -121,7 +121,7 @@ namespace LandeVik
         /// <summary>
         /// Stores the code directly in MainWindow.choose and resets choosex.
         /// </summary>
-        public void xxxx(string tmp)
+        public void store_choice(string tmp)
         {
             MainWindow.choose = tmp;
             choosex = "";

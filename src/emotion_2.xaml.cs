@@ -11,10 +11,10 @@ namespace LandeVik
     {
 
         /// <summary>
-        /// c is set once an icon is picked, so Deactivated does not call Close on a window that is
+        /// picked is set once an icon is chosen, so Deactivated does not call Close on a window that is
         /// already closing.
         /// </summary>
-        bool c = false;
+        bool picked = false;
         string choosex = "";
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace LandeVik
             MainWindow.set_choose(a);
             choosex = a;
 
-            c = true;
+            picked = true;
             this.Close();
         }
 
@@ -105,7 +105,7 @@ namespace LandeVik
         /// </summary>
         private void Window_Deactivated(object sender, System.EventArgs e)
         {
-            if (c == false)
+            if (picked == false)
                 this.Close();
         }
 
@@ -122,7 +122,7 @@ namespace LandeVik
         /// <summary>
         /// Stores the code directly in MainWindow.choose and resets choosex.
         /// </summary>
-        public void xxxx(string tmp)
+        public void store_choice(string tmp)
         {
             MainWindow.choose = tmp;
             choosex = "";
