@@ -21,7 +21,7 @@ namespace LandeVik
         /// Holds one CheckBox per active contact. The click handler casts every child to CheckBox,
         /// so nothing else may be added.
         /// </summary>
-        Grid tmp = new Grid();
+        Grid contact_boxes = new Grid();
        int y = 0;
 
         /// <summary>
@@ -33,7 +33,6 @@ namespace LandeVik
             InitializeComponent();
             LoadLanguage();
 
-            List<string> tmm = new List<string>();
             foreach (JToken kk in MainWindow.solvirio_net.get_list_contact().active_user)
             {
                 CheckBox kk2 = new CheckBox();
@@ -46,9 +45,9 @@ namespace LandeVik
                 kk2.Margin = new Thickness(5, y, 0, 0);
                 y += 30;
 
-                tmp.Children.Add(kk2);
+                contact_boxes.Children.Add(kk2);
             }
-            scrollViewer1.Content = tmp;
+            scrollViewer1.Content = contact_boxes;
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
@@ -101,7 +100,7 @@ namespace LandeVik
             if (textBox1.Text != ""){
                 
                 bool has_user = false;
-                foreach (CheckBox jj in tmp.Children)
+                foreach (CheckBox jj in contact_boxes.Children)
                 {
 
                     if (jj.IsChecked == true)
@@ -118,23 +117,23 @@ namespace LandeVik
 
                 // The room is created before any invite. An empty room_id means creation failed,
                 // and no invitations are sent.
-                LIB_HTTP.http_lib.list_room kq = MainWindow.solvirio_net.get_chatroom_add_n(textBox1.Text);
+                LIB_HTTP.http_lib.list_room room = MainWindow.solvirio_net.get_chatroom_add_n(textBox1.Text);
 
-                if (kq.room_id == "")
+                if (room.room_id == "")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                     return;
                 }
 
-                foreach (CheckBox jj in tmp.Children)
+                foreach (CheckBox jj in contact_boxes.Children)
                 {
 
                     if (jj.IsChecked == true)
                     {
-                        string kqq = MainWindow.solvirio_net.get_chatroom_invite(jj.Content.ToString(), kq.room_svr, kq.room_id);
+                        string invite_reply = MainWindow.solvirio_net.get_chatroom_invite(jj.Content.ToString(), room.room_svr, room.room_id);
                         // An invite with an empty reply is skipped; the rest are still sent and
                         // the success message still appears.
-                        if (kqq == "")
+                        if (invite_reply == "")
                         {
                             continue;
                         }
@@ -144,8 +143,8 @@ namespace LandeVik
                 MessageBox.Show((this.FindResource("addgroup-txt1") as string) + textBox1.Text + this.FindResource("addgroup-txt2"));
                 // The main window reads these to pick up the new room by its id and server.
                 MainWindow.add_group_check = true;
-                MainWindow.add_group = kq.room_id;
-                MainWindow.add_group_svr = kq.room_svr;
+                MainWindow.add_group = room.room_id;
+                MainWindow.add_group_svr = room.room_svr;
 
                 Close();
             }
