@@ -36,8 +36,8 @@ namespace LandeVik
 
             // An empty reply, or one whose "err" is not "0", counts as a failed request: the flag is
             // not set and the window stays open for another try.
-            string kq = MainWindow.solvirio_net.get_blockswitch(MainWindow.open_user);
-            if (kq == "" || JObject.Parse(kq)["err"].ToString() != "0") MessageBox.Show("sorry! Internet Error!");
+            string reply = MainWindow.solvirio_net.get_blockswitch(MainWindow.open_user);
+            if (reply == "" || JObject.Parse(reply)["err"].ToString() != "0") MessageBox.Show("sorry! Internet Error!");
             else
             {
                 MessageBoxResult lol = MessageBox.Show((this.FindResource("openuser-txt3") as string) + MainWindow.open_user + this.FindResource("openuser-txt4"));

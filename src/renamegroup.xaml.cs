@@ -48,10 +48,10 @@ namespace LandeVik
             }
             else
             {
-                string kq = MainWindow.solvirio_net.get_chatroom_rename(MainWindow.rename_group_svr, MainWindow.rename_group_id, textBox1.Text);
+                string reply = MainWindow.solvirio_net.get_chatroom_rename(MainWindow.rename_group_svr, MainWindow.rename_group_id, textBox1.Text);
                 // An empty reply or a nonzero "err" means the room kept its name, and the dialog
                 // stays open.
-                if (kq == "" || JObject.Parse(kq)["err"].ToString() != "0")
+                if (reply == "" || JObject.Parse(reply)["err"].ToString() != "0")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                     return;
