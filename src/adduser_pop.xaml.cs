@@ -53,7 +53,7 @@ namespace LandeVik
             }
             else
             {
-                MessageBoxResult chack_contact = MessageBox.Show((this.FindResource("pop-adduser-txt3") as string) + MainWindow.add_user + this.FindResource("pop-adduser-txt4"));
+                MessageBox.Show((this.FindResource("pop-adduser-txt3") as string) + MainWindow.add_user + this.FindResource("pop-adduser-txt4"));
                 // This flag is set only on success, and before Close.
                 MainWindow.add_user_check = true;
                 Close();

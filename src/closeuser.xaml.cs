@@ -75,7 +75,7 @@ namespace LandeVik
             if (reply == "" || JObject.Parse(reply)["err"].ToString() != "0") MessageBox.Show("sorry! Internet Error!");
             else
             {
-                MessageBoxResult lol = MessageBox.Show((this.FindResource("closeuser-txt3") as string) + MainWindow.close_user + this.FindResource("closeuser-txt4"));
+                MessageBox.Show((this.FindResource("closeuser-txt3") as string) + MainWindow.close_user + this.FindResource("closeuser-txt4"));
                 MainWindow.close_user_check = true;
                 Close();
             }

@@ -40,7 +40,7 @@ namespace LandeVik
             if (reply == "" || JObject.Parse(reply)["err"].ToString() != "0") MessageBox.Show("sorry! Internet Error!");
             else
             {
-                MessageBoxResult lol = MessageBox.Show((this.FindResource("pop-deluser-txt3") as string) +MainWindow.del_user+ this.FindResource("pop-deluser-txt4"));
+                MessageBox.Show((this.FindResource("pop-deluser-txt3") as string) +MainWindow.del_user+ this.FindResource("pop-deluser-txt4"));
                 MainWindow.del_user_check = true;
                 Close();
             }

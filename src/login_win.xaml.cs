@@ -181,7 +181,7 @@ namespace LandeVik
             }
             else
             {
-                MessageBoxResult dr = MessageBox.Show(FindResource("login_win-idpserr") as string);
+                MessageBox.Show(FindResource("login_win-idpserr") as string);
                 layer_mode_login();
             }
 

@@ -40,7 +40,7 @@ namespace LandeVik
             if (reply == "" || JObject.Parse(reply)["err"].ToString() != "0") MessageBox.Show("sorry! Internet Error!");
             else
             {
-                MessageBoxResult lol = MessageBox.Show((this.FindResource("openuser-txt3") as string) + MainWindow.open_user + this.FindResource("openuser-txt4"));
+                MessageBox.Show((this.FindResource("openuser-txt3") as string) + MainWindow.open_user + this.FindResource("openuser-txt4"));
                 MainWindow.open_user_check = true;
                 Close();
             }

@@ -308,17 +308,17 @@ namespace LandeVik
                 // leaves the form open.
                 if (err1.ToString() == "0")
                 {
-                    MessageBoxResult err2 = MessageBox.Show(FindResource("registerid-regsucces") as string);
+                    MessageBox.Show(FindResource("registerid-regsucces") as string);
                     Close();
 
                 }
                 else if (err1.ToString() == "-9")
                 {
-                    MessageBoxResult err2 = MessageBox.Show(FindResource("registerid-mailused") as string);
+                    MessageBox.Show(FindResource("registerid-mailused") as string);
                 }
                 else if (err1.ToString() == "-2")
                 {
-                    MessageBoxResult err2 = MessageBox.Show(FindResource("registerid-idused") as string);
+                    MessageBox.Show(FindResource("registerid-idused") as string);
                 }
 
 

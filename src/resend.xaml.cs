@@ -63,18 +63,18 @@ namespace LandeVik
                 // so the user can edit and retry.
                 if (resend_ok.ToString() == "0")
                 {
-                    MessageBoxResult close_user = MessageBox.Show(this.FindResource("resend-ok") as string);
+                    MessageBox.Show(this.FindResource("resend-ok") as string);
                     Close();
                 }
                 else if (resend_ok.ToString() == "-3")
                 {
                     // "-3" gets its own message. Every other non-zero code falls through to the
                     // generic resend-err text.
-                    MessageBoxResult close_user = MessageBox.Show(this.FindResource("resend-reau") as string);
+                    MessageBox.Show(this.FindResource("resend-reau") as string);
                 }
                 else
                 {
-                    MessageBoxResult close_user = MessageBox.Show(this.FindResource("resend-err") as string);
+                    MessageBox.Show(this.FindResource("resend-err") as string);
                 }
             }
         }
