@@ -92,9 +92,9 @@ namespace LandeVik
             // with nothing selected the button does nothing.
             string selectuser = (string)listBox1.SelectedItem;
             if (selectuser == null) return;
-            MessageBoxResult close_user = MessageBox.Show((this.FindResource("blockuser-txt1") as string) + selectuser + this.FindResource("blockuser-txt2"), this.FindResource("blockuser-check") as string, MessageBoxButton.YesNo);
+            MessageBoxResult answer = MessageBox.Show((this.FindResource("blockuser-txt1") as string) + selectuser + this.FindResource("blockuser-txt2"), this.FindResource("blockuser-check") as string, MessageBoxButton.YesNo);
 
-            if (close_user == MessageBoxResult.Yes)
+            if (answer == MessageBoxResult.Yes)
             {
                 // The block request is sent only after the user answers Yes. An empty reply, or
                 // one whose "err" is not "0", is treated as a failure.
