@@ -44,9 +44,9 @@ namespace LandeVik
             Thread.Sleep(100);
 
             // Both text boxes are sent exactly as typed, with no trimming or empty check.
-            string resend = MainWindow.solvirio_net.get_resend(textBox1.Text, textBox2.Text);
+            string reply = MainWindow.solvirio_net.get_resend(textBox1.Text, textBox2.Text);
 
-            if (resend == "")
+            if (reply == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
@@ -54,19 +54,19 @@ namespace LandeVik
             {
                 // A non-empty reply is expected to be a JSON object whose "err" field holds the
                 // status.
-                JObject resend_re = JObject.Parse(resend);
-                JToken resend_ok;
-                resend_re.TryGetValue("err", out resend_ok);//取出Json狀態值
+                JObject reply_json = JObject.Parse(reply);
+                JToken err;
+                reply_json.TryGetValue("err", out err);//取出Json狀態值
 
                 // The comparison uses ToString, so a numeric 0 and a string "0" both match. Only
                 // success closes the dialog. For "-3" and every other code, the dialog stays open
                 // so the user can edit and retry.
-                if (resend_ok.ToString() == "0")
+                if (err.ToString() == "0")
                 {
                     MessageBox.Show(this.FindResource("resend-ok") as string);
                     Close();
                 }
-                else if (resend_ok.ToString() == "-3")
+                else if (err.ToString() == "-3")
                 {
                     // "-3" gets its own message. Every other non-zero code falls through to the
                     // generic resend-err text.
