@@ -72,10 +72,10 @@ namespace LandeVik
             MessageBox.Show(FindResource("deluser-txt1") as string + user + FindResource("deluser-txt2") as string, FindResource("deluser-check") as string, MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
-                string ret_code = MainWindow.solvirio_net.get_modify_contact_del(user);
+                string reply = MainWindow.solvirio_net.get_modify_contact_del(user);
                 // An empty return code, or one whose "err" is not "0", is treated as a failure and
                 // the dialog stays open.
-                if(ret_code == "" || JObject.Parse(ret_code)["err"].ToString() != "0")
+                if(reply == "" || JObject.Parse(reply)["err"].ToString() != "0")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                 } else {
