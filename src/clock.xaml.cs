@@ -115,7 +115,7 @@ namespace LandeVik
 
             // The start string uses the item text, a fixed 30 seconds and "+8". The hour is not
             // padded, giving "2015-03-07   15:05:30 +8".
-            string select_time = (comboBox1.SelectedItem as ComboBoxItem).Content.ToString() + "-" + (comboBox2.SelectedItem as ComboBoxItem).Content.ToString() + "-" + (comboBox3.SelectedItem as ComboBoxItem).Content.ToString()+"   "+selected_hour.ToString()+":"+(comboBox6.SelectedItem as ComboBoxItem).Content.ToString()+":30 +8";
+            string start_time = (comboBox1.SelectedItem as ComboBoxItem).Content.ToString() + "-" + (comboBox2.SelectedItem as ComboBoxItem).Content.ToString() + "-" + (comboBox3.SelectedItem as ComboBoxItem).Content.ToString()+"   "+selected_hour.ToString()+":"+(comboBox6.SelectedItem as ComboBoxItem).Content.ToString()+":30 +8";
 
             // The end time is the start plus 4 hours and rolls over into the next day, month or
             // year. For example, 2015-12-31 22:05:30 becomes 2016-01-01 02:05:30.
@@ -123,10 +123,10 @@ namespace LandeVik
 
             // Here the date parts are unpadded while the time is padded, giving "2016-1-1
             // 02:05:30 +8".
-            string change_time = time.Year + "-" + time.Month + "-" + time.Day + "   " + String.Format("{0:00}", time.Hour) + ":" + String.Format("{0:00}", time.Minute) + ":" + String.Format("{0:00}", time.Second) + " +8";
+            string end_time = time.Year + "-" + time.Month + "-" + time.Day + "   " + String.Format("{0:00}", time.Hour) + ":" + String.Format("{0:00}", time.Minute) + ":" + String.Format("{0:00}", time.Second) + " +8";
 
-            MainWindow.geomsg_time_start = select_time;
-            MainWindow.geomsg_time_end = change_time;
+            MainWindow.geomsg_time_start = start_time;
+            MainWindow.geomsg_time_end = end_time;
 
             MainWindow.geomsg_time_end_month = String.Format("{0:00}", time.Month);
             MainWindow.geomsg_time_end_day = String.Format("{0:00}", time.Day);
