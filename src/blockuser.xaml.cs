@@ -36,18 +36,16 @@ namespace LandeVik
             listBox1.FontSize = 16;
 
             // The blocked list has to be filled first, because the next loop filters against it.
-            foreach (var json_obj in (IEnumerable<JToken>)MainWindow.solvirio_net.get_list_contact().block_user)
+            foreach (JToken user in MainWindow.solvirio_net.get_list_contact().block_user)
             {
-                JToken jb = json_obj;
-                ban_user.Add(jb.ToString());
+                ban_user.Add(user.ToString());
             }
 
-            foreach (var json_obj in (IEnumerable<JToken>)MainWindow.solvirio_net.get_list_contact().active_user)
+            foreach (JToken user in MainWindow.solvirio_net.get_list_contact().active_user)
             {
-                JToken jb = json_obj;
                 // Exact, case-sensitive string match. Duplicates in the active list are kept.
-                if(!ban_user.Contains(jb.ToString()))
-                active_user.Add(jb.ToString());
+                if(!ban_user.Contains(user.ToString()))
+                active_user.Add(user.ToString());
             }
         }
 
