@@ -69,7 +69,7 @@ namespace LandeVik
             if (user == null) return;
 
             MessageBoxResult result = 
-            MessageBox.Show(FindResource("deluser-txt1") as string + user + FindResource("deluser-txt2") as string, FindResource("deluser-check") as string, MessageBoxButton.YesNo);
+            MessageBox.Show((FindResource("deluser-txt1") as string) + user + FindResource("deluser-txt2"), FindResource("deluser-check") as string, MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
                 string reply = MainWindow.solvirio_net.get_modify_contact_del(user);

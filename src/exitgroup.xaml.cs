@@ -24,7 +24,7 @@ namespace LandeVik
             // MainWindow.exit_group_svr and exit_group_id must be set before this dialog is
             // created. They choose the room for both the lookup and the quit request.
             tmp = MainWindow.solvirio_net.get_chatroom_who(MainWindow.exit_group_svr, MainWindow.exit_group_id);
-            label1.Content = FindResource("exitgroup-txt1") as string + tmp.room_name + FindResource("exitgroup-txt2") as string;
+            label1.Content = (FindResource("exitgroup-txt1") as string) + tmp.room_name + FindResource("exitgroup-txt2");
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
@@ -46,7 +46,7 @@ namespace LandeVik
             {
                 // Only an "err" of 0 marks the group as left.
                 MainWindow.exit_group_check = true;
-                MessageBox.Show(FindResource("exitgroup-txt3") as string + tmp.room_name + FindResource("exitgroup-txt4") as string);
+                MessageBox.Show((FindResource("exitgroup-txt3") as string) + tmp.room_name + FindResource("exitgroup-txt4"));
                 Close();
             }
         }
