@@ -15,7 +15,7 @@ namespace LandeVik
         /// Holds the room details fetched when the dialog opens, so both messages show the same
         /// room name.
         /// </summary>
-        chatroom_who_data tmp = new chatroom_who_data();
+        chatroom_who_data room = new chatroom_who_data();
 
         public exitgroup()
         {
@@ -23,8 +23,8 @@ namespace LandeVik
             LoadLanguage();
             // MainWindow.exit_group_svr and exit_group_id must be set before this dialog is
             // created. They choose the room for both the lookup and the quit request.
-            tmp = MainWindow.solvirio_net.get_chatroom_who(MainWindow.exit_group_svr, MainWindow.exit_group_id);
-            label1.Content = (FindResource("exitgroup-txt1") as string) + tmp.room_name + FindResource("exitgroup-txt2");
+            room = MainWindow.solvirio_net.get_chatroom_who(MainWindow.exit_group_svr, MainWindow.exit_group_id);
+            label1.Content = (FindResource("exitgroup-txt1") as string) + room.room_name + FindResource("exitgroup-txt2");
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
@@ -46,7 +46,7 @@ namespace LandeVik
             {
                 // Only an "err" of 0 marks the group as left.
                 MainWindow.exit_group_check = true;
-                MessageBox.Show((FindResource("exitgroup-txt3") as string) + tmp.room_name + FindResource("exitgroup-txt4"));
+                MessageBox.Show((FindResource("exitgroup-txt3") as string) + room.room_name + FindResource("exitgroup-txt4"));
                 Close();
             }
         }

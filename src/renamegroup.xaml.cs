@@ -14,7 +14,7 @@ namespace LandeVik
         /// <summary>
         /// Room details are fetched once in the constructor, and only room_name is read.
         /// </summary>
-        LIB_HTTP.http_lib.chatroom_who_data tmp = new LIB_HTTP.http_lib.chatroom_who_data();
+        LIB_HTTP.http_lib.chatroom_who_data room = new LIB_HTTP.http_lib.chatroom_who_data();
 
         /// <summary>
         /// MainWindow.rename_group_svr and rename_group_id must identify the room before
@@ -26,8 +26,8 @@ namespace LandeVik
             // This must run before FindResource below, which reads keys from the language
             // dictionary.
             LoadLanguage();
-            tmp = MainWindow.solvirio_net.get_chatroom_who(MainWindow.rename_group_svr, MainWindow.rename_group_id);
-            label1.Content = (this.FindResource("renamegroup-txt1") as string) + tmp.room_name + this.FindResource("renamegroup-txt2");
+            room = MainWindow.solvirio_net.get_chatroom_who(MainWindow.rename_group_svr, MainWindow.rename_group_id);
+            label1.Content = (this.FindResource("renamegroup-txt1") as string) + room.room_name + this.FindResource("renamegroup-txt2");
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
