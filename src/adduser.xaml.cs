@@ -52,31 +52,31 @@ namespace LandeVik
 
             string result = "";
 
-            string b = MainWindow.solvirio_net.get_modify_contact_add(textBox1.Text.ToLower());
+            string reply = MainWindow.solvirio_net.get_modify_contact_add(textBox1.Text.ToLower());
 
             // An empty reply means a network failure. Otherwise the reply is a JSON object whose
             // "err" is "0" on success.
-            if (b == "")
+            if (reply == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
             else
             {
 
-                JObject tt = JObject.Parse(b);
-                JToken err1;
-                tt.TryGetValue("err", out err1);
-                string err = err1.ToString();
+                JObject json = JObject.Parse(reply);
+                JToken value;
+                json.TryGetValue("err", out value);
+                string err = value.ToString();
                 if (err == "0")
                 {
                     // result_json holds a JSON array. Only the first element's "result" is read,
                     // and "1" counts as added.
-                    tt.TryGetValue("result_json", out err1);
-                    JArray jr = JArray.Parse(err1.ToString());
+                    json.TryGetValue("result_json", out value);
+                    JArray results = JArray.Parse(value.ToString());
 
-                    tt = JObject.Parse(jr[0].ToString());
-                    tt.TryGetValue("result", out err1);
-                    result = err1.ToString();
+                    json = JObject.Parse(results[0].ToString());
+                    json.TryGetValue("result", out value);
+                    result = value.ToString();
                 }
                 // result stays "" unless err is "0", so any nonzero err falls through to the
                 // adduser-err message.
