@@ -288,35 +288,35 @@ namespace LandeVik
             }
 
             // The five trailing empty strings fill parameters this form does not collect.
-            string b = MainWindow.solvirio_net.get_signup(textBox1.Text, passwordBox.Password, textBox2.Text, "", "", "", "", "");
+            string reply = MainWindow.solvirio_net.get_signup(textBox1.Text, passwordBox.Password, textBox2.Text, "", "", "", "", "");
 
             // An empty reply is treated as a network failure. Any other reply is parsed as a JSON
             // object carrying an "err" code.
-            if (b == "")
+            if (reply == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
             else
             {
-                JObject jsonData = JObject.Parse(b);
+                JObject jsonData = JObject.Parse(reply);
 
-                JToken err1;
-                jsonData.TryGetValue("err", out err1);
+                JToken err;
+                jsonData.TryGetValue("err", out err);
 
                 // "0" reports success and closes the window. "-9" shows the registerid-mailused
                 // text and "-2" the registerid-idused text. Any other code shows nothing and
                 // leaves the form open.
-                if (err1.ToString() == "0")
+                if (err.ToString() == "0")
                 {
                     MessageBox.Show(FindResource("registerid-regsucces") as string);
                     Close();
 
                 }
-                else if (err1.ToString() == "-9")
+                else if (err.ToString() == "-9")
                 {
                     MessageBox.Show(FindResource("registerid-mailused") as string);
                 }
-                else if (err1.ToString() == "-2")
+                else if (err.ToString() == "-2")
                 {
                     MessageBox.Show(FindResource("registerid-idused") as string);
                 }
