@@ -38,15 +38,15 @@ namespace LandeVik
             button1.Refresh();
             System.Threading.Thread.Sleep(100);
 
-            String json_a = MainWindow.solvirio_net.get_resetpwd(textBox1.Text, textBox2.Text);
+            String reply = MainWindow.solvirio_net.get_resetpwd(textBox1.Text, textBox2.Text);
 
-            if (json_a == "") { MessageBox.Show("sorry! Internet Error!"); return; }
-            JObject root_a = JObject.Parse(json_a);
-            JToken tmp;
+            if (reply == "") { MessageBox.Show("sorry! Internet Error!"); return; }
+            JObject reply_json = JObject.Parse(reply);
+            JToken err;
 
-            root_a.TryGetValue("err", out tmp);
+            reply_json.TryGetValue("err", out err);
 
-            if (tmp.ToString() == "0")
+            if (err.ToString() == "0")
             {
                 MessageBox.Show("請稍等一會後去收信件以重置密碼");
                 this.Close();
