@@ -36,18 +36,16 @@ namespace LandeVik
             listBox1.FontSize = 16;
 
             // The blocked list has to be filled first, because the next loop filters against it.
-            foreach (var json_obj in (IEnumerable<JToken>)MainWindow.solvirio_net.get_list_contact().block_user)
+            foreach (JToken user in MainWindow.solvirio_net.get_list_contact().block_user)
             {
-                JToken jb = json_obj;
-                ban_user.Add(jb.ToString());
+                ban_user.Add(user.ToString());
             }
 
-            foreach (var json_obj in (IEnumerable<JToken>)MainWindow.solvirio_net.get_list_contact().active_user)
+            foreach (JToken user in MainWindow.solvirio_net.get_list_contact().active_user)
             {
-                JToken jb = json_obj;
                 // Exact, case-sensitive string match. Duplicates in the active list are kept.
-                if(!ban_user.Contains(jb.ToString()))
-                active_user.Add(jb.ToString());
+                if(!ban_user.Contains(user.ToString()))
+                active_user.Add(user.ToString());
             }
         }
 
@@ -92,9 +90,9 @@ namespace LandeVik
             // with nothing selected the button does nothing.
             string selectuser = (string)listBox1.SelectedItem;
             if (selectuser == null) return;
-            MessageBoxResult close_user = MessageBox.Show((this.FindResource("blockuser-txt1") as string) + selectuser + this.FindResource("blockuser-txt2"), this.FindResource("blockuser-check") as string, MessageBoxButton.YesNo);
+            MessageBoxResult answer = MessageBox.Show((this.FindResource("blockuser-txt1") as string) + selectuser + this.FindResource("blockuser-txt2"), this.FindResource("blockuser-check") as string, MessageBoxButton.YesNo);
 
-            if (close_user == MessageBoxResult.Yes)
+            if (answer == MessageBoxResult.Yes)
             {
                 // The block request is sent only after the user answers Yes. An empty reply, or
                 // one whose "err" is not "0", is treated as a failure.
