@@ -73,7 +73,7 @@ namespace LandeVik
             if (result == MessageBoxResult.Yes)
             {
                 string reply = MainWindow.solvirio_net.get_modify_contact_del(user);
-                // An empty return code, or one whose "err" is not "0", is treated as a failure and
+                // An empty reply, or one whose "err" is not "0", is treated as a failure and
                 // the dialog stays open.
                 if(reply == "" || JObject.Parse(reply)["err"].ToString() != "0")
                 {
