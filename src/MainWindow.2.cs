@@ -641,8 +641,8 @@ namespace LandeVik
                                 mi.Header = FindResource("main-adduser") as string;
                                 mi.Click += (o, evArgs) =>
                                 {
-                                    // myevent reports a contact already in table.
-                                    myevent(tmp_s);
+                                    // add_user_function reports a contact already in table.
+                                    add_user_function(tmp_s);
                                 };
                                 ctxm.Items.Add(mi);
 
@@ -684,7 +684,7 @@ namespace LandeVik
         {
             string id = ((Image)sender).Name;
             if (table.ContainsKey(id)) talk_to(id);
-            else myevent(id);
+            else add_user_function(id);
         }
     }
 }

@@ -86,7 +86,7 @@ namespace LandeVik
                                 // own row's member.
                                 p.Click += (s, ee) => {
 
-                                    myevent(user_id);
+                                    add_user_function(user_id);
 
                                 };
 
@@ -281,7 +281,7 @@ namespace LandeVik
                                     p.Header = this.FindResource("main-adduser") as string;
                                     p.Click += (s, ee) => {
 
-                                        myevent(user_id);
+                                        add_user_function(user_id);
                                         if (table.ContainsKey(user_id))
                                         {
                                            // Once the member is a contact, these results also
@@ -535,7 +535,7 @@ namespace LandeVik
 
                                     // A contact's chat opens; anyone else is offered as a contact.
                                     if (table.ContainsKey(x_tmp)) talk_to(x_tmp);
-                                    else myevent(x_tmp);
+                                    else add_user_function(x_tmp);
                                 };
 
                                 System.Windows.Controls.Border border = new System.Windows.Controls.Border();
@@ -576,7 +576,7 @@ namespace LandeVik
                                     // Same handling as in the picture branch above; the two
                                     // handlers must stay in step.
                                     if (table.ContainsKey(x_tmp)) talk_to(x_tmp);
-                                    else myevent(x_tmp);
+                                    else add_user_function(x_tmp);
                                 };
                                 System.Windows.Controls.Border border = new System.Windows.Controls.Border();
                                 border.BorderThickness = new System.Windows.Thickness(1d, 1d, 1d, 1d);
@@ -621,7 +621,7 @@ namespace LandeVik
 
                                 // xxs is declared inside the loop, so each menu item adds the
                                 // member of its own tile.
-                                myevent(xxs);
+                                add_user_function(xxs);
 
                             };
 

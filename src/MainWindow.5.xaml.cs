@@ -101,7 +101,7 @@ namespace LandeVik
                                 user_pic.MouseLeftButtonUp += delegate
                                 {
                                     if (table.ContainsKey(user_id_s)) talk_to(user_id_s);
-                                    else myevent(user_id_s);
+                                    else add_user_function(user_id_s);
                                 };
 
                                 Border bd1 = new Border();
@@ -127,7 +127,7 @@ namespace LandeVik
                                 user_pic.MouseLeftButtonUp += delegate
                                 {
                                     if (table.ContainsKey(user_id_s)) talk_to(user_id_s);
-                                    else myevent(user_id_s);
+                                    else add_user_function(user_id_s);
                                 };
 
                                 Border bd1 = new Border();
@@ -172,7 +172,7 @@ namespace LandeVik
                             mi1.Header = this.FindResource("main-adduser") as string;
                             mi1.Click += delegate
                             {
-                                myevent(user_id_s);
+                                add_user_function(user_id_s);
                             };
                             cmu.Items.Add(mi1);
 

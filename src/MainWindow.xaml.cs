@@ -163,7 +163,7 @@ namespace LandeVik
                             // them as a contact.
                             user_grid_list.list.MouseLeftButtonUp += (a, c) =>
                             {
-                                myevent(user_grid_list.ix);
+                                add_user_function(user_grid_list.ix);
                             };
                         }
                         user_grid_list.list.FontSize = 16;

@@ -595,7 +595,7 @@ namespace LandeVik
         /// 按下用戶輸入
         /// </summary>
         /// <param name="id"></param>
-        private void myevent(string id)
+        private void add_user_function(string id)
         {
             // A contact already in table is only reported; anyone else is offered as a contact.
             if (table.ContainsKey(id))
