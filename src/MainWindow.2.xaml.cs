@@ -140,7 +140,7 @@ namespace LandeVik
             // Each row can start a drag and accept a drop; Drop is raised only because AllowDrop
             // is set.
             list_grid.MouseLeftButtonDown += new MouseButtonEventHandler(this.DragImage);
-            list_grid.Drop += new System.Windows.DragEventHandler(this.testdrop);
+            list_grid.Drop += new System.Windows.DragEventHandler(this.user_row_Drop);
 
             //掉轉循序用
             int my_id = table.Count;

@@ -14,7 +14,7 @@ namespace LandeVik {
             newgrid.Margin = new System.Windows.Thickness(0, 3, 0, 3);
             newgrid.AllowDrop = true;
             newgrid.MouseLeftButtonDown += DragImage;
-            newgrid.Drop += testdrop;
+            newgrid.Drop += user_row_Drop;
 
             // color block id
             System.Collections.Generic.Dictionary<string, string> dict

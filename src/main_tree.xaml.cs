@@ -24,7 +24,7 @@ namespace LandeVik
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void testdrop(object sender, DragEventArgs e)
+        private void user_row_Drop(object sender, DragEventArgs e)
         {
             // Children[3] is the Border around the head picture in every row built by
             // open_user_tree_list and close_user_tree_list, because the nickname, status text and
@@ -49,7 +49,7 @@ namespace LandeVik
         private void DragImage(object sender, MouseButtonEventArgs e)
         {
             Grid tmp = (Grid)sender;
-            // The id is stored before DoDragDrop, which blocks until the drop ends, so testdrop
+            // The id is stored before DoDragDrop, which blocks until the drop ends, so user_row_Drop
             // and group_user_Drop can compare against it or reuse it.
             MainWindow.user_check = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
 
@@ -212,7 +212,7 @@ namespace LandeVik
             Grid tmpp = new Grid();
             tmpp.AllowDrop = true;
             tmpp.MouseLeftButtonDown += DragImage;
-            tmpp.Drop += testdrop;
+            tmpp.Drop += user_row_Drop;
 
             tmpp.Width = 340;
             tmpp.Height = 45;
@@ -302,7 +302,7 @@ namespace LandeVik
                 popup_head.Width = 40;
                 popup_head.Height = 40;
                 popup_head.Source = bmpSource;
-                // The ToolTip carries the user id, and testdrop, DragImage and group_user_Drop
+                // The ToolTip carries the user id, and user_row_Drop, DragImage and group_user_Drop
                 // read it back from here.
                 popup_head.ToolTip = id;
                 Border border = new Border();
@@ -434,7 +434,7 @@ namespace LandeVik
             Grid tmpp = new Grid();
             tmpp.AllowDrop = true;
             tmpp.MouseLeftButtonDown += DragImage;
-            tmpp.Drop += testdrop;
+            tmpp.Drop += user_row_Drop;
 
             tmpp.Width = 340;
             tmpp.Height = 45;
