@@ -94,7 +94,7 @@ namespace LandeVik
         public static string rename_group_svr = "";
         public static bool rename_group_check = false;
 
-        public static string user_check = "";
+        public static string drag_user_id = "";
         public static bool drop_check = false;
 
 

@@ -32,12 +32,12 @@ namespace LandeVik
             // lookup and the same ones in DragImage and group_user_Drop.
             Grid tmp = (Grid)sender;
             String id = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
-            // user_check was set by DragImage when the drag began, so a match means the picture
+            // drag_user_id was set by DragImage when the drag began, so a match means the picture
             // was dropped back on its own row, and that opens the chat with that user. Drops on
             // other rows do nothing.
-            if(id == MainWindow.user_check)
+            if(id == MainWindow.drag_user_id)
             {
-                talk_to(MainWindow.user_check);
+                talk_to(MainWindow.drag_user_id);
             }
         }
 
@@ -51,7 +51,7 @@ namespace LandeVik
             Grid tmp = (Grid)sender;
             // The id is stored before DoDragDrop, which blocks until the drop ends, so user_row_Drop
             // and group_user_Drop can compare against it or reuse it.
-            MainWindow.user_check = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
+            MainWindow.drag_user_id = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
 
             // A separate Image outside the visual tree is handed to DoDragDrop as the drag source,
             // sharing only the row picture's Source.
@@ -75,15 +75,15 @@ namespace LandeVik
             // as a file, is ignored. The id is read from it the same way, through Children[3].
             Grid panelNew = e.Data.GetData(typeof(Grid)) as Grid;
             if (panelNew == null) return;
-            MainWindow.user_check = ((panelNew.Children[3] as Border).Child as Image).ToolTip.ToString();
-            string qq = solvirio_net.get_chatroom_invite(MainWindow.user_check, MainWindow.chat_server, MainWindow.chat_id);
+            MainWindow.drag_user_id = ((panelNew.Children[3] as Border).Child as Image).ToolTip.ToString();
+            string qq = solvirio_net.get_chatroom_invite(MainWindow.drag_user_id, MainWindow.chat_server, MainWindow.chat_id);
             // An empty reply from get_chatroom_invite is taken as a network failure, and any other
             // reply counts as a successful invite.
             if (qq == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
-            else MessageBox.Show((FindResource("main-groupjoin") as String) + user_check);
+            else MessageBox.Show((FindResource("main-groupjoin") as String) + drag_user_id);
         }
 
         /// <summary>
