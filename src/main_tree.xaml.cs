@@ -76,10 +76,10 @@ namespace LandeVik
             Grid panelNew = e.Data.GetData(typeof(Grid)) as Grid;
             if (panelNew == null) return;
             MainWindow.drag_user_id = ((panelNew.Children[3] as Border).Child as Image).ToolTip.ToString();
-            string qq = solvirio_net.get_chatroom_invite(MainWindow.drag_user_id, MainWindow.chat_server, MainWindow.chat_id);
+            string invite_reply = solvirio_net.get_chatroom_invite(MainWindow.drag_user_id, MainWindow.chat_server, MainWindow.chat_id);
             // An empty reply from get_chatroom_invite is taken as a network failure, and any other
             // reply counts as a successful invite.
-            if (qq == "")
+            if (invite_reply == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
