@@ -134,11 +134,11 @@ namespace LandeVik
 
             List<list_room> my_list_chat_room = new List<list_room>();
             my_list_chat_room = solvirio_net.get_list_chatroom();
-            int ccc = 0;
+            int index = 0;
             foreach (var item in my_list_chat_room)
             {
-                MainWindow.group_table.Add(item.room_id, ccc);
-                ccc++;
+                MainWindow.group_table.Add(item.room_id, index);
+                index++;
             }
         }
 
@@ -165,12 +165,12 @@ namespace LandeVik
                 my_list_user.Add(item.ToString());
             }
 
-            int ccc = 0;
+            int index = 0;
             for (int i = 0; i < my_list_user.Count; i++)
             {
-                string gg = my_list_user[i];
-                MainWindow.table.Add(gg, ccc);
-                ccc++;
+                string user_id = my_list_user[i];
+                MainWindow.table.Add(user_id, index);
+                index++;
             }
         }
 
