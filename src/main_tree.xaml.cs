@@ -267,18 +267,18 @@ namespace LandeVik
             // The status code picks an icon file by a two-digit name: 5 gives ficon_05.png and 12
             // gives ficon_12.png. A negative code such as -3 is already two characters, so it is
             // not padded, and it falls back to 00.
-            string hh = qq.status.ToString();
-            if (hh.Length < 2)
+            string icon_no = qq.status.ToString();
+            if (icon_no.Length < 2)
             {
-                hh = "0" + hh;
+                icon_no = "0" + icon_no;
             }
-            if (Convert.ToInt32(hh) < 0)
+            if (Convert.ToInt32(icon_no) < 0)
             {
-                hh = "00";
+                icon_no = "00";
             }
             string url = "";
             // Online and offline icons share file names and differ only by folder.
-            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + hh + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + hh + ".png";
+            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + icon_no + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + icon_no + ".png";
             BitmapImage myBitmapImage = new BitmapImage(new Uri(url));
             icon.Source = myBitmapImage;
             icon.Width = 24;
@@ -486,17 +486,17 @@ namespace LandeVik
 
 
             Image icon = new Image();
-            string hh = qq.status.ToString();
-            if (hh.Length < 2)
+            string icon_no = qq.status.ToString();
+            if (icon_no.Length < 2)
             {
-                hh = "0" + hh;
+                icon_no = "0" + icon_no;
             }
-            if (Convert.ToInt32(hh) < 0)
+            if (Convert.ToInt32(icon_no) < 0)
             {
-                hh = "00";
+                icon_no = "00";
             }
             string url = "";
-            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + hh + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + hh + ".png";
+            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + icon_no + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + icon_no + ".png";
             BitmapImage myBitmapImage = new BitmapImage(new Uri(url));
             icon.Source = myBitmapImage;
             icon.Width = 24;
