@@ -197,23 +197,23 @@ namespace LandeVik
             // 狀態顯示
             LIB_HTTP.http_lib.user_status my_user_status = solvirio_net.get_status(id);
 
-            bool port=false;
+            bool is_online=false;
             // Online only when login_ts is strictly greater than logout_ts; equal stamps count as
             // offline. Example: login 1500, logout 1200 gives online.
             if (System.Convert.ToInt32(my_user_status.login_ts) > System.Convert.ToInt32(my_user_status.logout_ts))
             {
-                port = true;
+                is_online = true;
             }
             else
             {
-                port = false;
+                is_online = false;
             }
 
             System.Windows.Controls.Label name = new System.Windows.Controls.Label();
             name.Content = my_user_status.nickname + " ("+id+")";
             name.FontSize = 14;
             // Offline friends get gray text here and a gray heart and avatar below.
-            if (!port) name.Foreground = System.Windows.Media.Brushes.Gray;
+            if (!is_online) name.Foreground = System.Windows.Media.Brushes.Gray;
             name.FontWeight = FontWeights.Bold;
             name.FontWeight = FontWeights.Bold;
             name.Margin = new Thickness(75, 0, 0, 0);
@@ -221,7 +221,7 @@ namespace LandeVik
 
             System.Windows.Controls.Label state = new System.Windows.Controls.Label();
             state.Content = my_user_status.status_msg;
-            if (!port) state.Foreground = System.Windows.Media.Brushes.Gray;
+            if (!is_online) state.Foreground = System.Windows.Media.Brushes.Gray;
             state.FontSize = 12;
             state.FontWeight = FontWeights.Bold;
             state.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
@@ -243,7 +243,7 @@ namespace LandeVik
             string hert_png = "";
 
             // Offline friends use the same icon number from the gray_heart folder.
-            if (port)
+            if (is_online)
                 hert_png = "pack://application:,,,/LandeVik;component/heart/ficon_" + my_hert + ".png";
             else
                 hert_png = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + my_hert + ".png";
@@ -273,7 +273,7 @@ namespace LandeVik
                 System.Windows.Controls.Image House_Image = new System.Windows.Controls.Image();
                 System.Drawing.Bitmap basebmp;
                 // The offline avatar goes through the gray decoder so it matches the gray text.
-                if (port)
+                if (is_online)
                     basebmp = solvirio_net.BitmapFromBase64(baseString);
                 else
                     basebmp = solvirio_net.gray_BitmapFromBase64(baseString);
@@ -302,7 +302,7 @@ namespace LandeVik
             {
                 System.Windows.Controls.Image House_Image = new System.Windows.Controls.Image();
                 string hert_pic = "";
-                if (port)
+                if (is_online)
                     hert_pic = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png";
                 else
                     hert_pic = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72_black.png";
