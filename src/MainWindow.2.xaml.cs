@@ -231,24 +231,24 @@ namespace LandeVik
             System.Windows.Controls.Image Heart_Image = new System.Windows.Controls.Image();
             // Status is padded to two digits to match the ficon_XX file names: 7 becomes "07", 12
             // stays "12". A negative value such as -1 or -12 falls to "00" below.
-            string my_hert = my_user_status.status.ToString();
-            if (my_hert.Length < 2)
+            string icon_no = my_user_status.status.ToString();
+            if (icon_no.Length < 2)
             {
-                my_hert = "0" + my_hert;
+                icon_no = "0" + icon_no;
             }
-            if (System.Convert.ToInt32(my_hert) < 0)
+            if (System.Convert.ToInt32(icon_no) < 0)
             {
-                my_hert = "00";
+                icon_no = "00";
             }
-            string hert_png = "";
+            string heart_uri = "";
 
             // Offline friends use the same icon number from the gray_heart folder.
             if (is_online)
-                hert_png = "pack://application:,,,/LandeVik;component/heart/ficon_" + my_hert + ".png";
+                heart_uri = "pack://application:,,,/LandeVik;component/heart/ficon_" + icon_no + ".png";
             else
-                hert_png = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + my_hert + ".png";
+                heart_uri = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + icon_no + ".png";
 
-            var bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri(hert_png));
+            var bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri(heart_uri));
             Heart_Image.Source = bitmap;
             Heart_Image.Width = 24;
             Heart_Image.Height = 24;
@@ -301,12 +301,12 @@ namespace LandeVik
             else
             {
                 System.Windows.Controls.Image House_Image = new System.Windows.Controls.Image();
-                string hert_pic = "";
+                string head_uri = "";
                 if (is_online)
-                    hert_pic = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png";
+                    head_uri = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png";
                 else
-                    hert_pic = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72_black.png";
-                var bitmap1 = new System.Windows.Media.Imaging.BitmapImage(new Uri(hert_pic));
+                    head_uri = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72_black.png";
+                var bitmap1 = new System.Windows.Media.Imaging.BitmapImage(new Uri(head_uri));
                 House_Image.Source = bitmap1;
 
                 House_Image.Width = 40;
