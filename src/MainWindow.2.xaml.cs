@@ -480,10 +480,10 @@ namespace LandeVik
             textBox10.Text = id_info["birthday_day"];
             textBox11.Text = id_info["nickname"];
 
-            string y = solvirio_net.get_my_picture();
-            if (y != "")
+            string my_picture = solvirio_net.get_my_picture();
+            if (my_picture != "")
             {
-                System.Drawing.Bitmap my_bmp = solvirio_net.BitmapFromBase64(y);
+                System.Drawing.Bitmap my_bmp = solvirio_net.BitmapFromBase64(my_picture);
                 IntPtr bitMapIntPtr = my_bmp.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource BitmapSource =
                     System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
@@ -509,18 +509,18 @@ namespace LandeVik
         /// </summary>
         public void heart_load()
         {
-            string hert_png = id_info["status"];
+            string icon_no = id_info["status"];
             // Same two-digit rule as the friend list: "5" becomes "05", and any negative value
             // becomes "00".
-            if (hert_png.Length < 2)
+            if (icon_no.Length < 2)
             {
-                hert_png = "0" + hert_png;
+                icon_no = "0" + icon_no;
             }
-            if (System.Convert.ToInt32(hert_png) < 0)
+            if (System.Convert.ToInt32(icon_no) < 0)
             {
-                hert_png = "00";
+                icon_no = "00";
             }
-            var hert_bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_"+hert_png+".png"));
+            var hert_bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_"+icon_no+".png"));
             image4.Source = hert_bitmap;
         }
 
