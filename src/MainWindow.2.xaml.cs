@@ -441,7 +441,7 @@ namespace LandeVik
 
                         // The map returns to the zoom and position last stored for this login_id;
                         // lat and lon are parsed with the current culture.
-                        MainMap.Zoom = (double)(sql_obj.get_last_loc(login_id).zoom);
+                        MainMap.Zoom = sql_obj.get_last_loc(login_id).zoom;
                         MainMap.DragButton = MouseButton.Left;
                         MainMap.Position = new GMap.NET.PointLatLng(double.Parse(sql_obj.get_last_loc(login_id).lat), double.Parse(sql_obj.get_last_loc(login_id).lon));
 
@@ -554,7 +554,7 @@ namespace LandeVik
                     string ret = solvirio_net.get_renew_password(passwordBox1.Password, passwordBox2.Password);
                     if (ret == "") { MessageBox.Show("sorry! Internet Error!"); return; }
                     JObject jsonObj = JObject.Parse(ret);
-                    string key, err;
+                    string err;
                     JToken value;
                     // The reply must hold an "err" key; TryGetValue leaves value null otherwise.
                     jsonObj.TryGetValue("err", out value);

@@ -106,7 +106,7 @@ namespace LandeVik
 
                                 Border bd1 = new Border();
                                 bd1.BorderThickness = new Thickness(1, 1, 1, 1);
-                                bd1.BorderBrush = (Brush)Brushes.Black;
+                                bd1.BorderBrush = Brushes.Black;
 
                                 bd1.Margin = new Thickness(start_x3, start_x4, 0, 0);
                                 bd1.Child = user_pic;
@@ -132,7 +132,7 @@ namespace LandeVik
 
                                 Border bd1 = new Border();
                                 bd1.BorderThickness = new Thickness(1, 1, 1, 1);
-                                bd1.BorderBrush = (Brush)Brushes.Black;
+                                bd1.BorderBrush = Brushes.Black;
                                 bd1.Margin = new Thickness(start_x3, start_x4, 0, 0);
                                 bd1.Child = user_pic;
                                 bd1.VerticalAlignment = VerticalAlignment.Top;
