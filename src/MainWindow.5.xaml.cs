@@ -415,19 +415,19 @@ namespace LandeVik
         {
             Right_next.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/next1.png"));
 
-            // in_sert_ok is table_pic.Count / 2 rounded up; 10 entries give 5 and 11 give 6.
-            int in_sert_ok = table_pic.Count / 2;
-            if (in_sert_ok * 2 < table_pic.Count)
-                in_sert_ok++;
+            // page_count is table_pic.Count / 2 rounded up; 10 entries give 5 and 11 give 6.
+            int page_count = table_pic.Count / 2;
+            if (page_count * 2 < table_pic.Count)
+                page_count++;
 
             // Each page step moves the strip by two entries and shows up to six, from map_page*2
             // through map_page*2+5. With 10 entries, pages 0, 1 and 2 show entries 0-5, 2-7 and
             // 4-9.
-            if (map_page + 1 < in_sert_ok)
+            if (map_page + 1 < page_count)
             {
                 map_page++;
-                int in_sert2 = (map_page * 2) + 5;
-                int in_sert3 = map_page * 2;
+                int last_index = (map_page * 2) + 5;
+                int first_index = map_page * 2;
                 if (map_page + 1 > 1)
                     Left_next.Visibility = Visibility.Visible;
                 // When the six-wide window reaches the last entry, the right arrow is hidden and
@@ -435,14 +435,14 @@ namespace LandeVik
                 if (6 + 2 * map_page >= table_pic.Count)
                 {
                     Right_next.Visibility = Visibility.Hidden;
-                    in_sert2 = table.Count;
-                    in_sert2--;
+                    last_index = table.Count;
+                    last_index--;
                 }
                 // The first four children of map_pop are kept. Every entry after them is rebuilt
                 // on each page change.
                 map_pop.Children.RemoveRange(4, map_pop.Children.Count - 4);
                 int d1 = 0;
-                for (int i = in_sert3; i <= in_sert2; i++)
+                for (int i = first_index; i <= last_index; i++)
                 {
                     Label lab1 = new Label();
                     lab1.Content = table_pic.ElementAt(i).Key;
@@ -539,27 +539,27 @@ namespace LandeVik
         {
             Left_next.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/next2.png"));
 
-            int in_sert_ok = table_pic.Count / 2;
-            if (in_sert_ok * 2 < table_pic.Count)
-                in_sert_ok++;
+            int page_count = table_pic.Count / 2;
+            if (page_count * 2 < table_pic.Count)
+                page_count++;
 
             // Only moves back when not already on page 0. The left arrow is hidden on reaching
             // page 0, and the right arrow is shown again while pages remain ahead.
             if (map_page + 1 > 1)
             {
                 map_page--;
-                int in_sert2 = (map_page * 2) + 5;
-                int in_sert3 = map_page * 2;
+                int last_index = (map_page * 2) + 5;
+                int first_index = map_page * 2;
                 // As on the right arrow, the end index stops at the last entry.
-                if (in_sert2 >= table_pic.Count)
-                    in_sert2 = table_pic.Count - 1;
+                if (last_index >= table_pic.Count)
+                    last_index = table_pic.Count - 1;
                 if (map_page + 1 == 1)
                     Left_next.Visibility = Visibility.Hidden;
-                if (map_page + 1 < in_sert_ok)
+                if (map_page + 1 < page_count)
                     Right_next.Visibility = Visibility.Visible;
                 map_pop.Children.RemoveRange(4, map_pop.Children.Count - 4);
                 int d1 = 0;
-                for (int i = in_sert3; i <= in_sert2; i++)
+                for (int i = first_index; i <= last_index; i++)
                 {
                     Label lab1 = new Label();
                     lab1.Content = table_pic.ElementAt(i).Key;
