@@ -52,7 +52,7 @@ namespace LandeVik
                         // px below its picture. Pictures step 85 px and labels 84 px per column,
                         // and both step 100 px per row. For example, the sixth result (i = 5) has
                         // its picture at (20,110) and its label at (20,170).
-                        int start_x3 = 20, start_x4 = 10, start_label_3 = 20, start_label_4 = 70;
+                        int pic_x = 20, pic_y = 10, label_x = 20, label_y = 70;
                         Grid gd = new Grid();
 
                         // Each array element is re-parsed as a JObject. Both "user_id" and
@@ -108,7 +108,7 @@ namespace LandeVik
                                 bd1.BorderThickness = new Thickness(1, 1, 1, 1);
                                 bd1.BorderBrush = Brushes.Black;
 
-                                bd1.Margin = new Thickness(start_x3, start_x4, 0, 0);
+                                bd1.Margin = new Thickness(pic_x, pic_y, 0, 0);
                                 bd1.Child = user_pic;
                                 bd1.VerticalAlignment = VerticalAlignment.Top;
                                 bd1.HorizontalAlignment = HorizontalAlignment.Left;
@@ -133,35 +133,35 @@ namespace LandeVik
                                 Border bd1 = new Border();
                                 bd1.BorderThickness = new Thickness(1, 1, 1, 1);
                                 bd1.BorderBrush = Brushes.Black;
-                                bd1.Margin = new Thickness(start_x3, start_x4, 0, 0);
+                                bd1.Margin = new Thickness(pic_x, pic_y, 0, 0);
                                 bd1.Child = user_pic;
                                 bd1.VerticalAlignment = VerticalAlignment.Top;
                                 bd1.HorizontalAlignment = HorizontalAlignment.Left;
                                 grd.Children.Add(bd1);
                             }
 
-                            start_x3 = start_x3 + 85;
+                            pic_x = pic_x + 85;
                             // After every fifth item (i = 4, 9, ...) the next picture starts a new
                             // row at x = 20.
                             if ((i + 1) % 5 == 0)
                             {
-                                start_x4 = start_x4 + 100;
-                                start_x3 = 20;
+                                pic_y = pic_y + 100;
+                                pic_x = 20;
                             }
 
                             Label user_name = new Label();
                             user_name.Content = user_id_s;
                             user_name.FontSize = 12;
-                            user_name.Margin = new Thickness(start_label_3, start_label_4, 0, 0);
+                            user_name.Margin = new Thickness(label_x, label_y, 0, 0);
 
 
                             // Labels step one pixel less than pictures, so the fifth label in a
                             // row starts 4 px left of its picture.
-                            start_label_3 = start_label_3 + 84;
+                            label_x = label_x + 84;
                             if ((i + 1) % 5 == 0)
                             {
-                                start_label_4 = start_label_4 + 100;
-                                start_label_3 = 20;
+                                label_y = label_y + 100;
+                                label_x = 20;
                             }
 
                             // The menu is attached to the item grid, so a right-click on either
