@@ -76,15 +76,15 @@ namespace LandeVik
                             // margins, not from grid rows or columns.
                             Grid grd = new Grid();
 
-                            string ada = MainWindow.solvirio_net.get_search_picture(user_id_s);
+                            string picture_s = MainWindow.solvirio_net.get_search_picture(user_id_s);
                             // An empty string from get_search_picture selects the bundled
                             // placeholder photo. Any other value is treated as base64 image data.
-                            if (ada != "")
+                            if (picture_s != "")
                             {
                                 Image user_pic = new Image();
                                 // The source keeps the decoded pixel size and is then
                                 // stretched to 64x64.
-                                System.Drawing.Bitmap bmp = MainWindow.solvirio_net.BitmapFromBase64(ada);
+                                System.Drawing.Bitmap bmp = MainWindow.solvirio_net.BitmapFromBase64(picture_s);
                                 IntPtr hBitmap1 = bmp.GetHbitmap();
                                 BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
                                 DeleteObject(hBitmap1);
@@ -458,11 +458,11 @@ namespace LandeVik
                     Grid.SetRow(lab1, 1);
                     map_pop.Children.Add(lab1);
 
-                    string ata = table_pic.ElementAt(i).Value;
-                    if (ata != "")
+                    string pic_str = table_pic.ElementAt(i).Value;
+                    if (pic_str != "")
                     {
                         Image slt1 = new Image();
-                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(ata);
+                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(pic_str);
                         IntPtr hBitmap1 = bmp.GetHbitmap();
                         BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
                         DeleteObject(hBitmap1);
@@ -573,11 +573,11 @@ namespace LandeVik
                     Grid.SetRow(lab1, 1);
                     map_pop.Children.Add(lab1);
 
-                    string ata = table_pic.ElementAt(i).Value;
-                    if (ata != "")
+                    string pic_str = table_pic.ElementAt(i).Value;
+                    if (pic_str != "")
                     {
                         Image slt1 = new Image();
-                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(ata);
+                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(pic_str);
                         IntPtr hBitmap1 = bmp.GetHbitmap();
                         BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
                         DeleteObject(hBitmap1);
