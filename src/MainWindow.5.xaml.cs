@@ -262,17 +262,17 @@ namespace LandeVik
             // The marker point sits get_rx(in_sert) pixels left of and above the view centre, and
             // b is twice that wide and tall, which centres b on the view. Width is cast to int
             // before halving, so a width of 301 gives a centre x of 150.
-            GMapMarker m4 = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
+            GMapMarker circleMarker = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
 
             // The marker at index 0 is replaced only when markers already exist. With an empty map
             // nothing is added here.
             if (MainMap2.HasItems)
             {
                 MainMap2.Markers.RemoveAt(0);
-                m4.Shape = b;
+                circleMarker.Shape = b;
                 b.Width = get_rx(in_sert) * 2;
                 b.Height = get_rx(in_sert) * 2;
-                MainMap2.Markers.Add(m4);
+                MainMap2.Markers.Add(circleMarker);
             }
         }
 
@@ -301,15 +301,15 @@ namespace LandeVik
                 in_sert = 500;
             }
 
-            GMapMarker m4 = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
+            GMapMarker circleMarker = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
 
             if (MainMap2.HasItems)
             {
                 MainMap2.Markers.RemoveAt(0);
-                m4.Shape = b;
+                circleMarker.Shape = b;
                 b.Width = get_rx(in_sert) * 2;
                 b.Height = get_rx(in_sert) * 2;
-                MainMap2.Markers.Add(m4);
+                MainMap2.Markers.Add(circleMarker);
             }
         }
 
@@ -336,15 +336,15 @@ namespace LandeVik
                 in_sert = 500;
             }
 
-            GMapMarker m4 = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
+            GMapMarker circleMarker = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
 
             if (MainMap2.HasItems)
             {
                 MainMap2.Markers.RemoveAt(0);
-                m4.Shape = b;
+                circleMarker.Shape = b;
                 b.Width = get_rx(in_sert) * 2;
                 b.Height = get_rx(in_sert) * 2;
-                MainMap2.Markers.Add(m4);
+                MainMap2.Markers.Add(circleMarker);
             }
         }
         #endregion
