@@ -44,13 +44,13 @@ namespace LandeVik
                         else
                         {
                             //----訪問server--取得搜尋結果
-                            Newtonsoft.Json.Linq.JArray tmp_j = solvirio_net.get_search(textBox6.Text);
+                            Newtonsoft.Json.Linq.JArray results = solvirio_net.get_search(textBox6.Text);
 
                             //----依照搜尋結果長度，建立treeview
-                            for (int i = 0; i < tmp_j.Count; i++)
+                            for (int i = 0; i < results.Count; i++)
                             {
                                 //----解JSON
-                                Newtonsoft.Json.Linq.JObject j = Newtonsoft.Json.Linq.JObject.Parse(((object)tmp_j[i]).ToString());
+                                Newtonsoft.Json.Linq.JObject j = Newtonsoft.Json.Linq.JObject.Parse(results[i].ToString());
                                 Newtonsoft.Json.Linq.JToken value;
                                 // Every result object must carry user_id, fullname and city;
                                 // TryGetValue leaves value null for a missing key.
@@ -246,13 +246,13 @@ namespace LandeVik
                             try
                             {
                                 //----訪問server--取得搜尋結果
-                                Newtonsoft.Json.Linq.JArray tmp_j = solvirio_net.get_search(textBox6.Text);
+                                Newtonsoft.Json.Linq.JArray results = solvirio_net.get_search(textBox6.Text);
 
                                 //----依照搜尋結果長度，建立treeview
-                                for (int i = 0; i < tmp_j.Count; i++)
+                                for (int i = 0; i < results.Count; i++)
                                 {
                                     //----解JSON
-                                    Newtonsoft.Json.Linq.JObject j = Newtonsoft.Json.Linq.JObject.Parse(((object)tmp_j[i]).ToString());
+                                    Newtonsoft.Json.Linq.JObject j = Newtonsoft.Json.Linq.JObject.Parse(results[i].ToString());
                                     Newtonsoft.Json.Linq.JToken value;
                                     j.TryGetValue("user_id", out value); string user_id = value.ToString();
                                     j.TryGetValue("fullname", out value); string fullname = value.ToString();
