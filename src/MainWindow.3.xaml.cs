@@ -512,9 +512,9 @@ namespace LandeVik
                             System.Windows.Controls.Grid child = new System.Windows.Controls.Grid();
 
                             string picture_s = solvirio_net.get_search_picture(all[i].user_id);
-                            // x_tmp is declared inside the loop body, so each click handler
+                            // member_id is declared inside the loop body, so each click handler
                             // captures its own member id.
-                            string x_tmp = all[i].user_id;
+                            string member_id = all[i].user_id;
                             if (picture_s != "")
                             {
                                 System.Windows.Controls.Image test = new System.Windows.Controls.Image();
@@ -534,8 +534,8 @@ namespace LandeVik
 
 
                                     // A contact's chat opens; anyone else is offered as a contact.
-                                    if (table.ContainsKey(x_tmp)) talk_to(x_tmp);
-                                    else add_user_function(x_tmp);
+                                    if (table.ContainsKey(member_id)) talk_to(member_id);
+                                    else add_user_function(member_id);
                                 };
 
                                 System.Windows.Controls.Border border = new System.Windows.Controls.Border();
@@ -575,8 +575,8 @@ namespace LandeVik
 
                                     // Same handling as in the picture branch above; the two
                                     // handlers must stay in step.
-                                    if (table.ContainsKey(x_tmp)) talk_to(x_tmp);
-                                    else add_user_function(x_tmp);
+                                    if (table.ContainsKey(member_id)) talk_to(member_id);
+                                    else add_user_function(member_id);
                                 };
                                 System.Windows.Controls.Border border = new System.Windows.Controls.Border();
                                 border.BorderThickness = new System.Windows.Thickness(1d, 1d, 1d, 1d);
@@ -598,7 +598,6 @@ namespace LandeVik
 
                             System.Windows.Controls.Label xx = new System.Windows.Controls.Label();
                             xx.Content = all[i].user_id;
-                            string xxs = all[i].user_id;
                             xx.FontSize = 12;
                             xx.Margin = new System.Windows.Thickness(x2Axis, y2Axis, 0, 0);
                             x2Axis += 84;
@@ -619,9 +618,9 @@ namespace LandeVik
                             p.Header = this.FindResource("main-adduser") as string;
                             p.Click += (s, ee) => {
 
-                                // xxs is declared inside the loop, so each menu item adds the
+                                // member_id is declared inside the loop, so each menu item adds the
                                 // member of its own tile.
-                                add_user_function(xxs);
+                                add_user_function(member_id);
 
                             };
 
