@@ -140,7 +140,7 @@ namespace LandeVik
             // Each row can start a drag and accept a drop; Drop is raised only because AllowDrop
             // is set.
             list_grid.MouseLeftButtonDown += new MouseButtonEventHandler(this.DragImage);
-            list_grid.Drop += new System.Windows.DragEventHandler(this.testdrop);
+            list_grid.Drop += new System.Windows.DragEventHandler(this.user_row_Drop);
 
             //掉轉循序用
             int my_id = table.Count;
@@ -197,23 +197,23 @@ namespace LandeVik
             // 狀態顯示
             LIB_HTTP.http_lib.user_status my_user_status = solvirio_net.get_status(id);
 
-            bool port=false;
+            bool is_online=false;
             // Online only when login_ts is strictly greater than logout_ts; equal stamps count as
             // offline. Example: login 1500, logout 1200 gives online.
             if (System.Convert.ToInt32(my_user_status.login_ts) > System.Convert.ToInt32(my_user_status.logout_ts))
             {
-                port = true;
+                is_online = true;
             }
             else
             {
-                port = false;
+                is_online = false;
             }
 
             System.Windows.Controls.Label name = new System.Windows.Controls.Label();
             name.Content = my_user_status.nickname + " ("+id+")";
             name.FontSize = 14;
             // Offline friends get gray text here and a gray heart and avatar below.
-            if (!port) name.Foreground = System.Windows.Media.Brushes.Gray;
+            if (!is_online) name.Foreground = System.Windows.Media.Brushes.Gray;
             name.FontWeight = FontWeights.Bold;
             name.FontWeight = FontWeights.Bold;
             name.Margin = new Thickness(75, 0, 0, 0);
@@ -221,7 +221,7 @@ namespace LandeVik
 
             System.Windows.Controls.Label state = new System.Windows.Controls.Label();
             state.Content = my_user_status.status_msg;
-            if (!port) state.Foreground = System.Windows.Media.Brushes.Gray;
+            if (!is_online) state.Foreground = System.Windows.Media.Brushes.Gray;
             state.FontSize = 12;
             state.FontWeight = FontWeights.Bold;
             state.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
@@ -231,24 +231,24 @@ namespace LandeVik
             System.Windows.Controls.Image Heart_Image = new System.Windows.Controls.Image();
             // Status is padded to two digits to match the ficon_XX file names: 7 becomes "07", 12
             // stays "12". A negative value such as -1 or -12 falls to "00" below.
-            string my_hert = my_user_status.status.ToString();
-            if (my_hert.Length < 2)
+            string icon_no = my_user_status.status.ToString();
+            if (icon_no.Length < 2)
             {
-                my_hert = "0" + my_hert;
+                icon_no = "0" + icon_no;
             }
-            if (System.Convert.ToInt32(my_hert) < 0)
+            if (System.Convert.ToInt32(icon_no) < 0)
             {
-                my_hert = "00";
+                icon_no = "00";
             }
-            string hert_png = "";
+            string heart_uri = "";
 
             // Offline friends use the same icon number from the gray_heart folder.
-            if (port)
-                hert_png = "pack://application:,,,/LandeVik;component/heart/ficon_" + my_hert + ".png";
+            if (is_online)
+                heart_uri = "pack://application:,,,/LandeVik;component/heart/ficon_" + icon_no + ".png";
             else
-                hert_png = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + my_hert + ".png";
+                heart_uri = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + icon_no + ".png";
 
-            var bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri(hert_png));
+            var bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri(heart_uri));
             Heart_Image.Source = bitmap;
             Heart_Image.Width = 24;
             Heart_Image.Height = 24;
@@ -273,7 +273,7 @@ namespace LandeVik
                 System.Windows.Controls.Image House_Image = new System.Windows.Controls.Image();
                 System.Drawing.Bitmap basebmp;
                 // The offline avatar goes through the gray decoder so it matches the gray text.
-                if (port)
+                if (is_online)
                     basebmp = solvirio_net.BitmapFromBase64(baseString);
                 else
                     basebmp = solvirio_net.gray_BitmapFromBase64(baseString);
@@ -301,12 +301,12 @@ namespace LandeVik
             else
             {
                 System.Windows.Controls.Image House_Image = new System.Windows.Controls.Image();
-                string hert_pic = "";
-                if (port)
-                    hert_pic = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png";
+                string head_uri = "";
+                if (is_online)
+                    head_uri = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72.png";
                 else
-                    hert_pic = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72_black.png";
-                var bitmap1 = new System.Windows.Media.Imaging.BitmapImage(new Uri(hert_pic));
+                    head_uri = "pack://application:,,,/LandeVik;component/Images/i_photo_72X72_black.png";
+                var bitmap1 = new System.Windows.Media.Imaging.BitmapImage(new Uri(head_uri));
                 House_Image.Source = bitmap1;
 
                 House_Image.Width = 40;
@@ -441,7 +441,7 @@ namespace LandeVik
 
                         // The map returns to the zoom and position last stored for this login_id;
                         // lat and lon are parsed with the current culture.
-                        MainMap.Zoom = (double)(sql_obj.get_last_loc(login_id).zoom);
+                        MainMap.Zoom = sql_obj.get_last_loc(login_id).zoom;
                         MainMap.DragButton = MouseButton.Left;
                         MainMap.Position = new GMap.NET.PointLatLng(double.Parse(sql_obj.get_last_loc(login_id).lat), double.Parse(sql_obj.get_last_loc(login_id).lon));
 
@@ -480,10 +480,10 @@ namespace LandeVik
             textBox10.Text = id_info["birthday_day"];
             textBox11.Text = id_info["nickname"];
 
-            string y = solvirio_net.get_my_picture();
-            if (y != "")
+            string my_picture = solvirio_net.get_my_picture();
+            if (my_picture != "")
             {
-                System.Drawing.Bitmap my_bmp = solvirio_net.BitmapFromBase64(y);
+                System.Drawing.Bitmap my_bmp = solvirio_net.BitmapFromBase64(my_picture);
                 IntPtr bitMapIntPtr = my_bmp.GetHbitmap();
                 System.Windows.Media.Imaging.BitmapSource BitmapSource =
                     System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
@@ -509,18 +509,18 @@ namespace LandeVik
         /// </summary>
         public void heart_load()
         {
-            string hert_png = id_info["status"];
+            string icon_no = id_info["status"];
             // Same two-digit rule as the friend list: "5" becomes "05", and any negative value
             // becomes "00".
-            if (hert_png.Length < 2)
+            if (icon_no.Length < 2)
             {
-                hert_png = "0" + hert_png;
+                icon_no = "0" + icon_no;
             }
-            if (System.Convert.ToInt32(hert_png) < 0)
+            if (System.Convert.ToInt32(icon_no) < 0)
             {
-                hert_png = "00";
+                icon_no = "00";
             }
-            var hert_bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_"+hert_png+".png"));
+            var hert_bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/LandeVik;component/heart/ficon_"+icon_no+".png"));
             image4.Source = hert_bitmap;
         }
 
@@ -554,7 +554,7 @@ namespace LandeVik
                     string ret = solvirio_net.get_renew_password(passwordBox1.Password, passwordBox2.Password);
                     if (ret == "") { MessageBox.Show("sorry! Internet Error!"); return; }
                     JObject jsonObj = JObject.Parse(ret);
-                    string key, err;
+                    string err;
                     JToken value;
                     // The reply must hold an "err" key; TryGetValue leaves value null otherwise.
                     jsonObj.TryGetValue("err", out value);

@@ -52,7 +52,7 @@ namespace LandeVik
                         // px below its picture. Pictures step 85 px and labels 84 px per column,
                         // and both step 100 px per row. For example, the sixth result (i = 5) has
                         // its picture at (20,110) and its label at (20,170).
-                        int start_x3 = 20, start_x4 = 10, start_label_3 = 20, start_label_4 = 70;
+                        int pic_x = 20, pic_y = 10, label_x = 20, label_y = 70;
                         Grid gd = new Grid();
 
                         // Each array element is re-parsed as a JObject. Both "user_id" and
@@ -76,15 +76,15 @@ namespace LandeVik
                             // margins, not from grid rows or columns.
                             Grid grd = new Grid();
 
-                            string ada = MainWindow.solvirio_net.get_search_picture(user_id_s);
+                            string picture_s = MainWindow.solvirio_net.get_search_picture(user_id_s);
                             // An empty string from get_search_picture selects the bundled
                             // placeholder photo. Any other value is treated as base64 image data.
-                            if (ada != "")
+                            if (picture_s != "")
                             {
                                 Image user_pic = new Image();
                                 // The source keeps the decoded pixel size and is then
                                 // stretched to 64x64.
-                                System.Drawing.Bitmap bmp = MainWindow.solvirio_net.BitmapFromBase64(ada);
+                                System.Drawing.Bitmap bmp = MainWindow.solvirio_net.BitmapFromBase64(picture_s);
                                 IntPtr hBitmap1 = bmp.GetHbitmap();
                                 BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
                                 DeleteObject(hBitmap1);
@@ -101,14 +101,14 @@ namespace LandeVik
                                 user_pic.MouseLeftButtonUp += delegate
                                 {
                                     if (table.ContainsKey(user_id_s)) talk_to(user_id_s);
-                                    else myevent(user_id_s);
+                                    else add_user_function(user_id_s);
                                 };
 
                                 Border bd1 = new Border();
                                 bd1.BorderThickness = new Thickness(1, 1, 1, 1);
-                                bd1.BorderBrush = (Brush)Brushes.Black;
+                                bd1.BorderBrush = Brushes.Black;
 
-                                bd1.Margin = new Thickness(start_x3, start_x4, 0, 0);
+                                bd1.Margin = new Thickness(pic_x, pic_y, 0, 0);
                                 bd1.Child = user_pic;
                                 bd1.VerticalAlignment = VerticalAlignment.Top;
                                 bd1.HorizontalAlignment = HorizontalAlignment.Left;
@@ -127,41 +127,41 @@ namespace LandeVik
                                 user_pic.MouseLeftButtonUp += delegate
                                 {
                                     if (table.ContainsKey(user_id_s)) talk_to(user_id_s);
-                                    else myevent(user_id_s);
+                                    else add_user_function(user_id_s);
                                 };
 
                                 Border bd1 = new Border();
                                 bd1.BorderThickness = new Thickness(1, 1, 1, 1);
-                                bd1.BorderBrush = (Brush)Brushes.Black;
-                                bd1.Margin = new Thickness(start_x3, start_x4, 0, 0);
+                                bd1.BorderBrush = Brushes.Black;
+                                bd1.Margin = new Thickness(pic_x, pic_y, 0, 0);
                                 bd1.Child = user_pic;
                                 bd1.VerticalAlignment = VerticalAlignment.Top;
                                 bd1.HorizontalAlignment = HorizontalAlignment.Left;
                                 grd.Children.Add(bd1);
                             }
 
-                            start_x3 = start_x3 + 85;
+                            pic_x = pic_x + 85;
                             // After every fifth item (i = 4, 9, ...) the next picture starts a new
                             // row at x = 20.
                             if ((i + 1) % 5 == 0)
                             {
-                                start_x4 = start_x4 + 100;
-                                start_x3 = 20;
+                                pic_y = pic_y + 100;
+                                pic_x = 20;
                             }
 
                             Label user_name = new Label();
                             user_name.Content = user_id_s;
                             user_name.FontSize = 12;
-                            user_name.Margin = new Thickness(start_label_3, start_label_4, 0, 0);
+                            user_name.Margin = new Thickness(label_x, label_y, 0, 0);
 
 
                             // Labels step one pixel less than pictures, so the fifth label in a
                             // row starts 4 px left of its picture.
-                            start_label_3 = start_label_3 + 84;
+                            label_x = label_x + 84;
                             if ((i + 1) % 5 == 0)
                             {
-                                start_label_4 = start_label_4 + 100;
-                                start_label_3 = 20;
+                                label_y = label_y + 100;
+                                label_x = 20;
                             }
 
                             // The menu is attached to the item grid, so a right-click on either
@@ -172,7 +172,7 @@ namespace LandeVik
                             mi1.Header = this.FindResource("main-adduser") as string;
                             mi1.Click += delegate
                             {
-                                myevent(user_id_s);
+                                add_user_function(user_id_s);
                             };
                             cmu.Items.Add(mi1);
 
@@ -262,17 +262,17 @@ namespace LandeVik
             // The marker point sits get_rx(in_sert) pixels left of and above the view centre, and
             // b is twice that wide and tall, which centres b on the view. Width is cast to int
             // before halving, so a width of 301 gives a centre x of 150.
-            GMapMarker m4 = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
+            GMapMarker circleMarker = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
 
             // The marker at index 0 is replaced only when markers already exist. With an empty map
             // nothing is added here.
             if (MainMap2.HasItems)
             {
                 MainMap2.Markers.RemoveAt(0);
-                m4.Shape = b;
+                circleMarker.Shape = b;
                 b.Width = get_rx(in_sert) * 2;
                 b.Height = get_rx(in_sert) * 2;
-                MainMap2.Markers.Add(m4);
+                MainMap2.Markers.Add(circleMarker);
             }
         }
 
@@ -301,15 +301,15 @@ namespace LandeVik
                 in_sert = 500;
             }
 
-            GMapMarker m4 = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
+            GMapMarker circleMarker = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
 
             if (MainMap2.HasItems)
             {
                 MainMap2.Markers.RemoveAt(0);
-                m4.Shape = b;
+                circleMarker.Shape = b;
                 b.Width = get_rx(in_sert) * 2;
                 b.Height = get_rx(in_sert) * 2;
-                MainMap2.Markers.Add(m4);
+                MainMap2.Markers.Add(circleMarker);
             }
         }
 
@@ -336,15 +336,15 @@ namespace LandeVik
                 in_sert = 500;
             }
 
-            GMapMarker m4 = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
+            GMapMarker circleMarker = new GMapMarker(MainMap2.FromLocalToLatLng((int)MainMap2.ActualWidth / 2 - get_rx(in_sert), (int)MainMap2.ActualHeight / 2 - get_rx(in_sert)));
 
             if (MainMap2.HasItems)
             {
                 MainMap2.Markers.RemoveAt(0);
-                m4.Shape = b;
+                circleMarker.Shape = b;
                 b.Width = get_rx(in_sert) * 2;
                 b.Height = get_rx(in_sert) * 2;
-                MainMap2.Markers.Add(m4);
+                MainMap2.Markers.Add(circleMarker);
             }
         }
         #endregion
@@ -415,19 +415,19 @@ namespace LandeVik
         {
             Right_next.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/next1.png"));
 
-            // in_sert_ok is table_pic.Count / 2 rounded up; 10 entries give 5 and 11 give 6.
-            int in_sert_ok = table_pic.Count / 2;
-            if (in_sert_ok * 2 < table_pic.Count)
-                in_sert_ok++;
+            // page_count is table_pic.Count / 2 rounded up; 10 entries give 5 and 11 give 6.
+            int page_count = table_pic.Count / 2;
+            if (page_count * 2 < table_pic.Count)
+                page_count++;
 
             // Each page step moves the strip by two entries and shows up to six, from map_page*2
             // through map_page*2+5. With 10 entries, pages 0, 1 and 2 show entries 0-5, 2-7 and
             // 4-9.
-            if (map_page + 1 < in_sert_ok)
+            if (map_page + 1 < page_count)
             {
                 map_page++;
-                int in_sert2 = (map_page * 2) + 5;
-                int in_sert3 = map_page * 2;
+                int last_index = (map_page * 2) + 5;
+                int first_index = map_page * 2;
                 if (map_page + 1 > 1)
                     Left_next.Visibility = Visibility.Visible;
                 // When the six-wide window reaches the last entry, the right arrow is hidden and
@@ -435,14 +435,14 @@ namespace LandeVik
                 if (6 + 2 * map_page >= table_pic.Count)
                 {
                     Right_next.Visibility = Visibility.Hidden;
-                    in_sert2 = table.Count;
-                    in_sert2--;
+                    last_index = table.Count;
+                    last_index--;
                 }
                 // The first four children of map_pop are kept. Every entry after them is rebuilt
                 // on each page change.
                 map_pop.Children.RemoveRange(4, map_pop.Children.Count - 4);
                 int d1 = 0;
-                for (int i = in_sert3; i <= in_sert2; i++)
+                for (int i = first_index; i <= last_index; i++)
                 {
                     Label lab1 = new Label();
                     lab1.Content = table_pic.ElementAt(i).Key;
@@ -458,11 +458,11 @@ namespace LandeVik
                     Grid.SetRow(lab1, 1);
                     map_pop.Children.Add(lab1);
 
-                    string ata = table_pic.ElementAt(i).Value;
-                    if (ata != "")
+                    string pic_str = table_pic.ElementAt(i).Value;
+                    if (pic_str != "")
                     {
                         Image slt1 = new Image();
-                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(ata);
+                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(pic_str);
                         IntPtr hBitmap1 = bmp.GetHbitmap();
                         BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
                         DeleteObject(hBitmap1);
@@ -539,27 +539,27 @@ namespace LandeVik
         {
             Left_next.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/next2.png"));
 
-            int in_sert_ok = table_pic.Count / 2;
-            if (in_sert_ok * 2 < table_pic.Count)
-                in_sert_ok++;
+            int page_count = table_pic.Count / 2;
+            if (page_count * 2 < table_pic.Count)
+                page_count++;
 
             // Only moves back when not already on page 0. The left arrow is hidden on reaching
             // page 0, and the right arrow is shown again while pages remain ahead.
             if (map_page + 1 > 1)
             {
                 map_page--;
-                int in_sert2 = (map_page * 2) + 5;
-                int in_sert3 = map_page * 2;
+                int last_index = (map_page * 2) + 5;
+                int first_index = map_page * 2;
                 // As on the right arrow, the end index stops at the last entry.
-                if (in_sert2 >= table_pic.Count)
-                    in_sert2 = table_pic.Count - 1;
+                if (last_index >= table_pic.Count)
+                    last_index = table_pic.Count - 1;
                 if (map_page + 1 == 1)
                     Left_next.Visibility = Visibility.Hidden;
-                if (map_page + 1 < in_sert_ok)
+                if (map_page + 1 < page_count)
                     Right_next.Visibility = Visibility.Visible;
                 map_pop.Children.RemoveRange(4, map_pop.Children.Count - 4);
                 int d1 = 0;
-                for (int i = in_sert3; i <= in_sert2; i++)
+                for (int i = first_index; i <= last_index; i++)
                 {
                     Label lab1 = new Label();
                     lab1.Content = table_pic.ElementAt(i).Key;
@@ -573,11 +573,11 @@ namespace LandeVik
                     Grid.SetRow(lab1, 1);
                     map_pop.Children.Add(lab1);
 
-                    string ata = table_pic.ElementAt(i).Value;
-                    if (ata != "")
+                    string pic_str = table_pic.ElementAt(i).Value;
+                    if (pic_str != "")
                     {
                         Image slt1 = new Image();
-                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(ata);
+                        System.Drawing.Bitmap bmp = solvirio_net.BitmapFromBase64(pic_str);
                         IntPtr hBitmap1 = bmp.GetHbitmap();
                         BitmapSource file = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap1, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
                         DeleteObject(hBitmap1);

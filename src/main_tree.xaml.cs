@@ -24,7 +24,7 @@ namespace LandeVik
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void testdrop(object sender, DragEventArgs e)
+        private void user_row_Drop(object sender, DragEventArgs e)
         {
             // Children[3] is the Border around the head picture in every row built by
             // open_user_tree_list and close_user_tree_list, because the nickname, status text and
@@ -32,12 +32,12 @@ namespace LandeVik
             // lookup and the same ones in DragImage and group_user_Drop.
             Grid tmp = (Grid)sender;
             String id = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
-            // user_check was set by DragImage when the drag began, so a match means the picture
+            // drag_user_id was set by DragImage when the drag began, so a match means the picture
             // was dropped back on its own row, and that opens the chat with that user. Drops on
             // other rows do nothing.
-            if(id == MainWindow.user_check)
+            if(id == MainWindow.drag_user_id)
             {
-                talk_to(MainWindow.user_check);
+                talk_to(MainWindow.drag_user_id);
             }
         }
 
@@ -49,9 +49,9 @@ namespace LandeVik
         private void DragImage(object sender, MouseButtonEventArgs e)
         {
             Grid tmp = (Grid)sender;
-            // The id is stored before DoDragDrop, which blocks until the drop ends, so testdrop
+            // The id is stored before DoDragDrop, which blocks until the drop ends, so user_row_Drop
             // and group_user_Drop can compare against it or reuse it.
-            MainWindow.user_check = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
+            MainWindow.drag_user_id = ((tmp.Children[3] as Border).Child as Image).ToolTip.ToString();
 
             // A separate Image outside the visual tree is handed to DoDragDrop as the drag source,
             // sharing only the row picture's Source.
@@ -75,15 +75,15 @@ namespace LandeVik
             // as a file, is ignored. The id is read from it the same way, through Children[3].
             Grid panelNew = e.Data.GetData(typeof(Grid)) as Grid;
             if (panelNew == null) return;
-            MainWindow.user_check = ((panelNew.Children[3] as Border).Child as Image).ToolTip.ToString();
-            string qq = solvirio_net.get_chatroom_invite(MainWindow.user_check, MainWindow.chat_server, MainWindow.chat_id);
+            MainWindow.drag_user_id = ((panelNew.Children[3] as Border).Child as Image).ToolTip.ToString();
+            string invite_reply = solvirio_net.get_chatroom_invite(MainWindow.drag_user_id, MainWindow.chat_server, MainWindow.chat_id);
             // An empty reply from get_chatroom_invite is taken as a network failure, and any other
             // reply counts as a successful invite.
-            if (qq == "")
+            if (invite_reply == "")
             {
                 MessageBox.Show("sorry! Internet Error!");
             }
-            else MessageBox.Show((FindResource("main-groupjoin") as String) + user_check);
+            else MessageBox.Show((FindResource("main-groupjoin") as String) + drag_user_id);
         }
 
         /// <summary>
@@ -134,11 +134,11 @@ namespace LandeVik
 
             List<list_room> my_list_chat_room = new List<list_room>();
             my_list_chat_room = solvirio_net.get_list_chatroom();
-            int ccc = 0;
+            int index = 0;
             foreach (var item in my_list_chat_room)
             {
-                MainWindow.group_table.Add(item.room_id, ccc);
-                ccc++;
+                MainWindow.group_table.Add(item.room_id, index);
+                index++;
             }
         }
 
@@ -165,12 +165,12 @@ namespace LandeVik
                 my_list_user.Add(item.ToString());
             }
 
-            int ccc = 0;
+            int index = 0;
             for (int i = 0; i < my_list_user.Count; i++)
             {
-                string gg = my_list_user[i];
-                MainWindow.table.Add(gg, ccc);
-                ccc++;
+                string user_id = my_list_user[i];
+                MainWindow.table.Add(user_id, index);
+                index++;
             }
         }
 
@@ -212,7 +212,7 @@ namespace LandeVik
             Grid tmpp = new Grid();
             tmpp.AllowDrop = true;
             tmpp.MouseLeftButtonDown += DragImage;
-            tmpp.Drop += testdrop;
+            tmpp.Drop += user_row_Drop;
 
             tmpp.Width = 340;
             tmpp.Height = 45;
@@ -267,18 +267,18 @@ namespace LandeVik
             // The status code picks an icon file by a two-digit name: 5 gives ficon_05.png and 12
             // gives ficon_12.png. A negative code such as -3 is already two characters, so it is
             // not padded, and it falls back to 00.
-            string hh = qq.status.ToString();
-            if (hh.Length < 2)
+            string icon_no = qq.status.ToString();
+            if (icon_no.Length < 2)
             {
-                hh = "0" + hh;
+                icon_no = "0" + icon_no;
             }
-            if (Convert.ToInt32(hh) < 0)
+            if (Convert.ToInt32(icon_no) < 0)
             {
-                hh = "00";
+                icon_no = "00";
             }
             string url = "";
             // Online and offline icons share file names and differ only by folder.
-            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + hh + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + hh + ".png";
+            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + icon_no + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + icon_no + ".png";
             BitmapImage myBitmapImage = new BitmapImage(new Uri(url));
             icon.Source = myBitmapImage;
             icon.Width = 24;
@@ -302,7 +302,7 @@ namespace LandeVik
                 popup_head.Width = 40;
                 popup_head.Height = 40;
                 popup_head.Source = bmpSource;
-                // The ToolTip carries the user id, and testdrop, DragImage and group_user_Drop
+                // The ToolTip carries the user id, and user_row_Drop, DragImage and group_user_Drop
                 // read it back from here.
                 popup_head.ToolTip = id;
                 Border border = new Border();
@@ -434,7 +434,7 @@ namespace LandeVik
             Grid tmpp = new Grid();
             tmpp.AllowDrop = true;
             tmpp.MouseLeftButtonDown += DragImage;
-            tmpp.Drop += testdrop;
+            tmpp.Drop += user_row_Drop;
 
             tmpp.Width = 340;
             tmpp.Height = 45;
@@ -486,17 +486,17 @@ namespace LandeVik
 
 
             Image icon = new Image();
-            string hh = qq.status.ToString();
-            if (hh.Length < 2)
+            string icon_no = qq.status.ToString();
+            if (icon_no.Length < 2)
             {
-                hh = "0" + hh;
+                icon_no = "0" + icon_no;
             }
-            if (Convert.ToInt32(hh) < 0)
+            if (Convert.ToInt32(icon_no) < 0)
             {
-                hh = "00";
+                icon_no = "00";
             }
             string url = "";
-            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + hh + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + hh + ".png";
+            if (is_online) url = "pack://application:,,,/LandeVik;component/heart/ficon_" + icon_no + ".png"; else url = "pack://application:,,,/LandeVik;component/gray_heart/ficon_" + icon_no + ".png";
             BitmapImage myBitmapImage = new BitmapImage(new Uri(url));
             icon.Source = myBitmapImage;
             icon.Width = 24;
@@ -595,7 +595,7 @@ namespace LandeVik
         /// 按下用戶輸入
         /// </summary>
         /// <param name="id"></param>
-        private void myevent(string id)
+        private void add_user_function(string id)
         {
             // A contact already in table is only reported; anyone else is offered as a contact.
             if (table.ContainsKey(id))
