@@ -323,8 +323,7 @@ namespace LandeVik
 
         public Paragraph ParseChat(string message)
         {
-            int aaa = 0;
-            string old = message;
+            int text_start = 0;
             Paragraph p = new Paragraph();
             string message_copy = message;
             List<int> all_span = new List<int>();
@@ -336,66 +335,63 @@ namespace LandeVik
                 all_span.Add(match.Index);
                 all_span2.Add(match.Value);
             }
-            string nnn = "";
             int ii = 0;
             foreach (int x in all_span)
             {
                 Image i = new Image();
-                string tttt = message_copy.Substring(aaa, x - aaa);
+                string text_before = message_copy.Substring(text_start, x - text_start);
                 Boolean done = false;
-                string tttt2 = "";
+                string emo_code = "";
                 if (all_span2[ii].Length == 8)
-                    aaa = x + 8;
+                    text_start = x + 8;
                 else
-                    aaa = x + 9;
+                    text_start = x + 9;
                 try
                 {
                     string s2 = "";
                     if (all_span2[ii].Length == 8)
                     {
-                        tttt2 = all_span2[ii].Substring(2, 4);
-                        s2 = "pack://application:,,,/LandeVik;component/emo/eicon_" + tttt2 + ".png";
+                        emo_code = all_span2[ii].Substring(2, 4);
+                        s2 = "pack://application:,,,/LandeVik;component/emo/eicon_" + emo_code + ".png";
                     }
                     else if (all_span2[ii].Length == 9)
                     {
-                        tttt2 = all_span2[ii].Substring(2, 5);
-                        s2 = "pack://application:,,,/LandeVik;component/emo_new/eicon_" + tttt2 + ".png";
+                        emo_code = all_span2[ii].Substring(2, 5);
+                        s2 = "pack://application:,,,/LandeVik;component/emo_new/eicon_" + emo_code + ".png";
                     }
                     BitmapImage bitmapImage = new BitmapImage(new Uri(s2));
-                    i.Source = (ImageSource)bitmapImage;
+                    i.Source = bitmapImage;
                     i.Height = 25;
                     i.Width = 25;
                     i.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     i.VerticalAlignment = System.Windows.VerticalAlignment.Top;
                     i.Margin = new Thickness(0, 0, 0, 0);
-                    i.Name = "n" + tttt2.ToString();
+                    i.Name = "n" + emo_code;
                     done = true;
                 }
                 catch
                 {
                     done = false;
                     if (all_span2[ii].Length == 8)
-                        tttt2 = "((" + all_span2[ii].Substring(2, 4) + "))";
+                        emo_code = "((" + all_span2[ii].Substring(2, 4) + "))";
                     else if (all_span2[ii].Length == 9)
-                        tttt2 = "((" + all_span2[ii].Substring(2, 5) + "))";
+                        emo_code = "((" + all_span2[ii].Substring(2, 5) + "))";
                 }
-                nnn += tttt;
                 
                 
-                p.Inlines.Add(new Run(tttt));
+                p.Inlines.Add(new Run(text_before));
                 
                 if (done == true)
                     p.Inlines.Add(i);
                 else
-                    p.Inlines.Add(new Run(tttt2));
+                    p.Inlines.Add(new Run(emo_code));
                 ii++;
             }
-            string tttt3 = message_copy.Substring(aaa, message_copy.Length - aaa);
-            nnn += tttt3;
+            string text_after = message_copy.Substring(text_start, message_copy.Length - text_start);
             
-            p.Inlines.Add(new Run(tttt3));
+            p.Inlines.Add(new Run(text_after));
             
-            return (Paragraph)p;
+            return p;
         }
         public void main_close()
         {
