@@ -58,16 +58,16 @@ namespace LandeVik
                 // Members with no entry in table keep their room order at the end.
                 foreach (string s in chatroom.room_user_id)
                 {
-                    bool isoffline = false;
+                    bool isonline = false;
                     if (table.ContainsKey(s))
                     {
                         // check state
-                        if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080") isoffline = false;
-                        else isoffline = true;
+                        if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080") isonline = false;
+                        else isonline = true;
                         // Members whose label is not gray are inserted at the front, so their
                         // order reverses. Gray and unknown ids keep room order at the back.
                         // Example: A gray, B and C not gray gives C, B, A.
-                        if (isoffline) list_user_order.Insert(0, s);
+                        if (isonline) list_user_order.Insert(0, s);
                         else list_user_order.Add(s);
                     }
                     else
@@ -83,23 +83,23 @@ namespace LandeVik
                     if (login_id != s)
                     {
                         string heart = "";
-                        bool isoffline = false;
+                        bool isonline = false;
                         if (table.ContainsKey(s))
                         {
                             heart = (((tree_list.Items[table[s]] as Grid).Children[2]) as Image).Source.ToString();
                             // check state
                             if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080")
                             {
-                                isoffline = false;
+                                isonline = false;
                             }
-                            else isoffline = true;
+                            else isonline = true;
                             heart = heart.Substring(heart.IndexOf("ficon_") + 6, 2);
                         }
                         else
                         {
                             // A member not in the contact list shows heart "00" and offline text.
                             heart = "00";
-                            isoffline = false;
+                            isonline = false;
                         }
                         bc_group++;
                         Rectangle Rectan_group = new Rectangle();
@@ -127,9 +127,9 @@ namespace LandeVik
                         if (table.ContainsKey(s))
                         {
                             user_grid_list.ix = s;
-                            // The suffix depends on the isoffline flag computed above: main-online
+                            // The suffix depends on the isonline flag computed above: main-online
                             // when it is true.
-                            if (isoffline)
+                            if (isonline)
                                 user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-online");
                             else
                                 user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-offline");
