@@ -178,8 +178,8 @@ namespace LandeVik {
             tree_list.Items.Insert(table[id], newgrid);
         }
 
-        private void talk_to(string GridName) {         // Click contact id to fast talk.
-            if ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children.Count == 9) grid1.IsEnabled = false;
+        private void talk_to(string contact_id) {         // Click contact id to fast talk.
+            if ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children.Count == 9) grid1.IsEnabled = false;
             else grid1.IsEnabled = true;
             chat_way = "chat";
             talk_page = "message";
@@ -190,7 +190,7 @@ namespace LandeVik {
             image7.ToolTip = FindResource("main-chatway") as string;
 
             // Get the contact's unread message counter from the database.
-            string ct = sql_obj.get_msg_counter(login_id, GridName);
+            string ct = sql_obj.get_msg_counter(login_id, contact_id);
             // Update top of bulk message counter.
             int leftmesg = System.Convert.ToInt32(label22.Content);
             leftmesg = leftmesg - System.Convert.ToInt32(ct);
@@ -203,15 +203,15 @@ namespace LandeVik {
                 image5.Visibility = System.Windows.Visibility.Visible;
             }
             // Set the contact's counter to zero in database.
-            sql_obj.set_msg_counter(login_id, GridName, "0");
-            if (System.Convert.ToInt32(ct) != 0) set_zero(GridName);
+            sql_obj.set_msg_counter(login_id, contact_id, "0");
+            if (System.Convert.ToInt32(ct) != 0) set_zero(contact_id);
 
             tabItem7.IsSelected = true;
             // message: date, id, nickname, type, message
             // type-list: chat, sendloc, findloc...
             System.Collections.Generic.List<SQL_LIB.sql_class.sqlite_data> data
                     = new System.Collections.Generic.List<SQL_LIB.sql_class.sqlite_data>();
-            chat_id = GridName;
+            chat_id = contact_id;
             data = sql_obj.get_data_sqlite(login_id, chat_id);
             grid_tmp.Children.Clear();
             if (System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) > 0) grid_tmp.RowDefinitions.RemoveRange(0, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions));
@@ -419,8 +419,8 @@ namespace LandeVik {
             mod = "chat";
             tabControl2.Visibility = Visibility.Hidden;
             grid1.Visibility = Visibility.Visible;
-            label15.Content = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[0] as System.Windows.Controls.Label).Content.ToString();
-            string pic = table_pic[GridName];
+            label15.Content = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[0] as System.Windows.Controls.Label).Content.ToString();
+            string pic = table_pic[contact_id];
             if (pic != "") {
                 System.Windows.Controls.Image a = new System.Windows.Controls.Image();
                 System.Drawing.Bitmap bm = solvirio_net.BitmapFromBase64(pic);
@@ -435,15 +435,15 @@ namespace LandeVik {
                 image2.Source = nang;
             }
 
-            label16.Content = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[7] as System.Windows.Controls.Label).Content.ToString();
-            label23.Text = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[1] as System.Windows.Controls.Label).Content.ToString();
+            label16.Content = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[7] as System.Windows.Controls.Label).Content.ToString();
+            label23.Text = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[1] as System.Windows.Controls.Label).Content.ToString();
             string emo = "";
-            emo = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[2] as System.Windows.Controls.Image).Source.ToString();
+            emo = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[2] as System.Windows.Controls.Image).Source.ToString();
             emo = emo.Substring(emo.IndexOf("ficon_") + 6, 2);
             System.Windows.Media.Imaging.BitmapImage emoo = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("pack://application:,,,/LandeVik;component/heart/ficon_" + emo + ".png"));
             image11.Source = emoo;
-            string lin = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[5] as System.Windows.Controls.Label).Content.ToString();
-            string lout = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[4] as System.Windows.Controls.Label).Content.ToString();
+            string lin = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[5] as System.Windows.Controls.Label).Content.ToString();
+            string lout = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[4] as System.Windows.Controls.Label).Content.ToString();
             bool lstatus = false;
             try {
                 if (System.Convert.ToInt32(lin) > System.Convert.ToInt32(lout)) lstatus = true;
