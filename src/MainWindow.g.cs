@@ -280,15 +280,15 @@ namespace LandeVik {
                     string jsonmsg = i.json_msg;
 
                     Newtonsoft.Json.Linq.JObject jo = Newtonsoft.Json.Linq.JObject.Parse(jsonmsg);
-                    Newtonsoft.Json.Linq.JToken xxx, yyy;
-                    jo.TryGetValue("msg", out xxx);
-                    Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(xxx.ToString());
-                    jo2.TryGetValue("lat", out xxx);
-                    string aa = xxx.ToString();
-                    jo2.TryGetValue("lon", out xxx);
-                    string bb = xxx.ToString();
+                    Newtonsoft.Json.Linq.JToken token;
+                    jo.TryGetValue("msg", out token);
+                    Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(token.ToString());
+                    jo2.TryGetValue("lat", out token);
+                    string lat = token.ToString();
+                    jo2.TryGetValue("lon", out token);
+                    string lon = token.ToString();
                     locicon.MouseLeftButtonUp += (MouseButtonEventHandler)delegate (object sender0, MouseButtonEventArgs e0) {
-                        chat_map("sendloc", aa, bb, "0");
+                        chat_map("sendloc", lat, lon, "0");
                     };
                     locicon.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     System.Windows.Controls.Grid locgrid = new System.Windows.Controls.Grid();
@@ -327,11 +327,11 @@ namespace LandeVik {
                         data2 = i.message;
                     } else {
                         Newtonsoft.Json.Linq.JObject jo = Newtonsoft.Json.Linq.JObject.Parse(i.json_msg);
-                        Newtonsoft.Json.Linq.JToken xxx;
-                        jo.TryGetValue("msg", out xxx);
-                        Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(xxx.ToString());
-                        jo2.TryGetValue("photo", out xxx);
-                        data2 = xxx.ToString();
+                        Newtonsoft.Json.Linq.JToken token;
+                        jo.TryGetValue("msg", out token);
+                        Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(token.ToString());
+                        jo2.TryGetValue("photo", out token);
+                        data2 = token.ToString();
                     }
                     System.Windows.Controls.Image imagesource = new System.Windows.Controls.Image();
                     System.Drawing.Bitmap bmds = solvirio_net.BitmapFromBase64(data2);
