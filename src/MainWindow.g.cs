@@ -334,31 +334,31 @@ namespace LandeVik {
                         data2 = token.ToString();
                     }
                     System.Windows.Controls.Image imagesource = new System.Windows.Controls.Image();
-                    System.Drawing.Bitmap bmds = solvirio_net.BitmapFromBase64(data2);
-                    IntPtr ptrds = bmds.GetHbitmap();
-                    System.Windows.Media.Imaging.BitmapSource bsds = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptrds, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmds.Width, bmds.Height));
-                    DeleteObject(ptrds);
-                    bmds.Dispose();
-                    if (bsds.Width > 300) {
+                    System.Drawing.Bitmap photo_bitmap = solvirio_net.BitmapFromBase64(data2);
+                    IntPtr photo_hbitmap = photo_bitmap.GetHbitmap();
+                    System.Windows.Media.Imaging.BitmapSource photo_src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(photo_hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(photo_bitmap.Width, photo_bitmap.Height));
+                    DeleteObject(photo_hbitmap);
+                    photo_bitmap.Dispose();
+                    if (photo_src.Width > 300) {
                         imagesource.Width = 300;
-                        imagesource.Height = (int) ((double) 300 / bsds.Width * bsds.Height);
+                        imagesource.Height = (int) (300 / photo_src.Width * photo_src.Height);
                     } else {
-                        imagesource.Width = bsds.Width;
-                        imagesource.Height = bsds.Height;
+                        imagesource.Width = photo_src.Width;
+                        imagesource.Height = photo_src.Height;
                     }
                     imagesource.Margin = new System.Windows.Thickness(0, 0, 0, 0);
-                    imagesource.Source = bsds;
+                    imagesource.Source = photo_src;
                     imagesource.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                    System.Windows.Controls.Border moneylocklayer = new System.Windows.Controls.Border();
-                    moneylocklayer.BorderThickness = new System.Windows.Thickness(2, 2, 2, 2);
-                    moneylocklayer.BorderBrush = System.Windows.Media.Brushes.Black;
-                    moneylocklayer.Margin = new System.Windows.Thickness(0, 2, 0, 2);
-                    moneylocklayer.Child = imagesource;
-                    moneylocklayer.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-                    moneylocklayer.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                    System.Windows.Controls.Grid.SetRow(moneylocklayer, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) - 1);
-                    System.Windows.Controls.Grid.SetColumn(moneylocklayer, 1);
-                    grid_tmp.Children.Add(moneylocklayer);
+                    System.Windows.Controls.Border photo_border = new System.Windows.Controls.Border();
+                    photo_border.BorderThickness = new System.Windows.Thickness(2, 2, 2, 2);
+                    photo_border.BorderBrush = System.Windows.Media.Brushes.Black;
+                    photo_border.Margin = new System.Windows.Thickness(0, 2, 0, 2);
+                    photo_border.Child = imagesource;
+                    photo_border.VerticalAlignment = System.Windows.VerticalAlignment.Top;
+                    photo_border.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                    System.Windows.Controls.Grid.SetRow(photo_border, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) - 1);
+                    System.Windows.Controls.Grid.SetColumn(photo_border, 1);
+                    grid_tmp.Children.Add(photo_border);
                 }
                     
                 System.Windows.Controls.Grid.SetRow(nickname, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) - 1);
