@@ -40,7 +40,7 @@ namespace LandeVik
             { 
                 string filename = dlg0.FileName;
 
-                string tmppp = this.db_local + "\\temp.jpg";
+                string temp_jpg = this.db_local + "\\temp.jpg";
 
                 // open bitmap from filename 
                 Uri uri = new Uri(filename);
@@ -89,7 +89,7 @@ namespace LandeVik
 
                 // temp.jpg in db_local is overwritten on every send, and it is deleted once the
                 // row has been built.
-                FileStream stream = new FileStream(tmppp, FileMode.Create);
+                FileStream stream = new FileStream(temp_jpg, FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(src0));
                 encoder.Save(stream);
@@ -99,10 +99,10 @@ namespace LandeVik
                 string reply_spoke = "";
 
                  // The photo is sent as Base64 of the JPEG just written, not of the picked file.
-                 if(chat_way == "chat") reply_spoke = solvirio_net.pic_send(chat_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                 if(chat_way == "chat") reply_spoke = solvirio_net.pic_send(chat_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                 if (chat_way == "chatroom")
-                    reply_spoke = solvirio_net.get_chatroom_speak_pic(chat_server, chat_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                    reply_spoke = solvirio_net.get_chatroom_speak_pic(chat_server, chat_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                  // An empty reply closes the window before anything is stored or shown.
                  if (reply_spoke == "")
@@ -116,9 +116,9 @@ namespace LandeVik
                 MessageBoxResult mb_result = System.Windows.MessageBox.Show(this.FindResource("main-pic-ok") as string);
 
                 if(chat_way == "chatroom" && reply_spoke != "")
-                    sql_obj.add_new_msg_group(login_id, chat_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)), "", "", "photo", reply_spoke);
+                    sql_obj.add_new_msg_group(login_id, chat_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)), "", "", "photo", reply_spoke);
                 else if (chat_way == "chat" && reply_spoke != "")
-                    sql_obj.add_new_msg(login_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)), "", "", "photo", reply_spoke);
+                    sql_obj.add_new_msg(login_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)), "", "", "photo", reply_spoke);
 
                  RowDefinition tmpRow_0 = new RowDefinition();
                  tmpRow_0.Height = GridLength.Auto;
@@ -170,7 +170,7 @@ namespace LandeVik
 
 
 
-                 System.Drawing.Bitmap sent = solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                 System.Drawing.Bitmap sent = solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
                  IntPtr hBitmap = sent.GetHbitmap();
                  BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(sent.Width, sent.Height));
                  DeleteObject(hBitmap);
@@ -216,7 +216,7 @@ namespace LandeVik
                  grid_tmp.Children.Add(testBorderq3);
                  grid_tmp.Children.Add(tmp_Label_tm);
 
-                File.Delete(tmppp);
+                File.Delete(temp_jpg);
 
             }
         }
@@ -588,7 +588,7 @@ namespace LandeVik
             {
                 string filename = dlg0.FileName;
 
-                string tmppp = AppDomain.CurrentDomain.BaseDirectory + "\\temp.jpg";
+                string temp_jpg = AppDomain.CurrentDomain.BaseDirectory + "\\temp.jpg";
 
                 // The profile picture is requested at 128 by 128.
                 System.Drawing.Bitmap resized222 = ResizeImage(filename, 128, 128);
@@ -597,13 +597,13 @@ namespace LandeVik
                 DeleteObject(hBitmap222);
                 resized222.Dispose();
 
-                FileStream stream = new FileStream(tmppp, FileMode.Create);
+                FileStream stream = new FileStream(temp_jpg, FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(src222));
                 encoder.Save(stream);
                 stream.Close();
 
-                string tmp33 = solvirio_net.get_renew_picture(Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                string tmp33 = solvirio_net.get_renew_picture(Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                 // An empty reply means the upload failed, and the shown pictures stay unchanged.
                 if (tmp33 == "")
@@ -617,7 +617,7 @@ namespace LandeVik
                     // after the server accepted the upload.
                     this.image1.Source = this.image3.Source = src222;
 
-                    File.Delete(tmppp);
+                    File.Delete(temp_jpg);
                     MessageBoxResult result = System.Windows.MessageBox.Show(this.FindResource("main-tab-2-pic-ok") as string);
                 }
 
