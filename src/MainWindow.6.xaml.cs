@@ -425,29 +425,29 @@ namespace LandeVik
                             text_tmp = text_tmp.Substring(0, text_tmp.Length - 2);
 
 
-                            // The map size comes from the image20 source URI: map_b gives 1500,
+                            // The radius comes from the image20 source URI: map_b gives 1500,
                             // map_m gives 1000, and any other image gives 500. It is sent with the
                             // map centre.
-                            int map_px = 500;
+                            int radius = 500;
 
                             if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_b.png")
                             {
-                                map_px = 1500;
+                                radius = 1500;
                             }
                             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_m.png")
                             {
-                                map_px = 1000;
+                                radius = 1000;
                             }
                             else
                             {
-                                map_px = 500;
+                                radius = 500;
                             }
 
 
                             // Keeps copies of the chosen time window, because the fields are reset
                             // after sending.
-                            string tmp11 = geomsg_time_start;
-                            string tmp12 = geomsg_time_end;
+                            string time_start = geomsg_time_start;
+                            string time_end = geomsg_time_end;
 
 
 
@@ -464,9 +464,9 @@ namespace LandeVik
                                 {
 
                                     if (debug)
-                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
+                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end));
                                     else
-                                        reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
+                                        reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end);
                                 }
 
 
@@ -500,9 +500,9 @@ namespace LandeVik
                                     string send_id_list2 = send_id_list.TrimEnd(':');
 
                                     if (debug)
-                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
+                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end));
                                     else
-                                        reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
+                                        reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end);
                                 }
 
 
