@@ -36,10 +36,10 @@ namespace LandeVik {
                     open_user_function(id);
                 };
             } else {
-                System.Windows.Controls.MenuItem b_del_user = new System.Windows.Controls.MenuItem();
-                b_del_user.Header = FindResource("main-closeuser") as string;
-                cutm.Items.Add(b_del_user);
-                b_del_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+                System.Windows.Controls.MenuItem b_close_user = new System.Windows.Controls.MenuItem();
+                b_close_user.Header = FindResource("main-closeuser") as string;
+                cutm.Items.Add(b_close_user);
+                b_close_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
                     close_user_function(id);
                 };
             }
