@@ -209,9 +209,9 @@ namespace LandeVik
                             return;
                         }
                         MainWindow.threading = true;
-                        Thread t_download = new Thread(comet_hook);
-                        t_download.IsBackground = true;
-                        t_download.Start();
+                        Thread push_thread = new Thread(comet_hook);
+                        push_thread.IsBackground = true;
+                        push_thread.Start();
                         mframe.Continue = false;
                         this.login_win.Visibility = System.Windows.Visibility.Hidden;
                         this.Visibility = System.Windows.Visibility.Visible;
