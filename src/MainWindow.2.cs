@@ -532,22 +532,22 @@ namespace LandeVik
                             // and step 84. After the fifth result, both wrap back to x = 20.
                             int x = 20, y = 10, x_1 = 20, y_1 = 70;
 
-                            Grid grid_tmp = new Grid();
-                            JArray search_id = solvirio_net.get_search(textBox8.Text);
-                            for (int i = 0; i < search_id.Count; i++)
+                            Grid results_grid = new Grid();
+                            JArray results = solvirio_net.get_search(textBox8.Text);
+                            for (int i = 0; i < results.Count; i++)
                             {
                                 string user_id_s;
                                 string fullname;
 
-                                JObject tmp = Newtonsoft.Json.Linq.JObject.Parse(search_id[i].ToString());
+                                JObject result_obj = Newtonsoft.Json.Linq.JObject.Parse(results[i].ToString());
                                 JToken token;
                                 // TryGetValue leaves token null when a result lacks the key, and
                                 // the ToString that follows then throws. Each result must carry
                                 // user_id and fullname.
-                                tmp.TryGetValue("user_id", out token);
+                                result_obj.TryGetValue("user_id", out token);
                                 user_id_s = token.ToString();
 
-                                tmp.TryGetValue("fullname", out token);
+                                result_obj.TryGetValue("fullname", out token);
                                 fullname = token.ToString();
 
                                 Grid grid = new Grid();
@@ -617,11 +617,11 @@ namespace LandeVik
                                     x = 20;
                                 }
 
-                                Label loc = new Label();
-                                loc.Content = (user_id_s);
-                                loc.FontSize = 12;
+                                Label id_label = new Label();
+                                id_label.Content = (user_id_s);
+                                id_label.FontSize = 12;
 
-                                loc.Margin = new Thickness(x_1, y_1, 0, 0);
+                                id_label.Margin = new Thickness(x_1, y_1, 0, 0);
 
                                 x_1 += 84;
 
@@ -646,13 +646,13 @@ namespace LandeVik
                                 };
                                 ctxm.Items.Add(mi);
 
-                                grid.Children.Add(loc);
+                                grid.Children.Add(id_label);
 
-                                grid_tmp.Children.Add(grid);
+                                results_grid.Children.Add(grid);
                             }
 
 
-                            scrollViewer2.Content = grid_tmp;
+                            scrollViewer2.Content = results_grid;
                         }
 
                     }));
