@@ -339,25 +339,25 @@ namespace LandeVik
                             if (chat_way != "chatroom") if (debug) MessageBox.Show(value = solvirio_net.msg_send_loc(chat_id, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc(chat_id, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
                             if (chat_way == "chatroom")
                             {
-                                LIB_HTTP.http_lib.chatroom_who_data a = new LIB_HTTP.http_lib.chatroom_who_data();
-                                a = solvirio_net.get_chatroom_who(chat_server, chat_id);
+                                LIB_HTTP.http_lib.chatroom_who_data room = new LIB_HTTP.http_lib.chatroom_who_data();
+                                room = solvirio_net.get_chatroom_who(chat_server, chat_id);
                                 // An empty room_type marks a failed lookup. The method returns
                                 // without sending, and the typed text stays in the box.
-                                if (a.room_type == "")
+                                if (room.room_type == "")
                                 {
                                     MessageBox.Show("sorry! Internet Error!");
                                     return;
                                 }
-                                string a1 = "";
+                                string members = "";
                                 // Builds a colon-separated list of the room members other than
                                 // login_id. For members A, B and login_id this gives "A:B:", and
                                 // TrimEnd trims it to "A:B". With no other member it stays "".
-                                foreach (string aa in a.room_user_id)
+                                foreach (string member in room.room_user_id)
                                 {
-                                    if (aa != login_id) a1 = a1 + aa + ":";
+                                    if (member != login_id) members = members + member + ":";
                                 }
-                                string a2 = a1.TrimEnd(':');
-                                if (debug) MessageBox.Show(value = solvirio_net.msg_send_loc_group(chat_id, a2, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc_group(chat_id, a2, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
+                                string member_ids = members.TrimEnd(':');
+                                if (debug) MessageBox.Show(value = solvirio_net.msg_send_loc_group(chat_id, member_ids, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e)); else value = solvirio_net.msg_send_loc_group(chat_id, member_ids, tm2, MainMap2.Position.Lat, MainMap2.Position.Lng, range, time_s, time_e);
                             }
                             if (value == "") { MessageBox.Show(this.FindResource("main-kickout") as string); this.Close(); return; }
                             // The input is cleared only once the message is sent; without a time
