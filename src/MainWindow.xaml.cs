@@ -386,16 +386,15 @@ namespace LandeVik
                     img2_group_tmp.Height = 33;
                     // json_msg must be an object whose "msg" value parses as an object holding
                     // "lat" and "lon". If a key is missing, the token is null and ToString throws.
-                    string a = i.json_msg;
-                    JObject o = JObject.Parse(a);
-                    JToken y;
-                    o.TryGetValue("msg", out y);
-                    JObject oo = JObject.Parse(y.ToString());
-                    JToken yy;
-                    oo.TryGetValue("lat", out yy);
-                    String lat = yy.ToString();
-                    oo.TryGetValue("lon", out yy);
-                    String lon = yy.ToString();
+                    JObject json_obj = JObject.Parse(i.json_msg);
+                    JToken msg_token;
+                    json_obj.TryGetValue("msg", out msg_token);
+                    JObject msg_obj = JObject.Parse(msg_token.ToString());
+                    JToken coord_token;
+                    msg_obj.TryGetValue("lat", out coord_token);
+                    String lat = coord_token.ToString();
+                    msg_obj.TryGetValue("lon", out coord_token);
+                    String lon = coord_token.ToString();
                     // lat and lon are kept as strings and converted with the current culture only
                     // when the icon is clicked.
                     img2_group_tmp.MouseLeftButtonUp += (b, c) =>
