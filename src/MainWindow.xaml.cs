@@ -563,19 +563,17 @@ namespace LandeVik
             user_heart_inf.Clear();
             table_pic.Clear();
             Dictionary<string, string> block_check_Data = new Dictionary<string, string>();
-            foreach (var hj in solvirio_net.get_list_contact().block_user)
+            foreach (var blocked_id in solvirio_net.get_list_contact().block_user)
             {
-                var j = hj;
                 // Add throws ArgumentException if the same blocked id appears twice.
-                block_check_Data.Add(j.ToString(), "ban");
+                block_check_Data.Add(blocked_id.ToString(), "ban");
             }
             List<string> active_user = new List<string>();
-            foreach (var hb in solvirio_net.get_list_contact().active_user)
+            foreach (var active_id in solvirio_net.get_list_contact().active_user)
             {
-                var b = hb;
-                active_user.Add(b.ToString());
+                active_user.Add(active_id.ToString());
                 // A counter row is initialised for every active contact, including blocked ones.
-                sql_obj.init_counter_db(login_id, b.ToString());
+                sql_obj.init_counter_db(login_id, active_id.ToString());
             }
             for (int i = 0; i < active_user.Count; i++)
             {
