@@ -526,8 +526,8 @@ namespace LandeVik
         {
             exit_group_id = room_id;
             exit_group_svr = room_svr;
-            exitgroup newLogin = new exitgroup() { Title = this.FindResource("main-groupexit") as string };
-            newLogin.ShowDialog();
+            exitgroup exit_dialog = new exitgroup() { Title = this.FindResource("main-groupexit") as string };
+            exit_dialog.ShowDialog();
             if (exit_group_check) exit_group_tree_list(room_svr, room_id);
             // The flag is reset so that one confirmation does not carry over to the next call.
             exit_group_check = false;
