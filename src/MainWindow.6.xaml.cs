@@ -591,22 +591,22 @@ namespace LandeVik
                 string temp_jpg = AppDomain.CurrentDomain.BaseDirectory + "\\temp.jpg";
 
                 // The profile picture is requested at 128 by 128.
-                System.Drawing.Bitmap resized222 = ResizeImage(filename, 128, 128);
-                IntPtr hBitmap222 = resized222.GetHbitmap();
-                BitmapSource src222 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap222, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(resized222.Width, resized222.Height));
-                DeleteObject(hBitmap222);
-                resized222.Dispose();
+                System.Drawing.Bitmap resized = ResizeImage(filename, 128, 128);
+                IntPtr hBitmap = resized.GetHbitmap();
+                BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(resized.Width, resized.Height));
+                DeleteObject(hBitmap);
+                resized.Dispose();
 
                 FileStream stream = new FileStream(temp_jpg, FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(src222));
+                encoder.Frames.Add(BitmapFrame.Create(src));
                 encoder.Save(stream);
                 stream.Close();
 
-                string tmp33 = solvirio_net.get_renew_picture(Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
+                string reply = solvirio_net.get_renew_picture(Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                 // An empty reply means the upload failed, and the shown pictures stay unchanged.
-                if (tmp33 == "")
+                if (reply == "")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                     return;
@@ -615,7 +615,7 @@ namespace LandeVik
                 {
                     // The header picture and the settings picture are replaced together, only
                     // after the server accepted the upload.
-                    this.image1.Source = this.image3.Source = src222;
+                    this.image1.Source = this.image3.Source = src;
 
                     File.Delete(temp_jpg);
                     MessageBoxResult result = System.Windows.MessageBox.Show(this.FindResource("main-tab-2-pic-ok") as string);
