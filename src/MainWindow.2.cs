@@ -122,7 +122,7 @@ namespace LandeVik
                 // The marker is placed at the lat/lng of the circle's top-left corner, which is
                 // the centre minus the radius on both axes. This keeps the shape b, sized 2r by
                 // 2r, centred on the map.
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1500), (int)this.MainMap2.ActualHeight / 2 - get_rx(1500)));
 
                 // The circle is expected to be marker 0 and is replaced rather than added to, so
                 // only one circle is on the map at a time.
@@ -130,23 +130,23 @@ namespace LandeVik
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
-                b.Width = get_rx((double)1500) * 2;
-                b.Height = get_rx((double)1500) * 2;
+                b.Width = get_rx(1500) * 2;
+                b.Height = get_rx(1500) * 2;
 
                 this.MainMap2.Markers.Add(circleMarker);
             }
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_m.png")
             {
                 image20.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/map_s.png"));
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(500), (int)this.MainMap2.ActualHeight / 2 - get_rx(500)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)500) * 2;
-                b.Height = get_rx((double)500) * 2;
+                b.Width = get_rx(500) * 2;
+                b.Height = get_rx(500) * 2;
 
 
                 this.MainMap2.Markers.Add(circleMarker);
@@ -154,15 +154,15 @@ namespace LandeVik
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_b.png")
             {
                 image20.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/map_m.png"));
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1000), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1000)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1000), (int)this.MainMap2.ActualHeight / 2 - get_rx(1000)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)1000) * 2;
-                b.Height = get_rx((double)1000) * 2;
+                b.Width = get_rx(1000) * 2;
+                b.Height = get_rx(1000) * 2;
 
 
 
@@ -182,29 +182,29 @@ namespace LandeVik
             GMapMarker circleMarker;
             if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_b.png")
             {
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1500), (int)this.MainMap2.ActualHeight / 2 - get_rx(1500)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)1500) * 2;
-                b.Height = get_rx((double)1500) * 2;
+                b.Width = get_rx(1500) * 2;
+                b.Height = get_rx(1500) * 2;
 
                 this.MainMap2.Markers.Add(circleMarker);
             }
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_m.png")
             {
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1000), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1000)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1000), (int)this.MainMap2.ActualHeight / 2 - get_rx(1000)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)1000) * 2;
-                b.Height = get_rx((double)1000) * 2;
+                b.Width = get_rx(1000) * 2;
+                b.Height = get_rx(1000) * 2;
 
 
                 this.MainMap2.Markers.Add(circleMarker);
@@ -212,15 +212,15 @@ namespace LandeVik
             }
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_s.png")
             {
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(500), (int)this.MainMap2.ActualHeight / 2 - get_rx(500)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)500) * 2;
-                b.Height = get_rx((double)500) * 2;
+                b.Width = get_rx(500) * 2;
+                b.Height = get_rx(500) * 2;
 
                 this.MainMap2.Markers.Add(circleMarker);
 
@@ -264,7 +264,7 @@ namespace LandeVik
 
             // t5 is the divisor that turns m into a longitude offset in degrees, scaled by 0.01.
             // Only the X of the projected point is used, so the radius is measured east–west.
-            double tmp3 = ((double)0.01 / t5) * m;
+            double tmp3 = (0.01 / t5) * m;
             double new_tmp2 = tmp2 + tmp3;
 
             GPoint x = MainMap2.FromLatLngToLocal(new PointLatLng(tmp1, new_tmp2));
