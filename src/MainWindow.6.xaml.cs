@@ -182,7 +182,7 @@ namespace LandeVik
                  if (src.Width > 300)
                  {
                      img_show.Width = 300;
-                     img_show.Height = (int)(300 / (double)src.Width * (double)src.Height);
+                     img_show.Height = (int)(300 / src.Width * src.Height);
                  }
                  else
                  {

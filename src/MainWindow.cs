@@ -191,7 +191,7 @@ namespace LandeVik
                         Debug.Print("end heart_load");
                         try
                         {
-                            MainMap.Zoom = (double)(sql_obj.get_last_loc(MainWindow.login_id).zoom);
+                            MainMap.Zoom = sql_obj.get_last_loc(MainWindow.login_id).zoom;
                             MainMap.DragButton = System.Windows.Input.MouseButton.Left;
                             MainMap.Position = new GMap.NET.PointLatLng(double.Parse(sql_obj.get_last_loc(MainWindow.login_id).lat), double.Parse(sql_obj.get_last_loc(MainWindow.login_id).lon));
 

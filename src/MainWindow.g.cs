@@ -32,14 +32,14 @@ namespace LandeVik {
                 System.Windows.Controls.MenuItem b_open_user = new System.Windows.Controls.MenuItem();
                 b_open_user.Header = FindResource("main-openuser") as string;
                 cutm.Items.Add(b_open_user);
-                b_open_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+                b_open_user.Click += delegate(Object sender1, RoutedEventArgs e1) {
                     open_user_function(id);
                 };
             } else {
                 System.Windows.Controls.MenuItem b_close_user = new System.Windows.Controls.MenuItem();
                 b_close_user.Header = FindResource("main-closeuser") as string;
                 cutm.Items.Add(b_close_user);
-                b_close_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+                b_close_user.Click += delegate(Object sender1, RoutedEventArgs e1) {
                     close_user_function(id);
                 };
             }
@@ -47,7 +47,7 @@ namespace LandeVik {
             System.Windows.Controls.MenuItem m_del_user = new System.Windows.Controls.MenuItem();
             m_del_user.Header = FindResource("main-deluser") as string;
             cutm.Items.Add(m_del_user);
-            m_del_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+            m_del_user.Click += delegate(Object sender1, RoutedEventArgs e1) {
                 del_user_function(id);
             };
             // offline or online
@@ -287,7 +287,7 @@ namespace LandeVik {
                     string lat = token.ToString();
                     jo2.TryGetValue("lon", out token);
                     string lon = token.ToString();
-                    locicon.MouseLeftButtonUp += (MouseButtonEventHandler)delegate (object sender0, MouseButtonEventArgs e0) {
+                    locicon.MouseLeftButtonUp += delegate (object sender0, MouseButtonEventArgs e0) {
                         chat_map("sendloc", lat, lon, "0");
                     };
                     locicon.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;

@@ -447,7 +447,7 @@ namespace LandeVik
                     if (pic_group_tmp.Width > 300)
                     {
                         v_group_tmp.Width = 300;
-                        v_group_tmp.Height = (int)(300 / (double)pic_group_tmp.Width * pic_group_tmp.Height);
+                        v_group_tmp.Height = (int)(300 / pic_group_tmp.Width * pic_group_tmp.Height);
                     }
                     else
                     {
