@@ -50,40 +50,38 @@ namespace LandeVik
                 bmp.UriSource = uri;
                 bmp.EndInit();
 
-                // Width takes PixelHeight and Height takes PixelWidth. All the scaling below works
-                // on these two variables as named.
-                int Width = bmp.PixelHeight;
-                int Height = bmp.PixelWidth;
+                int pixel_height = bmp.PixelHeight;
+                int pixel_width = bmp.PixelWidth;
 
-                int Final_height = 0;
-                int Final_width = 0;
+                int final_width = 0;
+                int final_height = 0;
 
 
                 bmp.Freeze();
 
 
-                // The longer of Height and Width is capped at 320 and the other side keeps the
-                // ratio. For example, Height 640 and Width 480 give Final_height 320 and
-                // Final_width 240, while 200 by 150 stays as it is.
-                if (Height <= 320 && Width <= 320)
+                // The longer of pixel_width and pixel_height is capped at 320 and the other side
+                // keeps the ratio. For example, pixel_width 640 and pixel_height 480 give
+                // final_width 320 and final_height 240, while 200 by 150 stays as it is.
+                if (pixel_width <= 320 && pixel_height <= 320)
                 {
-                    Final_width = Width;
-                    Final_height = Height;
+                    final_height = pixel_height;
+                    final_width = pixel_width;
                 }
-                else if (Height >= Width && Height > 320)
+                else if (pixel_width >= pixel_height && pixel_width > 320)
                 {
-                    Final_height = 320;
-                    Final_width = (int)(Width * (320.0 / Height));
+                    final_width = 320;
+                    final_height = (int)(pixel_height * (320.0 / pixel_width));
                 }
-                else if (Height < Width && Width > 320)
+                else if (pixel_width < pixel_height && pixel_height > 320)
                 {
-                    Final_width = 320;
-                    Final_height = (int)(Height * (320.0 / Width));
+                    final_height = 320;
+                    final_width = (int)(pixel_width * (320.0 / pixel_height));
                 }
 
-                System.Drawing.Bitmap resized0 = ResizeImage(filename, Final_height, Final_width);
+                System.Drawing.Bitmap resized0 = ResizeImage(filename, final_width, final_height);
                 IntPtr hBitmap0 = resized0.GetHbitmap();
-                BitmapSource src0 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap0, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(Final_height, Final_width));
+                BitmapSource src0 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap0, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(final_width, final_height));
                 DeleteObject(hBitmap0);
                 resized0.Dispose();
 
