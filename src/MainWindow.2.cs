@@ -122,7 +122,7 @@ namespace LandeVik
                 // The marker is placed at the lat/lng of the circle's top-left corner, which is
                 // the centre minus the radius on both axes. This keeps the shape b, sized 2r by
                 // 2r, centred on the map.
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1500), (int)this.MainMap2.ActualHeight / 2 - get_rx(1500)));
 
                 // The circle is expected to be marker 0 and is replaced rather than added to, so
                 // only one circle is on the map at a time.
@@ -130,23 +130,23 @@ namespace LandeVik
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
-                b.Width = get_rx((double)1500) * 2;
-                b.Height = get_rx((double)1500) * 2;
+                b.Width = get_rx(1500) * 2;
+                b.Height = get_rx(1500) * 2;
 
                 this.MainMap2.Markers.Add(circleMarker);
             }
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_m.png")
             {
                 image20.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/map_s.png"));
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(500), (int)this.MainMap2.ActualHeight / 2 - get_rx(500)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)500) * 2;
-                b.Height = get_rx((double)500) * 2;
+                b.Width = get_rx(500) * 2;
+                b.Height = get_rx(500) * 2;
 
 
                 this.MainMap2.Markers.Add(circleMarker);
@@ -154,15 +154,15 @@ namespace LandeVik
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_b.png")
             {
                 image20.Source = new BitmapImage(new Uri("pack://application:,,,/LandeVik;component/Images/map_m.png"));
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1000), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1000)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1000), (int)this.MainMap2.ActualHeight / 2 - get_rx(1000)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)1000) * 2;
-                b.Height = get_rx((double)1000) * 2;
+                b.Width = get_rx(1000) * 2;
+                b.Height = get_rx(1000) * 2;
 
 
 
@@ -182,29 +182,29 @@ namespace LandeVik
             GMapMarker circleMarker;
             if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_b.png")
             {
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1500), (int)this.MainMap2.ActualHeight / 2 - get_rx(1500)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)1500) * 2;
-                b.Height = get_rx((double)1500) * 2;
+                b.Width = get_rx(1500) * 2;
+                b.Height = get_rx(1500) * 2;
 
                 this.MainMap2.Markers.Add(circleMarker);
             }
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_m.png")
             {
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)1000), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)1000)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(1000), (int)this.MainMap2.ActualHeight / 2 - get_rx(1000)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)1000) * 2;
-                b.Height = get_rx((double)1000) * 2;
+                b.Width = get_rx(1000) * 2;
+                b.Height = get_rx(1000) * 2;
 
 
                 this.MainMap2.Markers.Add(circleMarker);
@@ -212,15 +212,15 @@ namespace LandeVik
             }
             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_s.png")
             {
-                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx((double)500), (int)this.MainMap2.ActualHeight / 2 - get_rx((double)500)));
+                circleMarker = new GMap.NET.WindowsPresentation.GMapMarker(this.MainMap2.FromLocalToLatLng((int)this.MainMap2.ActualWidth / 2 - get_rx(500), (int)this.MainMap2.ActualHeight / 2 - get_rx(500)));
 
                 if (this.MainMap2.HasItems)
                     this.MainMap2.Markers.RemoveAt(0);
 
                 circleMarker.Shape = b;
 
-                b.Width = get_rx((double)500) * 2;
-                b.Height = get_rx((double)500) * 2;
+                b.Width = get_rx(500) * 2;
+                b.Height = get_rx(500) * 2;
 
                 this.MainMap2.Markers.Add(circleMarker);
 
@@ -264,7 +264,7 @@ namespace LandeVik
 
             // t5 is the divisor that turns m into a longitude offset in degrees, scaled by 0.01.
             // Only the X of the projected point is used, so the radius is measured east–west.
-            double tmp3 = ((double)0.01 / t5) * m;
+            double tmp3 = (0.01 / t5) * m;
             double new_tmp2 = tmp2 + tmp3;
 
             GPoint x = MainMap2.FromLatLngToLocal(new PointLatLng(tmp1, new_tmp2));
@@ -532,22 +532,22 @@ namespace LandeVik
                             // and step 84. After the fifth result, both wrap back to x = 20.
                             int x = 20, y = 10, x_1 = 20, y_1 = 70;
 
-                            Grid grid_tmp = new Grid();
-                            JArray search_id = solvirio_net.get_search(textBox8.Text);
-                            for (int i = 0; i < search_id.Count; i++)
+                            Grid results_grid = new Grid();
+                            JArray results = solvirio_net.get_search(textBox8.Text);
+                            for (int i = 0; i < results.Count; i++)
                             {
                                 string user_id_s;
                                 string fullname;
 
-                                JObject tmp = Newtonsoft.Json.Linq.JObject.Parse(search_id[i].ToString());
+                                JObject result_obj = Newtonsoft.Json.Linq.JObject.Parse(results[i].ToString());
                                 JToken token;
                                 // TryGetValue leaves token null when a result lacks the key, and
                                 // the ToString that follows then throws. Each result must carry
                                 // user_id and fullname.
-                                tmp.TryGetValue("user_id", out token);
+                                result_obj.TryGetValue("user_id", out token);
                                 user_id_s = token.ToString();
 
-                                tmp.TryGetValue("fullname", out token);
+                                result_obj.TryGetValue("fullname", out token);
                                 fullname = token.ToString();
 
                                 Grid grid = new Grid();
@@ -617,11 +617,11 @@ namespace LandeVik
                                     x = 20;
                                 }
 
-                                Label loc = new Label();
-                                loc.Content = (user_id_s);
-                                loc.FontSize = 12;
+                                Label id_label = new Label();
+                                id_label.Content = (user_id_s);
+                                id_label.FontSize = 12;
 
-                                loc.Margin = new Thickness(x_1, y_1, 0, 0);
+                                id_label.Margin = new Thickness(x_1, y_1, 0, 0);
 
                                 x_1 += 84;
 
@@ -646,13 +646,13 @@ namespace LandeVik
                                 };
                                 ctxm.Items.Add(mi);
 
-                                grid.Children.Add(loc);
+                                grid.Children.Add(id_label);
 
-                                grid_tmp.Children.Add(grid);
+                                results_grid.Children.Add(grid);
                             }
 
 
-                            scrollViewer2.Content = grid_tmp;
+                            scrollViewer2.Content = results_grid;
                         }
 
                     }));

@@ -40,7 +40,7 @@ namespace LandeVik
             { 
                 string filename = dlg0.FileName;
 
-                string tmppp = this.db_local + "\\temp.jpg";
+                string temp_jpg = this.db_local + "\\temp.jpg";
 
                 // open bitmap from filename 
                 Uri uri = new Uri(filename);
@@ -50,46 +50,44 @@ namespace LandeVik
                 bmp.UriSource = uri;
                 bmp.EndInit();
 
-                // Width takes PixelHeight and Height takes PixelWidth. All the scaling below works
-                // on these two variables as named.
-                int Width = bmp.PixelHeight;
-                int Height = bmp.PixelWidth;
+                int pixel_height = bmp.PixelHeight;
+                int pixel_width = bmp.PixelWidth;
 
-                int Final_height = 0;
-                int Final_width = 0;
+                int final_width = 0;
+                int final_height = 0;
 
 
                 bmp.Freeze();
 
 
-                // The longer of Height and Width is capped at 320 and the other side keeps the
-                // ratio. For example, Height 640 and Width 480 give Final_height 320 and
-                // Final_width 240, while 200 by 150 stays as it is.
-                if (Height <= 320 && Width <= 320)
+                // The longer of pixel_width and pixel_height is capped at 320 and the other side
+                // keeps the ratio. For example, pixel_width 640 and pixel_height 480 give
+                // final_width 320 and final_height 240, while 200 by 150 stays as it is.
+                if (pixel_width <= 320 && pixel_height <= 320)
                 {
-                    Final_width = Width;
-                    Final_height = Height;
+                    final_height = pixel_height;
+                    final_width = pixel_width;
                 }
-                else if (Height >= Width && Height > 320)
+                else if (pixel_width >= pixel_height && pixel_width > 320)
                 {
-                    Final_height = 320;
-                    Final_width = (int)(Width * (320.0 / Height));
+                    final_width = 320;
+                    final_height = (int)(pixel_height * (320.0 / pixel_width));
                 }
-                else if (Height < Width && Width > 320)
+                else if (pixel_width < pixel_height && pixel_height > 320)
                 {
-                    Final_width = 320;
-                    Final_height = (int)(Height * (320.0 / Width));
+                    final_height = 320;
+                    final_width = (int)(pixel_width * (320.0 / pixel_height));
                 }
 
-                System.Drawing.Bitmap resized0 = ResizeImage(filename, Final_height, Final_width);
+                System.Drawing.Bitmap resized0 = ResizeImage(filename, final_width, final_height);
                 IntPtr hBitmap0 = resized0.GetHbitmap();
-                BitmapSource src0 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap0, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(Final_height, Final_width));
+                BitmapSource src0 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap0, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(final_width, final_height));
                 DeleteObject(hBitmap0);
                 resized0.Dispose();
 
                 // temp.jpg in db_local is overwritten on every send, and it is deleted once the
                 // row has been built.
-                FileStream stream = new FileStream(tmppp, FileMode.Create);
+                FileStream stream = new FileStream(temp_jpg, FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(src0));
                 encoder.Save(stream);
@@ -99,10 +97,10 @@ namespace LandeVik
                 string reply_spoke = "";
 
                  // The photo is sent as Base64 of the JPEG just written, not of the picked file.
-                 if(chat_way == "chat") reply_spoke = solvirio_net.pic_send(chat_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                 if(chat_way == "chat") reply_spoke = solvirio_net.pic_send(chat_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                 if (chat_way == "chatroom")
-                    reply_spoke = solvirio_net.get_chatroom_speak_pic(chat_server, chat_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                    reply_spoke = solvirio_net.get_chatroom_speak_pic(chat_server, chat_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                  // An empty reply closes the window before anything is stored or shown.
                  if (reply_spoke == "")
@@ -116,9 +114,9 @@ namespace LandeVik
                 MessageBoxResult mb_result = System.Windows.MessageBox.Show(this.FindResource("main-pic-ok") as string);
 
                 if(chat_way == "chatroom" && reply_spoke != "")
-                    sql_obj.add_new_msg_group(login_id, chat_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)), "", "", "photo", reply_spoke);
+                    sql_obj.add_new_msg_group(login_id, chat_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)), "", "", "photo", reply_spoke);
                 else if (chat_way == "chat" && reply_spoke != "")
-                    sql_obj.add_new_msg(login_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(tmppp)), "", "", "photo", reply_spoke);
+                    sql_obj.add_new_msg(login_id, chat_id, login_id, Convert.ToBase64String(File.ReadAllBytes(temp_jpg)), "", "", "photo", reply_spoke);
 
                  RowDefinition tmpRow_0 = new RowDefinition();
                  tmpRow_0.Height = GridLength.Auto;
@@ -170,7 +168,7 @@ namespace LandeVik
 
 
 
-                 System.Drawing.Bitmap sent = solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                 System.Drawing.Bitmap sent = solvirio_net.BitmapFromBase64(Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
                  IntPtr hBitmap = sent.GetHbitmap();
                  BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(sent.Width, sent.Height));
                  DeleteObject(hBitmap);
@@ -182,7 +180,7 @@ namespace LandeVik
                  if (src.Width > 300)
                  {
                      img_show.Width = 300;
-                     img_show.Height = (int)(300 / (double)src.Width * (double)src.Height);
+                     img_show.Height = (int)(300 / src.Width * src.Height);
                  }
                  else
                  {
@@ -216,7 +214,7 @@ namespace LandeVik
                  grid_tmp.Children.Add(testBorderq3);
                  grid_tmp.Children.Add(tmp_Label_tm);
 
-                File.Delete(tmppp);
+                File.Delete(temp_jpg);
 
             }
         }
@@ -425,29 +423,29 @@ namespace LandeVik
                             text_tmp = text_tmp.Substring(0, text_tmp.Length - 2);
 
 
-                            // The map size comes from the image20 source URI: map_b gives 1500,
+                            // The radius comes from the image20 source URI: map_b gives 1500,
                             // map_m gives 1000, and any other image gives 500. It is sent with the
                             // map centre.
-                            int map_px = 500;
+                            int radius = 500;
 
                             if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_b.png")
                             {
-                                map_px = 1500;
+                                radius = 1500;
                             }
                             else if (image20.Source.ToString() == "pack://application:,,,/LandeVik;component/Images/map_m.png")
                             {
-                                map_px = 1000;
+                                radius = 1000;
                             }
                             else
                             {
-                                map_px = 500;
+                                radius = 500;
                             }
 
 
                             // Keeps copies of the chosen time window, because the fields are reset
                             // after sending.
-                            string tmp11 = geomsg_time_start;
-                            string tmp12 = geomsg_time_end;
+                            string time_start = geomsg_time_start;
+                            string time_end = geomsg_time_end;
 
 
 
@@ -464,9 +462,9 @@ namespace LandeVik
                                 {
 
                                     if (debug)
-                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
+                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end));
                                     else
-                                        reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
+                                        reply_spoke = solvirio_net.msg_send_loc(chat_id, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end);
                                 }
 
 
@@ -500,9 +498,9 @@ namespace LandeVik
                                     string send_id_list2 = send_id_list.TrimEnd(':');
 
                                     if (debug)
-                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12));
+                                        MessageBox.Show(reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end));
                                     else
-                                        reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, map_px, tmp11, tmp12);
+                                        reply_spoke = solvirio_net.msg_send_loc_group(chat_id, send_id_list2, text_tmp, this.MainMap2.Position.Lat, this.MainMap2.Position.Lng, radius, time_start, time_end);
                                 }
 
 
@@ -588,25 +586,25 @@ namespace LandeVik
             {
                 string filename = dlg0.FileName;
 
-                string tmppp = AppDomain.CurrentDomain.BaseDirectory + "\\temp.jpg";
+                string temp_jpg = AppDomain.CurrentDomain.BaseDirectory + "\\temp.jpg";
 
                 // The profile picture is requested at 128 by 128.
-                System.Drawing.Bitmap resized222 = ResizeImage(filename, 128, 128);
-                IntPtr hBitmap222 = resized222.GetHbitmap();
-                BitmapSource src222 = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap222, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(resized222.Width, resized222.Height));
-                DeleteObject(hBitmap222);
-                resized222.Dispose();
+                System.Drawing.Bitmap resized = ResizeImage(filename, 128, 128);
+                IntPtr hBitmap = resized.GetHbitmap();
+                BitmapSource src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(resized.Width, resized.Height));
+                DeleteObject(hBitmap);
+                resized.Dispose();
 
-                FileStream stream = new FileStream(tmppp, FileMode.Create);
+                FileStream stream = new FileStream(temp_jpg, FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(src222));
+                encoder.Frames.Add(BitmapFrame.Create(src));
                 encoder.Save(stream);
                 stream.Close();
 
-                string tmp33 = solvirio_net.get_renew_picture(Convert.ToBase64String(File.ReadAllBytes(tmppp)));
+                string reply = solvirio_net.get_renew_picture(Convert.ToBase64String(File.ReadAllBytes(temp_jpg)));
 
                 // An empty reply means the upload failed, and the shown pictures stay unchanged.
-                if (tmp33 == "")
+                if (reply == "")
                 {
                     MessageBox.Show("sorry! Internet Error!");
                     return;
@@ -615,9 +613,9 @@ namespace LandeVik
                 {
                     // The header picture and the settings picture are replaced together, only
                     // after the server accepted the upload.
-                    this.image1.Source = this.image3.Source = src222;
+                    this.image1.Source = this.image3.Source = src;
 
-                    File.Delete(tmppp);
+                    File.Delete(temp_jpg);
                     MessageBoxResult result = System.Windows.MessageBox.Show(this.FindResource("main-tab-2-pic-ok") as string);
                 }
 

@@ -32,14 +32,14 @@ namespace LandeVik {
                 System.Windows.Controls.MenuItem b_open_user = new System.Windows.Controls.MenuItem();
                 b_open_user.Header = FindResource("main-openuser") as string;
                 cutm.Items.Add(b_open_user);
-                b_open_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+                b_open_user.Click += delegate(Object sender1, RoutedEventArgs e1) {
                     open_user_function(id);
                 };
             } else {
-                System.Windows.Controls.MenuItem b_del_user = new System.Windows.Controls.MenuItem();
-                b_del_user.Header = FindResource("main-closeuser") as string;
-                cutm.Items.Add(b_del_user);
-                b_del_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+                System.Windows.Controls.MenuItem b_close_user = new System.Windows.Controls.MenuItem();
+                b_close_user.Header = FindResource("main-closeuser") as string;
+                cutm.Items.Add(b_close_user);
+                b_close_user.Click += delegate(Object sender1, RoutedEventArgs e1) {
                     close_user_function(id);
                 };
             }
@@ -47,7 +47,7 @@ namespace LandeVik {
             System.Windows.Controls.MenuItem m_del_user = new System.Windows.Controls.MenuItem();
             m_del_user.Header = FindResource("main-deluser") as string;
             cutm.Items.Add(m_del_user);
-            m_del_user.Click += (RoutedEventHandler)delegate(Object sender1, RoutedEventArgs e1) {
+            m_del_user.Click += delegate(Object sender1, RoutedEventArgs e1) {
                 del_user_function(id);
             };
             // offline or online
@@ -178,8 +178,8 @@ namespace LandeVik {
             tree_list.Items.Insert(table[id], newgrid);
         }
 
-        private void talk_to(string GridName) {         // Click contact id to fast talk.
-            if ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children.Count == 9) grid1.IsEnabled = false;
+        private void talk_to(string contact_id) {         // Click contact id to fast talk.
+            if ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children.Count == 9) grid1.IsEnabled = false;
             else grid1.IsEnabled = true;
             chat_way = "chat";
             talk_page = "message";
@@ -190,7 +190,7 @@ namespace LandeVik {
             image7.ToolTip = FindResource("main-chatway") as string;
 
             // Get the contact's unread message counter from the database.
-            string ct = sql_obj.get_msg_counter(login_id, GridName);
+            string ct = sql_obj.get_msg_counter(login_id, contact_id);
             // Update top of bulk message counter.
             int leftmesg = System.Convert.ToInt32(label22.Content);
             leftmesg = leftmesg - System.Convert.ToInt32(ct);
@@ -203,15 +203,15 @@ namespace LandeVik {
                 image5.Visibility = System.Windows.Visibility.Visible;
             }
             // Set the contact's counter to zero in database.
-            sql_obj.set_msg_counter(login_id, GridName, "0");
-            if (System.Convert.ToInt32(ct) != 0) set_zero(GridName);
+            sql_obj.set_msg_counter(login_id, contact_id, "0");
+            if (System.Convert.ToInt32(ct) != 0) set_zero(contact_id);
 
             tabItem7.IsSelected = true;
             // message: date, id, nickname, type, message
             // type-list: chat, sendloc, findloc...
             System.Collections.Generic.List<SQL_LIB.sql_class.sqlite_data> data
                     = new System.Collections.Generic.List<SQL_LIB.sql_class.sqlite_data>();
-            chat_id = GridName;
+            chat_id = contact_id;
             data = sql_obj.get_data_sqlite(login_id, chat_id);
             grid_tmp.Children.Clear();
             if (System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) > 0) grid_tmp.RowDefinitions.RemoveRange(0, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions));
@@ -280,15 +280,15 @@ namespace LandeVik {
                     string jsonmsg = i.json_msg;
 
                     Newtonsoft.Json.Linq.JObject jo = Newtonsoft.Json.Linq.JObject.Parse(jsonmsg);
-                    Newtonsoft.Json.Linq.JToken xxx, yyy;
-                    jo.TryGetValue("msg", out xxx);
-                    Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(xxx.ToString());
-                    jo2.TryGetValue("lat", out xxx);
-                    string aa = xxx.ToString();
-                    jo2.TryGetValue("lon", out xxx);
-                    string bb = xxx.ToString();
-                    locicon.MouseLeftButtonUp += (MouseButtonEventHandler)delegate (object sender0, MouseButtonEventArgs e0) {
-                        chat_map("sendloc", aa, bb, "0");
+                    Newtonsoft.Json.Linq.JToken token;
+                    jo.TryGetValue("msg", out token);
+                    Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(token.ToString());
+                    jo2.TryGetValue("lat", out token);
+                    string lat = token.ToString();
+                    jo2.TryGetValue("lon", out token);
+                    string lon = token.ToString();
+                    locicon.MouseLeftButtonUp += delegate (object sender0, MouseButtonEventArgs e0) {
+                        chat_map("sendloc", lat, lon, "0");
                     };
                     locicon.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     System.Windows.Controls.Grid locgrid = new System.Windows.Controls.Grid();
@@ -327,38 +327,38 @@ namespace LandeVik {
                         data2 = i.message;
                     } else {
                         Newtonsoft.Json.Linq.JObject jo = Newtonsoft.Json.Linq.JObject.Parse(i.json_msg);
-                        Newtonsoft.Json.Linq.JToken xxx;
-                        jo.TryGetValue("msg", out xxx);
-                        Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(xxx.ToString());
-                        jo2.TryGetValue("photo", out xxx);
-                        data2 = xxx.ToString();
+                        Newtonsoft.Json.Linq.JToken token;
+                        jo.TryGetValue("msg", out token);
+                        Newtonsoft.Json.Linq.JObject jo2 = Newtonsoft.Json.Linq.JObject.Parse(token.ToString());
+                        jo2.TryGetValue("photo", out token);
+                        data2 = token.ToString();
                     }
                     System.Windows.Controls.Image imagesource = new System.Windows.Controls.Image();
-                    System.Drawing.Bitmap bmds = solvirio_net.BitmapFromBase64(data2);
-                    IntPtr ptrds = bmds.GetHbitmap();
-                    System.Windows.Media.Imaging.BitmapSource bsds = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptrds, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmds.Width, bmds.Height));
-                    DeleteObject(ptrds);
-                    bmds.Dispose();
-                    if (bsds.Width > 300) {
+                    System.Drawing.Bitmap photo_bitmap = solvirio_net.BitmapFromBase64(data2);
+                    IntPtr photo_hbitmap = photo_bitmap.GetHbitmap();
+                    System.Windows.Media.Imaging.BitmapSource photo_src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(photo_hbitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(photo_bitmap.Width, photo_bitmap.Height));
+                    DeleteObject(photo_hbitmap);
+                    photo_bitmap.Dispose();
+                    if (photo_src.Width > 300) {
                         imagesource.Width = 300;
-                        imagesource.Height = (int) ((double) 300 / bsds.Width * bsds.Height);
+                        imagesource.Height = (int) (300 / photo_src.Width * photo_src.Height);
                     } else {
-                        imagesource.Width = bsds.Width;
-                        imagesource.Height = bsds.Height;
+                        imagesource.Width = photo_src.Width;
+                        imagesource.Height = photo_src.Height;
                     }
                     imagesource.Margin = new System.Windows.Thickness(0, 0, 0, 0);
-                    imagesource.Source = bsds;
+                    imagesource.Source = photo_src;
                     imagesource.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                    System.Windows.Controls.Border moneylocklayer = new System.Windows.Controls.Border();
-                    moneylocklayer.BorderThickness = new System.Windows.Thickness(2, 2, 2, 2);
-                    moneylocklayer.BorderBrush = System.Windows.Media.Brushes.Black;
-                    moneylocklayer.Margin = new System.Windows.Thickness(0, 2, 0, 2);
-                    moneylocklayer.Child = imagesource;
-                    moneylocklayer.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-                    moneylocklayer.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                    System.Windows.Controls.Grid.SetRow(moneylocklayer, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) - 1);
-                    System.Windows.Controls.Grid.SetColumn(moneylocklayer, 1);
-                    grid_tmp.Children.Add(moneylocklayer);
+                    System.Windows.Controls.Border photo_border = new System.Windows.Controls.Border();
+                    photo_border.BorderThickness = new System.Windows.Thickness(2, 2, 2, 2);
+                    photo_border.BorderBrush = System.Windows.Media.Brushes.Black;
+                    photo_border.Margin = new System.Windows.Thickness(0, 2, 0, 2);
+                    photo_border.Child = imagesource;
+                    photo_border.VerticalAlignment = System.Windows.VerticalAlignment.Top;
+                    photo_border.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                    System.Windows.Controls.Grid.SetRow(photo_border, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) - 1);
+                    System.Windows.Controls.Grid.SetColumn(photo_border, 1);
+                    grid_tmp.Children.Add(photo_border);
                 }
                     
                 System.Windows.Controls.Grid.SetRow(nickname, System.Linq.Enumerable.Count(grid_tmp.RowDefinitions) - 1);
@@ -419,8 +419,8 @@ namespace LandeVik {
             mod = "chat";
             tabControl2.Visibility = Visibility.Hidden;
             grid1.Visibility = Visibility.Visible;
-            label15.Content = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[0] as System.Windows.Controls.Label).Content.ToString();
-            string pic = table_pic[GridName];
+            label15.Content = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[0] as System.Windows.Controls.Label).Content.ToString();
+            string pic = table_pic[contact_id];
             if (pic != "") {
                 System.Windows.Controls.Image a = new System.Windows.Controls.Image();
                 System.Drawing.Bitmap bm = solvirio_net.BitmapFromBase64(pic);
@@ -435,15 +435,15 @@ namespace LandeVik {
                 image2.Source = nang;
             }
 
-            label16.Content = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[7] as System.Windows.Controls.Label).Content.ToString();
-            label23.Text = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[1] as System.Windows.Controls.Label).Content.ToString();
+            label16.Content = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[7] as System.Windows.Controls.Label).Content.ToString();
+            label23.Text = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[1] as System.Windows.Controls.Label).Content.ToString();
             string emo = "";
-            emo = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[2] as System.Windows.Controls.Image).Source.ToString();
+            emo = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[2] as System.Windows.Controls.Image).Source.ToString();
             emo = emo.Substring(emo.IndexOf("ficon_") + 6, 2);
             System.Windows.Media.Imaging.BitmapImage emoo = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("pack://application:,,,/LandeVik;component/heart/ficon_" + emo + ".png"));
             image11.Source = emoo;
-            string lin = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[5] as System.Windows.Controls.Label).Content.ToString();
-            string lout = ((tree_list.Items[table[GridName]] as System.Windows.Controls.Grid).Children[4] as System.Windows.Controls.Label).Content.ToString();
+            string lin = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[5] as System.Windows.Controls.Label).Content.ToString();
+            string lout = ((tree_list.Items[table[contact_id]] as System.Windows.Controls.Grid).Children[4] as System.Windows.Controls.Label).Content.ToString();
             bool lstatus = false;
             try {
                 if (System.Convert.ToInt32(lin) > System.Convert.ToInt32(lout)) lstatus = true;

@@ -58,16 +58,16 @@ namespace LandeVik
                 // Members with no entry in table keep their room order at the end.
                 foreach (string s in chatroom.room_user_id)
                 {
-                    bool isoffline = false;
+                    bool isonline = false;
                     if (table.ContainsKey(s))
                     {
                         // check state
-                        if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080") isoffline = false;
-                        else isoffline = true;
+                        if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080") isonline = false;
+                        else isonline = true;
                         // Members whose label is not gray are inserted at the front, so their
                         // order reverses. Gray and unknown ids keep room order at the back.
                         // Example: A gray, B and C not gray gives C, B, A.
-                        if (isoffline) list_user_order.Insert(0, s);
+                        if (isonline) list_user_order.Insert(0, s);
                         else list_user_order.Add(s);
                     }
                     else
@@ -83,23 +83,23 @@ namespace LandeVik
                     if (login_id != s)
                     {
                         string heart = "";
-                        bool isoffline = false;
+                        bool isonline = false;
                         if (table.ContainsKey(s))
                         {
                             heart = (((tree_list.Items[table[s]] as Grid).Children[2]) as Image).Source.ToString();
                             // check state
                             if (((((tree_list.Items[table[s]] as Grid).Children[0]) as Label).Foreground).ToString() == "#FF808080")
                             {
-                                isoffline = false;
+                                isonline = false;
                             }
-                            else isoffline = true;
+                            else isonline = true;
                             heart = heart.Substring(heart.IndexOf("ficon_") + 6, 2);
                         }
                         else
                         {
                             // A member not in the contact list shows heart "00" and offline text.
                             heart = "00";
-                            isoffline = false;
+                            isonline = false;
                         }
                         bc_group++;
                         Rectangle Rectan_group = new Rectangle();
@@ -127,9 +127,9 @@ namespace LandeVik
                         if (table.ContainsKey(s))
                         {
                             user_grid_list.ix = s;
-                            // The suffix depends on the isoffline flag computed above: main-online
+                            // The suffix depends on the isonline flag computed above: main-online
                             // when it is true.
-                            if (isoffline)
+                            if (isonline)
                                 user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-online");
                             else
                                 user_grid_list.list.Content = ((tree_list.Items[table[s]] as Grid).Children[7] as Label).Content.ToString() + this.FindResource("main-offline");
@@ -386,16 +386,15 @@ namespace LandeVik
                     img2_group_tmp.Height = 33;
                     // json_msg must be an object whose "msg" value parses as an object holding
                     // "lat" and "lon". If a key is missing, the token is null and ToString throws.
-                    string a = i.json_msg;
-                    JObject o = JObject.Parse(a);
-                    JToken y;
-                    o.TryGetValue("msg", out y);
-                    JObject oo = JObject.Parse(y.ToString());
-                    JToken yy;
-                    oo.TryGetValue("lat", out yy);
-                    String lat = yy.ToString();
-                    oo.TryGetValue("lon", out yy);
-                    String lon = yy.ToString();
+                    JObject json_obj = JObject.Parse(i.json_msg);
+                    JToken msg_token;
+                    json_obj.TryGetValue("msg", out msg_token);
+                    JObject msg_obj = JObject.Parse(msg_token.ToString());
+                    JToken coord_token;
+                    msg_obj.TryGetValue("lat", out coord_token);
+                    String lat = coord_token.ToString();
+                    msg_obj.TryGetValue("lon", out coord_token);
+                    String lon = coord_token.ToString();
                     // lat and lon are kept as strings and converted with the current culture only
                     // when the icon is clicked.
                     img2_group_tmp.MouseLeftButtonUp += (b, c) =>
@@ -448,7 +447,7 @@ namespace LandeVik
                     if (pic_group_tmp.Width > 300)
                     {
                         v_group_tmp.Width = 300;
-                        v_group_tmp.Height = (int)(300 / (double)pic_group_tmp.Width * pic_group_tmp.Height);
+                        v_group_tmp.Height = (int)(300 / pic_group_tmp.Width * pic_group_tmp.Height);
                     }
                     else
                     {
@@ -527,8 +526,8 @@ namespace LandeVik
         {
             exit_group_id = room_id;
             exit_group_svr = room_svr;
-            exitgroup newLogin = new exitgroup() { Title = this.FindResource("main-groupexit") as string };
-            newLogin.ShowDialog();
+            exitgroup exit_dialog = new exitgroup() { Title = this.FindResource("main-groupexit") as string };
+            exit_dialog.ShowDialog();
             if (exit_group_check) exit_group_tree_list(room_svr, room_id);
             // The flag is reset so that one confirmation does not carry over to the next call.
             exit_group_check = false;
@@ -564,19 +563,17 @@ namespace LandeVik
             user_heart_inf.Clear();
             table_pic.Clear();
             Dictionary<string, string> block_check_Data = new Dictionary<string, string>();
-            foreach (var hj in solvirio_net.get_list_contact().block_user)
+            foreach (var blocked_id in solvirio_net.get_list_contact().block_user)
             {
-                var j = hj;
                 // Add throws ArgumentException if the same blocked id appears twice.
-                block_check_Data.Add(j.ToString(), "ban");
+                block_check_Data.Add(blocked_id.ToString(), "ban");
             }
             List<string> active_user = new List<string>();
-            foreach (var hb in solvirio_net.get_list_contact().active_user)
+            foreach (var active_id in solvirio_net.get_list_contact().active_user)
             {
-                var b = hb;
-                active_user.Add(b.ToString());
+                active_user.Add(active_id.ToString());
                 // A counter row is initialised for every active contact, including blocked ones.
-                sql_obj.init_counter_db(login_id, b.ToString());
+                sql_obj.init_counter_db(login_id, active_id.ToString());
             }
             for (int i = 0; i < active_user.Count; i++)
             {
